@@ -1,0 +1,13 @@
+namespace MIConvexHull
+{
+  public enum ConvexHullCreationResultOutcome
+  {
+    Success,
+    DimensionSmallerTwo,
+    DimensionTwoWrongMethod,
+    NotEnoughVerticesForDimension,
+    NonUniformDimension,
+    DegenerateData,
+    UnknownError
+  }
+}

@@ -1,0 +1,8 @@
+namespace MIConvexHull
+{
+  public interface IVertex2D
+  {
+    double X { get; }
+    double Y { get; }
+  }
+}

@@ -1,0 +1,68 @@
+using System;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+
+namespace dorvatra.forms
+{
+    /// <summary>
+    /// Check list row for one building, tied to the view model that stores its tick in the selected
+    /// settings.
+    /// </summary>
+    public class BuildingInfo : INotifyPropertyChanged
+    {
+        private GeoModel_ViewModel _VM;
+        private bool _Checked;
+
+
+        public BuildingInfo(GeoModel_ViewModel pVM)
+        {
+            _VM = pVM;
+        }
+        public dorvatra.models.Building Building { get; set; }
+
+        /// <summary>
+        /// A user tick through Checked immediately writes all checkboxes into the selected settings
+        /// and redraws the plan.
+        /// </summary>
+        public bool Checked
+        {
+            get { return _Checked; }
+            set { _Checked = value; _VM.SaveSettings(); }
+        }
+        public String Name
+        {
+            get
+            {
+                if (Building != null)
+                {
+                    return Building.nm;
+                }
+                else
+                {
+                    return null;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Changes the tick and notifies the view without saving, for loading state from settings.
+        /// </summary>
+        public void SetChecked(bool pChecked)
+        {
+            _Checked = pChecked;
+            OnPropertyChanged("Checked");
+        }
+
+        #region INotifyPropertyChanged
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public void OnPropertyChanged([CallerMemberName] string prop = "")
+        {
+            if (PropertyChanged != null)
+            {
+                PropertyChanged(this, new PropertyChangedEventArgs(prop));
+            }
+        }
+        #endregion INotifyPropertyChanged
+    }
+}

@@ -1,0 +1,9 @@
+namespace dorvatra.framework
+{
+  public enum DeductionType : byte
+  {
+    Cached,
+    CachedInBuffer,
+    CachedInSameBuffer
+  }
+}

@@ -1,0 +1,9 @@
+namespace dorvatra.framework
+{
+  public interface IOutput
+  {
+    bool IsValid { get; }
+
+    void ForcePrecaching();
+  }
+}

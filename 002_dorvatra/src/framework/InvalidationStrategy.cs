@@ -1,0 +1,8 @@
+namespace dorvatra.framework
+{
+  public enum InvalidationStrategy : byte
+  {
+    Always,
+    OnlyIfValueChanged
+  }
+}
