@@ -1,7 +1,3 @@
-using System.Windows.Forms;
-using System.Windows;
-using System.Drawing.Printing;
-using Microsoft.Win32;
 
 namespace DBUtil
 {
