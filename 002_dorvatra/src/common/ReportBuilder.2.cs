@@ -1,6 +1,5 @@
 using DBUtil;
 using FastReport;
-using FastReport.Utils;
 using dorvatra.models;
 using System;
 using System.Collections.Generic;

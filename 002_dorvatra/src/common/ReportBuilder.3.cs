@@ -11,7 +11,6 @@ using dorvatra.models;
 using System.Windows.Forms;
 using ZedGraph;
 using dorvatra.forms;
-using dorvatra.calc;
 
 namespace dorvatra.common
 {

@@ -1,7 +1,4 @@
-using FastReport.Export.Image;
-using dorvatra.dialogs;
 using dorvatra.models;
-using dorvatra.views;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;

@@ -1,4 +1,3 @@
-using dorvatra.control;
 using dorvatra.graphmodels;
 using dorvatra.models;
 using System.Linq;

@@ -10,8 +10,6 @@ using DBUtil;
 using ClosedXML.Excel;
 using dorvatra.models;
 using System.Data.SqlClient;
-using FastReport.Data;
-using dorvatra.web;
 using System.IO;
 using Microsoft.Win32;
 

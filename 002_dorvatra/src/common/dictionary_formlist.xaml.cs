@@ -6,8 +6,6 @@ using DBUtil;
 using ClosedXML.Excel;
 using dorvatra.models;
 using System.Data.SqlClient;
-using FastReport.Data;
-using dorvatra.web;
 using Microsoft.Win32;
 
 namespace dorvatra.common

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using DBUtil;
 using ClosedXML.Excel;
-using Google.Api.Maps.Service;
 using System.Windows.Interop;
 
 

@@ -1,6 +1,5 @@
 using dorvatra.common;
 using dorvatra.models;
-using dorvatra.viewmodels;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

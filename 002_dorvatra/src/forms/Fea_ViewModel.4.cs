@@ -5,14 +5,11 @@ using System.Text;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using dorvatra.models;
-using _Visualization = dorvatra.FEA.Visualization;
 using _Pipe = dorvatra.FEA.Visualization;
-using _Model = dorvatra.Model;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 using System.Windows.Media.Media3D;
-using dorvatra.FEA;
 
 using System.IO;
 using System.Globalization;

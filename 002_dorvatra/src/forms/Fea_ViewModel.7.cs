@@ -7,10 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
 using MIConvexHull;
-using FastColoredTextBoxNS;
-using DBUtil.forms;
 using dorvatra.common;
-using dorvatra.report;
 using dorvatra.models;
 
 namespace dorvatra.forms {

@@ -9,7 +9,6 @@ using dorvatra.common;
 using dorvatra.computing;
 using dorvatra.framework;
 using dorvatra.models;
-using LocalizationSupport;
 using System.Text;
 using System.IO;
 using System.Windows.Forms.Integration;

@@ -12,11 +12,7 @@ using System.Windows.Shapes;
 using dorvatra.common;
 using dorvatra.models;
 using DBUtil;
-using DBUtil.controls;
-using dorvatra.controls;
 using System.Windows.Documents;
-using BanburyLib;
-using contour;
 
 namespace dorvatra.forms
 {

@@ -9,7 +9,6 @@ using System.Collections.ObjectModel;
 using Microsoft.Win32;
 using System.IO;
 using dorvatra.common;
-using DBCommon;
 using System.Windows.Threading;
 using dorvatra.models;
 

@@ -14,7 +14,6 @@ using DBUtil;
 using dorvatra.common;
 using System.Linq;
 using System.Data;
-using DBUtil.Classes;
 using dorvatra.models;
 
 namespace dorvatra.forms

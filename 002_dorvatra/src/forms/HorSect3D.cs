@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Windows.Media.Media3D;
-using DBCommon;
 using dorvatra.common;
 using dorvatra.models;
 

@@ -8,15 +8,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Markup;
-using dorvatra.Converters;
 using dorvatra.models;
-using dorvatra.viewModel;
 
 using Microsoft.Win32;
-using esyslib;
 using DBUtil;
 using System.Windows.Threading;
-using dorvatra.Dictionary;
 
 namespace dorvatra.forms
 {

@@ -1,4 +1,3 @@
-using dorvatra.lib;
 using dorvatra.models;
 using System;
 using System.Collections.ObjectModel;
@@ -8,7 +7,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
-using dorvatra.reports.controls.classes.ige;
 
 namespace dorvatra.forms
 {

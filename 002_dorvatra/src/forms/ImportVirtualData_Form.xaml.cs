@@ -1,5 +1,4 @@
 using dorvatra.models;
-using LocalizationSupport;
 using System;
 using System.Windows;
 using System.Windows.Controls;

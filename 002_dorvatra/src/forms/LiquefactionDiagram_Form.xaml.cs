@@ -9,7 +9,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 
 using dorvatra.models;
-using dorvatra.maps;
 using dorvatra.common;
 using DBUtil;
 

@@ -11,7 +11,6 @@ using dorvatra.models;
 using System.Windows.Forms.Integration;
 using System.Windows.Documents;
 using System.ComponentModel;
-using dorvatra.gislib;
 
 namespace dorvatra.forms
 {

@@ -1,6 +1,5 @@
 using DBUtil;
 using dorvatra.common;
-using dorvatra.common.reports;
 using dorvatra.models;
 using Microsoft.Win32;
 using System;

@@ -7,7 +7,6 @@ using System.Windows.Documents;
 using System.Windows.Media;
 
 using dorvatra.models;
-using dorvatra.maps;
 using dorvatra.common;
 using DBUtil;
 using Color = System.Drawing.Color;

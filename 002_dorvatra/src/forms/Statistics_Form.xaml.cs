@@ -1,5 +1,4 @@
 using dorvatra.models;
-using dorvatra.Resources;
 using Microsoft.Win32;
 using System;
 using System.Data;

@@ -8,7 +8,6 @@ using System.Collections.ObjectModel;
 using ZedGraph;
 using System.Data;
 using System.Windows.Controls.Primitives;
-using dorvatra.helpers;
 
 namespace dorvatra.models
 {

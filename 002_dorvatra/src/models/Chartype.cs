@@ -1,5 +1,3 @@
-using dorvatra.geomap;
-using dorvatra.geoslicing;
 using System;
 using System.Collections.Generic;
 using System.Linq;

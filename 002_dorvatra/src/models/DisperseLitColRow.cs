@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Runtime.CompilerServices;
 using System.Windows.Media;
-using WpfApp2.OwnerDraw;
 
 namespace dorvatra.models {
     public class DisperseLitColRow : INotifyPropertyChanged {

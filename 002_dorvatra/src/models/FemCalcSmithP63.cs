@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using dorvatra.ce.CE;
-using dorvatra.ce;
 
 namespace dorvatra.models
 {

@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using DBUtil;
 using dorvatra.common;
-using dorvatra.utils;
 
 namespace dorvatra.models
 {

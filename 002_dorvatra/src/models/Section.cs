@@ -4,7 +4,6 @@ using dorvatra.common;
 using dorvatra.graphmodels;
 using System.Windows;
 using System.Collections.ObjectModel;
-using dorvatra.view;
 
 namespace dorvatra.models
 {

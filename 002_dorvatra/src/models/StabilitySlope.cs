@@ -1,8 +1,5 @@
 using dorvatra.common;
 using dorvatra.computing;
-using dorvatra.forms.Calculations;
-using dorvatra.views.GeoModeling;
-using dorvatra.views.Planches;
 
 using System;
 using System.Collections.Generic;
@@ -18,7 +15,6 @@ using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using System.Windows.Shapes;
 
-using static dorvatra.common.Definition;
 
 namespace dorvatra.models
 {

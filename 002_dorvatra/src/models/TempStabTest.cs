@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using dorvatra;
 using DBUtil;
 using System.Data;
-using CSDelaunay;
 using MIConvexHull;
 using dorvatra.forms;
 using System.Linq;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DBUtil;
 using System.Data;
-using xcadprovider;
-using xcad;
 using dorvatra.forms;
 
 

@@ -6,8 +6,6 @@ using System.IO;
 using System.Xml.Linq;
 using DBUtil;
 using System.Data;
-using xcadprovider;
-using xcad;
 using dorvatra.forms;
 
 
