@@ -1,23 +1,33 @@
 using System;
+using System.IO;
 using DBUtil;
 
 namespace dorvatra.tests
 {
     /// <summary>
-    /// The test database that run-tests.sh creates from the schema script.
+    /// Starts the program's data path once, as App does, on the test database that
+    /// run-tests.sh creates from the schema script: an ini file naming the database, then
+    /// App.Init.
     /// </summary>
     public static class TestDb
     {
-        private static Db db;
+        private static readonly object sync = new object();
+        private static bool started;
 
         public static Db Open()
         {
-            if (db == null)
+            lock (sync)
             {
-                db = new Db(Environment.GetEnvironmentVariable("DORVATRA_TEST_DB"), 0, "SYSDBA",
-                    Environment.GetEnvironmentVariable("DORVATRA_TEST_PASSWORD"));
+                if (!started)
+                {
+                    string ini = Path.Combine(Path.GetTempPath(), "dorvatra-test.ini");
+                    File.WriteAllText(ini, "[Common]\nDbPath=" + Environment.GetEnvironmentVariable("DORVATRA_TEST_DB") +
+                        "\nDbUser=SYSDBA\nDbPassword=" + Environment.GetEnvironmentVariable("DORVATRA_TEST_PASSWORD") + "\nLanguage=ru-RU\n");
+                    App.Init(new IniFile(ini));
+                    started = true;
+                }
+                return App.db;
             }
-            return db;
         }
 
         public static int NewProject(string nm)

@@ -8,6 +8,17 @@ namespace dorvatra
     /// </summary>
     public static class Define
     {
+        /// <summary>
+        /// Test types (TESTTYPES.ID) whose test places open a data window of their own: plate
+        /// load tests, temperature wells and laboratory tests.
+        /// </summary>
+        public enum EQTT
+        {
+            STF_PLTM = 4,
+            TMP_WELL = 6,
+            LAB_GMM = 7
+        }
+
         #region Public fields
         /// <summary>
         /// These fields are static but not readonly or const, so any code can reassign them at run

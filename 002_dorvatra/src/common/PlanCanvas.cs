@@ -1629,7 +1629,7 @@ namespace dorvatra.common
     /// </summary>
     public void AddSection(double x, double y)
     {
-      PlanItems.AddItem(x, y, graphmodels.PlanItemType.Section, this);
+      PlanItems.AddItem(x, y, graphmodels.PlanItemType.Section, this, graphmodels.BuildType.Standard);
     }
 
     /// <summary>

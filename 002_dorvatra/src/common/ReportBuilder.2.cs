@@ -307,7 +307,7 @@ namespace dorvatra.common
                                         // A layer lying wholly above the stamp adds thickness*p,
                                         // minus the U0 value that tp.Tests[0] returns at the
                                         // layer's bottom.
-                                        s += stLith.thickness * stLith.p - tp.Tests[0].GetU0(h + stLith.thickness);
+                                        s += stLith.thickness * stLith.p - tp.Tests[0].GetU0(h + stLith.thickness, 10);
                                         h += stLith.thickness;
                                     }
                                     else
@@ -317,7 +317,7 @@ namespace dorvatra.common
                                         // rounded to 3 decimals, e.g. 45678 gives 45.678. If no
                                         // layer reaches the stamp depth, this branch never runs
                                         // and s keeps its raw, undivided value.
-                                        s += ((double)t.depth - h) * stLith.p - tp.Tests[0].GetU0(h + stLith.thickness);
+                                        s += ((double)t.depth - h) * stLith.p - tp.Tests[0].GetU0(h + stLith.thickness, 10);
                                         s = Math.Round(s / 1000.0, 3);
                                         h = (double)t.depth;
                                         break;

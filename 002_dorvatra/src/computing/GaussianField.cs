@@ -5,11 +5,13 @@ using System.Collections;
 using System.Text;
 using System.Threading.Tasks;
 using dorvatra;
-using dorvatra.framework;
 using dorvatra.models;
 
 namespace dorvatra.computing
 {
+    // Inside the namespace, so that ValueTuple here is framework's and not System.ValueTuple.
+    using dorvatra.framework;
+
     public class GaussianField
     {
         public enum ResidualsSource

@@ -1954,7 +1954,7 @@ namespace dorvatra.forms
         {
             System.Windows.SplashScreen tmpsplashscreen = new System.Windows.SplashScreen("Resources/SplashScreen.png");
             tmpsplashscreen.Show(false);
-            info_help_Form DynamicForm = new info_help_Form("Correlations_Form");
+            info_help_Form DynamicForm = new info_help_Form("Correlations_Form", 1);
             // The splash screen is closed before the modal help dialog opens, so it does not stay
             // on top of it.
             tmpsplashscreen.Close(TimeSpan.FromMilliseconds(0));

@@ -662,27 +662,27 @@ namespace dorvatra.forms
             info_help_Form fHelp = new info_help_Form();
             if (TestTypeId == "1")
             {
-                fHelp = new info_help_Form("Equipment_FormList1");            
+                fHelp = new info_help_Form("Equipment_FormList1", 1);            
             }
             if (TestTypeId == "2")
             {
-                fHelp = new info_help_Form("Equipment_FormList2");            
+                fHelp = new info_help_Form("Equipment_FormList2", 1);            
             }
             if (TestTypeId == "3")
             {
-                fHelp = new info_help_Form("Equipment_FormList3");                   
+                fHelp = new info_help_Form("Equipment_FormList3", 1);                   
             }
             if (TestTypeId == "4")
             {
-                fHelp = new info_help_Form("Equipment_FormList4");                   
+                fHelp = new info_help_Form("Equipment_FormList4", 1);                   
             }
             if (TestTypeId == "5")
             {
-                fHelp = new info_help_Form("Equipment_FormList5");                   
+                fHelp = new info_help_Form("Equipment_FormList5", 1);                   
             }
             if (TestTypeId == "6")
             {
-                fHelp = new info_help_Form("Equipment_FormList6");                   
+                fHelp = new info_help_Form("Equipment_FormList6", 1);                   
             }
             ss.Close(TimeSpan.Zero);
             fHelp.ShowDialog();

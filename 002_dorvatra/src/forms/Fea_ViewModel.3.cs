@@ -41,8 +41,8 @@ public void Show2DScale(double scale = 1)
     s = "";
     double q = 0;
     // The current load is read only after a result has been computed, so CurrFeaIndex must be a
-    // valid index into FeaDataList whenever LastResult is not NONE.
-    if (LastResult != ResultType.NONE)
+    // valid index into FeaDataList whenever LastResult is not ResNone.
+    if (LastResult != ResultType.ResNone)
     {
         q = _Visualization.FeaDataList[CurrFeaIndex].Currq;
     }

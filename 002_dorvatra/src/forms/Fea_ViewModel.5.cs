@@ -346,7 +346,7 @@ namespace dorvatra.forms
             FeaData fd = null;
             // A result set is taken only after a calculation has produced one. CurrFeaIndex then
             // points into FeaDataList.
-            if (LastResult != ResultType.NotDefined)
+            if (LastResult != ResultType.ResNone)
             {
 
                 fd = _Visualization.FeaDataList[CurrFeaIndex];

@@ -135,7 +135,7 @@ namespace dorvatra.forms
 
             // With results, nodes come from the current result step. Without them, they come from
             // the model's own node list.
-            if (LastResult != ResultType.Null)
+            if (LastResult != ResultType.ResNone)
             {
                 feaData = _Visualization.FeaDataList[CurrFeaIndex];
                 foreach (NodeInfo node in feaData.NodeList)
@@ -259,7 +259,7 @@ namespace dorvatra.forms
             //зона геологического разреза
             GeoPolygon gp = null;
             // The contour is built from the same node set that is drawn.
-            if (LastResult != ResultType.Null) gp = _Visualization.GetSectionContour(feaData);
+            if (LastResult != ResultType.ResNone) gp = _Visualization.GetSectionContour(feaData);
             else gp = _Visualization.GetSectionContour(_Visualization.NodeList);
 
             Polygon plon = new Polygon();
@@ -334,7 +334,7 @@ namespace dorvatra.forms
                 // of the load do not change the arrow.
                 double destLength = 1;
                 double sArrow = 0.2;
-                if (LastResult != ResultType.Null)
+                if (LastResult != ResultType.ResNone)
                 {
                     foreach (NodeInfo node in feaData.NodeList)
                     {
@@ -474,7 +474,7 @@ namespace dorvatra.forms
             
             // The Ku label is placed 25 px above and 10 px left of the first point of the line,
             // and only when the line has points.
-            if(feaData.FracSurfInfo!=null && LastResult!=ResultType.Null)
+            if(feaData.FracSurfInfo!=null && LastResult!=ResultType.ResNone)
             {
                 var frLine = new Polyline();
                 frLine.Stroke = new SolidColorBrush(Colors.Black);
@@ -566,7 +566,7 @@ namespace dorvatra.forms
             OnPropertyChanged("FeaTypeInpValuesFrm");
             OnPropertyChanged("FeaTypeExpValuesFrm");
             // The graph is redrawn only when results exist.
-            if (LastResult != ResultType.Null)
+            if (LastResult != ResultType.ResNone)
             {
                 ViewGraph(true, true, false, false);
             }
@@ -604,7 +604,7 @@ namespace dorvatra.forms
         public void ViewTable()
         {
             // Without results nothing opens.
-            if (LastResult != ResultType.Null)
+            if (LastResult != ResultType.ResNone)
             {
                 FeaTable_Form FTrm = new FeaTable_Form();
                 FeaTable_ViewModel FTvm = new FeaTable_ViewModel(this, FTrm.FeaDataDG, FTrm.KuDataDG);
@@ -626,7 +626,7 @@ namespace dorvatra.forms
         //View result graph
         public void ViewResGraph()
         {
-            if (LastResult != ResultType.Null)
+            if (LastResult != ResultType.ResNone)
             {
                 FeaGraph_Form FGfrm = null;
                 if (_Visualization.FeaType == FeaType.SmithP63)

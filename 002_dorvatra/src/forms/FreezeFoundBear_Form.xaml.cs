@@ -69,7 +69,7 @@ namespace dorvatra.forms
             tviPrj.IsExpanded = true;
             DBUtil.ResultData dt = App.db.OpenSQLP("select b.id as idBld, tp.id as idTp, b.nm as nmBld, tp.nm || ' - ' || et.nm as nmTp " +
                                                    "from testplaces tp join buildings b on b.id = tp.link_buildings left join tests t2 on t2.link_testplaces = tp.id left join " +
-                                                   "equipment eq on t2.link_equipment = eq.id left join equiptypes et on eq.link_equiptypes = et.id where b.link_projects =  @p1 order by b.id", App.prj.id);
+                                                   "equipment eq on t2.link_equipment = eq.id left join equiptypes et on eq.link_equiptypes = et.id where b.link_projects =  @p1 order by b.id", new object[] { App.prj.id });
 
             int id = -1;
             foreach (DataRow row in dt.Data.Rows)
@@ -128,7 +128,7 @@ namespace dorvatra.forms
                     ObjectId = int.Parse(tag[1]);
                     TPId = 0;
                     List<DataTable> listdt = new List<DataTable>();
-                    DBUtil.ResultData dtPlaces = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1", ObjectId.ToString());
+                    DBUtil.ResultData dtPlaces = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1", new object[] { ObjectId.ToString() });
                     foreach (DataRow testplace in dtPlaces.Data.Rows)
                     {
                         //только для выработок
@@ -148,10 +148,10 @@ namespace dorvatra.forms
                 {
                     TPId = 0;
                     List<DataTable> listdt = new List<DataTable>();
-                    DBUtil.ResultData dtBld = App.db.OpenSQLP("select id from buildings where LINK_PROJECTS = @p1", prj.id.ToString());
+                    DBUtil.ResultData dtBld = App.db.OpenSQLP("select id from buildings where LINK_PROJECTS = @p1", new object[] { prj.id.ToString() });
                     foreach (DataRow rowBuilding in dtBld.Data.Rows)
                     {
-                        DBUtil.ResultData dtPlaces = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1", rowBuilding["id"].ToString());
+                        DBUtil.ResultData dtPlaces = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1", new object[] { rowBuilding["id"].ToString() });
                         foreach (DataRow testplace in dtPlaces.Data.Rows)
                         {
 
@@ -483,7 +483,7 @@ namespace dorvatra.forms
             else if ((this.TPId == 0) && (this.ObjectId != 0))
             {
                 List<DataTable> listdt = new List<DataTable>();
-                DBUtil.ResultData dtPlaces = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1", this.ObjectId.ToString());
+                DBUtil.ResultData dtPlaces = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1", new object[] { this.ObjectId.ToString() });
                 foreach (DataRow testplace in dtPlaces.Data.Rows)
                 {
                     //только для выработок
@@ -503,11 +503,11 @@ namespace dorvatra.forms
                 List<DataTable> listdt = new List<DataTable>();
                 DBUtil.ResultData dtBld =
                 App.db.OpenSQLP("select id from buildings where LINK_PROJECTS = @p1",
-                prj.id.ToString());
+                new object[] { prj.id.ToString() });
                 foreach (DataRow rowBuilding in dtBld.Data.Rows)
                 {
                     DBUtil.ResultData dtPlaces = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1"
-                    , rowBuilding["id"].ToString());
+                    , new object[] { rowBuilding["id"].ToString() });
                     foreach (DataRow testplace in dtPlaces.Data.Rows)
                     {
                         if (testplace["eqtypecode"].ToString() == "DRILL")

@@ -432,7 +432,7 @@ namespace dorvatra.forms
         {
             if (TPId > 0)
             {
-                Samples_Form frm = new Samples_Form(TPId);
+                Samples_Form frm = new Samples_Form(TPId, 1);
                 frm.ShowDialog();
                 // The tables are rebuilt only if data was loaded before, so edited samples show up
                 // in the averages and chart without selecting the node again.
@@ -449,7 +449,7 @@ namespace dorvatra.forms
         {
             SplashScreen splash = new SplashScreen("Resources/SplashScreen.png");
             splash.Show(false);
-            var frm = new info_help_Form("FreezeFoundSettl_Form");
+            var frm = new info_help_Form("FreezeFoundSettl_Form", 1);
             splash.Close(new TimeSpan(0, 0, 0));
 
             frm.ShowDialog();

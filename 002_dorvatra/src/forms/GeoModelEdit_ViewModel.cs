@@ -206,8 +206,8 @@ namespace dorvatra.forms
                 SectionTypes = new ObservableCollection<SectionTypeInfo>();
                 // Appending "" always yields a string, so a null from the dictionary shows as an
                 // empty name.
-                SectionTypes.Add(new SectionTypeInfo { sectType = SectionType.Vertical, Name = App.Dict.GetValue("GEOM_VERTSECTION", "Вертикальный")+"" });
-                SectionTypes.Add(new SectionTypeInfo { sectType = SectionType.Horizontal, Name = App.Dict.GetValue("GEOM_HORIZSECTION", "Горизонтальный") + "" });
+                SectionTypes.Add(new SectionTypeInfo { sectType = dorvatra.models.SectionType.Vertical, Name = App.Dict.GetValue("GEOM_VERTSECTION", "Вертикальный")+"" });
+                SectionTypes.Add(new SectionTypeInfo { sectType = dorvatra.models.SectionType.Horizontal, Name = App.Dict.GetValue("GEOM_HORIZSECTION", "Горизонтальный") + "" });
 
                 ModelTypes = new ObservableCollection<Model3DTypeInfo>();
                 ModelTypes.Add(new Model3DTypeInfo { modelType = Model3DType.Cubic, Name = App.Dict.GetValue("GEOM3D_CUBEELEMENTS", "Кубические элементы") + "" });
@@ -219,7 +219,7 @@ namespace dorvatra.forms
                 // A stored section type missing from the list falls back to Vertical. Because the
                 // setter writes through, the settings are normalised as well as the display.
                 if (SectionTypes.FirstOrDefault(x => x.sectType == _Settings.SectionType) == null)
-                    sectionType = SectionTypes.FirstOrDefault(x => x.sectType == SectionType.Vertical);
+                    sectionType = SectionTypes.FirstOrDefault(x => x.sectType == dorvatra.models.SectionType.Vertical);
                 else
                     sectionType = SectionTypes.FirstOrDefault(x => x.sectType == _Settings.SectionType);
                 // Likewise, an unknown stored model type is replaced by OneBlock in the settings.

@@ -556,7 +556,7 @@ namespace dorvatra.forms
         {
             var splashScreeen = new SplashScreen("Resources/SplashScreen.png");
             splashScreeen.Show(false);
-            var info_help = new info_help_Form("GeometrizationGraph");
+            var info_help = new info_help_Form("GeometrizationGraph", 1);
             splashScreeen.Close(TimeSpan.Zero);
             info_help.ShowDialog();
             info_help = null;

@@ -808,17 +808,17 @@ namespace dorvatra.forms
 
           if (cbxyz.SelectedIndex == 1)
           {
-            foreach (var pp in vis.GeomNodesList)
+            foreach (var gn in vis.GeomNodesList)
             {
-              listForClosest.Add(pp.GraphPoint);
+              listForClosest.Add(gn.GraphPoint);
             }
           }
 
           if (cbxyz.SelectedIndex == 2 && GeomCalc != null && GeomCalc.GeomSett.Count > 0)
           {
-            foreach (var pp in GeomCalc.ValueNodesList)
+            foreach (var vn in GeomCalc.ValueNodesList)
             {
-              listForClosest.Add(vis.Plan2Graph(pp.SectionPoint));
+              listForClosest.Add(vis.Plan2Graph(vn.SectionPoint));
             }
           }
        

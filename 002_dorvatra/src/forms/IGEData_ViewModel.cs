@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
@@ -131,6 +132,18 @@ namespace dorvatra.forms
             _TestPlace.IGEData.Clear();
             foreach (LayerView li in RobertsonLayers)
                 _TestPlace.IGEData.AddIGE(li.StartH,li.EndH,li.ColorStr);
+            UpdateIGELayers();
+        }
+
+        /// <summary>
+        /// Adds an IGE below the last one, down to the test depth (1 m thick where the IGEs
+        /// already reach it).
+        /// </summary>
+        private void OnAddIGE()
+        {
+            double from = _TestPlace.IGEData.IGEList.Count > 0 ? _TestPlace.IGEData.IGEList.Max(x => x.DepthTo) : 0;
+            double to = from < _TestPlace.testdepth ? _TestPlace.testdepth : from + 1;
+            _TestPlace.IGEData.AddIGE(from, to, "255|255|255|255");
             UpdateIGELayers();
         }
 

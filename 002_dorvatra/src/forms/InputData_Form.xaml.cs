@@ -55,7 +55,7 @@ namespace dorvatra.forms
                                                                             left join equipment eq on t2.link_equipment = eq.id
                                                                             left join equiptypes et on eq.link_equiptypes = et.id
                                                         where b.link_projects =  @p1
-                                                        order by b.id", App.prj.id);
+                                                        order by b.id", new object[] { App.prj.id });
             // Starts at -1 so the first row always opens a building node; trvi11 is null until
             // then, and the first row always sets it.
             int idBld = -1;
@@ -128,7 +128,7 @@ namespace dorvatra.forms
         public int TypeDta(int tpi)
         {
             int typer = 0;
-            DBUtil.ResultData res = App.db.OpenSQLP(@"select eqtypecode from v_testplaces where id = @p1", tpi.ToString());
+            DBUtil.ResultData res = App.db.OpenSQLP(@"select eqtypecode from v_testplaces where id = @p1", new object[] { tpi.ToString() });
             foreach (System.Data.DataRow dr in res.Data.Rows)
             {
                 if (dr["eqtypecode"].ToString() == "DRILL") typer = 1;
@@ -156,19 +156,19 @@ namespace dorvatra.forms
                 DRTGrid.Visibility = System.Windows.Visibility.Hidden;
                 DBUtil.Helper.LoadDataGrid(grid_readings,
                     App.db.OpenSQLP("SELECT ID,DEPTH,QC,FS,U from v_readings where link_tests = @p1",
-                        tst.id.ToString()),
+                        new object[] { tst.id.ToString() }),
                     new string[] { "ID", App.Dict.GetValue("LBL_DEPTH", ""), App.Dict.GetValue("LBL_QC", ""),
                         App.Dict.GetValue("LBL_FS", ""), App.Dict.GetValue("LBL_U", "") });
 
                 DBUtil.Helper.LoadDataGrid(grid_groundwater,
                     App.db.OpenSQLP("select id, initdepth, finaldepth from v_groundwaters where link_tests = @p1",
-                        tst.id.ToString()),
+                        new object[] { tst.id.ToString() }),
                     new string[] { "ID", App.Dict.GetValue("LBL_INITDEPTH", ""), App.Dict.GetValue("LBL_FINALDEPTH", "") });
 
                 DBUtil.Helper.LoadDataGrid(
                     grid_otherparam,
                     App.db.OpenSQLP("select id, depth, vs, temp, inclination from v_otherparams where link_tests = @p1",
-                    tst.id.ToString()),
+                    new object[] { tst.id.ToString() }),
                     new string[] { "ID", App.Dict.GetValue("LBL_DEPTH", ""), App.Dict.GetValue("LBL_VELOCITY", ""), 
                         App.Dict.GetValue("LBL_TEMP", ""), App.Dict.GetValue("LBL_INCLINATION", "") });
                 // iColorFrom is the position of the "color" column in the select list, read by
@@ -187,7 +187,7 @@ namespace dorvatra.forms
                     DBUtil.Helper.LoadDataGrid(
                         this.BaseIntGrid,
                         App.db.OpenSQLP("select id, depth, qc, fs, rf, qtn, soiltype, ic, gamma, sigmav, sigmav2, color from v_baseinterpretation bi where bi.link_tests = @p1 and bi.link_languages = @p2",
-                            tst.id, App.idLng),
+                            new object[] { tst.id, App.idLng }),
                         new string[] { "ID", App.Dict.GetValue("LBL_DEPTH", ""), App.Dict.GetValue("LBL_QC", ""), App.Dict.GetValue("LBL_FS", ""), App.Dict.GetValue("LBL_RF", ""),
                             App.Dict.GetValue("LBL_QTN", ""), App.Dict.GetValue("LBL_SOILTYPE", ""), App.Dict.GetValue("LBL_IC", ""), App.Dict.GetValue("LBL_GAMMA2", ""),
                             App.Dict.GetValue("LBL_SIGMAV", ""), App.Dict.GetValue("LBL_SIGMAV2", "") },
@@ -207,7 +207,7 @@ namespace dorvatra.forms
                     DBUtil.Helper.LoadDataGrid(
                             this.BaseIntGrid,
                             App.db.OpenSQLP("select id, depth, qc, fs, u2, round(qt / 1000, 2) qt, bq, rf, qtn, soiltype, ic, gamma, sigmav, sigmav2, color from v_baseinterpretation bi where bi.link_tests = @p1 and bi.link_languages = @p2",
-                                tst.id, App.idLng),
+                                new object[] { tst.id, App.idLng }),
                             new string[] { "ID", App.Dict.GetValue("LBL_DEPTH", ""), App.Dict.GetValue("LBL_QC", ""), App.Dict.GetValue("LBL_FS", ""), App.Dict.GetValue("LBL_U2", ""), App.Dict.GetValue("LBL_QT", ""),
                                 App.Dict.GetValue("LBL_BQ", ""), App.Dict.GetValue("LBL_RF", ""),
                                 App.Dict.GetValue("LBL_QTN", ""), App.Dict.GetValue("LBL_SOILTYPE", ""), App.Dict.GetValue("LBL_IC", ""), App.Dict.GetValue("LBL_GAMMA", ""),
@@ -229,7 +229,7 @@ namespace dorvatra.forms
                     DBUtil.Helper.LoadDataGrid(
                             this.BaseIntGrid,
                             App.db.OpenSQLP("select id, depth, qc, fs, u2, vs, round(qt / 1000, 2) qt, bq, rf, qtn, soiltype, ic, gamma, sigmav, sigmav2, color from v_baseinterpretation bi where bi.link_tests = @p1 and bi.link_languages = @p2",
-                                tst.id, App.idLng),
+                                new object[] { tst.id, App.idLng }),
                             new string[] { "ID", App.Dict.GetValue("LBL_DEPTH", ""), App.Dict.GetValue("LBL_QC", ""), App.Dict.GetValue("LBL_FS", ""), App.Dict.GetValue("LBL_U2", ""), 
                                 App.Dict.GetValue("LBL_VS", ""), App.Dict.GetValue("LBL_QT", ""), App.Dict.GetValue("LBL_BQ", ""), App.Dict.GetValue("LBL_RF", ""),
                                 App.Dict.GetValue("LBL_QTN", ""), App.Dict.GetValue("LBL_SOILTYPE", ""), App.Dict.GetValue("LBL_IC", ""), App.Dict.GetValue("LBL_GAMMA", ""),
@@ -257,7 +257,7 @@ namespace dorvatra.forms
                     DBUtil.Helper.LoadDataGrid(
                         this.BaseIntGrid,
                         App.db.OpenSQLP("select id, depth, qc, fs, rf, qtn, soiltype, ic, gamma, sigmav, sigmav2, color from v_baseinterpretation bi where bi.link_tests = @p1 and bi.link_languages = @p2",
-                            tst.id, App.idLng),
+                            new object[] { tst.id, App.idLng }),
                         new string[] { "ID", App.Dict.GetValue("LBL_DEPTH", ""), App.Dict.GetValue("LBL_QC", ""), App.Dict.GetValue("LBL_FS", ""), App.Dict.GetValue("LBL_RF", ""),
                             App.Dict.GetValue("LBL_QTN", ""), App.Dict.GetValue("LBL_SOILTYPE", ""), App.Dict.GetValue("LBL_IC", ""), App.Dict.GetValue("LBL_GAMMA2", ""),
                             App.Dict.GetValue("LBL_SIGMAV", ""), App.Dict.GetValue("LBL_SIGMAV2", "") },
@@ -280,7 +280,7 @@ namespace dorvatra.forms
 
                 DBUtil.Helper.LoadDataGrid(grid_readings_dt,
                         App.db.OpenSQLP("select id, depth, n from v_baseparams_dt where link_tests = @p1",
-                            tst.id),
+                            new object[] { tst.id }),
                         new string[] { "ID", App.Dict.GetValue("LBL_DEPTH", ""), App.Dict.GetValue("LBL_N", "") });
 
                 if (equipment.equiptype == "5")
@@ -294,7 +294,7 @@ namespace dorvatra.forms
                     DBUtil.Helper.LoadDataGrid(
                         this.BaseIntGrid,
                         App.db.OpenSQLP("select id, depth, n,  round(n60), soiltype, color, c, ce, cb, cs, cr from v_baseinterpretation_dt where link_tests = @p1 and link_languages = @p2",
-                            tst.id, App.idLng),
+                            new object[] { tst.id, App.idLng }),
                         new string[] { "ID", App.Dict.GetValue("LBL_DEPTH", ""), App.Dict.GetValue("LBL_N", ""), App.Dict.GetValue("LBL_N60", ""), App.Dict.GetValue("LBL_SOILTYPE", "") },
                         new string[] { "COLOR" });
                     LoadReportDT(equipment.equiptype, tst.GetGwLevels());
@@ -309,7 +309,7 @@ namespace dorvatra.forms
                     DBUtil.Helper.LoadDataGrid(
                         this.BaseIntGrid,
                         App.db.OpenSQLP("select id, depth, n, round(a,2), round(k1,2), round(k2,2), round(pd,2), nn, soiltype, color from v_baseinterpretation_dt where link_tests = @p1 and link_languages = @p2",
-                            tst.id, App.idLng),
+                            new object[] { tst.id, App.idLng }),
                         new string[] { "ID", App.Dict.GetValue("LBL_DEPTH", ""), App.Dict.GetValue("LBL_N", ""), App.Dict.GetValue("LBL_A", ""), App.Dict.GetValue("LBL_K1", ""),
                             App.Dict.GetValue("LBL_K2", ""), App.Dict.GetValue("LBL_PD", ""), App.Dict.GetValue("LBL_NN", ""), App.Dict.GetValue("LBL_SOILTYPE", "") },
                         new string[] { "COLOR" });
@@ -341,7 +341,7 @@ namespace dorvatra.forms
                     DBUtil.Helper.LoadDataGrid(
                         this.BaseIntGrid,
                         App.db.OpenSQLP("select id, depth, round(force,0), round(moment,0), round(frequency,2), round(speed,2), soiltype, color from v_baseinterpretation_drt where link_tests = @p1 and link_languages = @p2",
-                            tst.id, App.idLng),
+                            new object[] { tst.id, App.idLng }),
                         new string[] { "ID", App.Dict.GetValue("LBL_DEPTH", ""), App.Dict.GetValue("LBL_FORCE", ""), App.Dict.GetValue("LBL_MOMENT", ""), App.Dict.GetValue("LBL_FREQUENCY", ""), 
                             App.Dict.GetValue("LBL_SPEED", ""), App.Dict.GetValue("LBL_SOILTYPE", "") },
                         new string[] { "COLOR" });

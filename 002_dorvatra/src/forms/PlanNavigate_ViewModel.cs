@@ -36,7 +36,7 @@ namespace dorvatra.forms
             PlanObjects.Clear();
             foreach (Building b in App.prj.Buildings)
             {
-                if (b.ObjType==Building.ObjectType.Object)
+                if (b.ObjType==ObjTypes.Building)
                     PlanObjects.Add(new PlanObject() { ObjectType = App.Dict.GetValue("MSG_PLANOBJECT", "Объект", false).ToString(), ObjectName = b.nm, X = b.X, Y=b.Y });
                 foreach (TestPlace tp in b.TestPlaces)
                     PlanObjects.Add(new PlanObject() { ObjectType = App.Dict.GetValue("MSG_PLANTESTPLACE", "Выработка", false).ToString(), ObjectName = tp.nm, X = tp.x, Y=tp.y });

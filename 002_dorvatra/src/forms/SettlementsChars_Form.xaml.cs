@@ -8,6 +8,7 @@ using System.Windows.Documents;
 using DBUtil;
 using System.Data;
 using ZedGraph;
+using Chart = dorvatra.common.Chart;
 using System.Xml.Serialization;
 
 namespace dorvatra.forms

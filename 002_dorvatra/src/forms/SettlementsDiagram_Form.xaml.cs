@@ -11,6 +11,7 @@ using DBUtil;
 using System.Data;
 using System.Drawing;
 using ZedGraph;
+using Chart = dorvatra.common.Chart;
 using System.Xml.Serialization;
 
 namespace dorvatra.forms

@@ -375,14 +375,14 @@ namespace dorvatra.forms
                 {
                     if (mdepth < Stamp.depth)
                     {
-                        SigmaZG += ((mdepth - CurrentDepth) * (item.p) - tp.Tests[0].GetU0(mdepth));
+                        SigmaZG += ((mdepth - CurrentDepth) * (item.p) - tp.Tests[0].GetU0(mdepth, 10));
                         CurrentDepth = mdepth;
                     }
                     else
                     {
                         // The last layer contributes only the part down to the plate depth. Past
                         // this point SigmaZG is in the rounded, divided-by-1000 form.
-                        SigmaZG += (((Stamp.depth.Value - CurrentDepth)) * (item.p) - tp.Tests[0].GetU0(mdepth));
+                        SigmaZG += (((Stamp.depth.Value - CurrentDepth)) * (item.p) - tp.Tests[0].GetU0(mdepth, 10));
                         SigmaZG = Math.Round(SigmaZG / 1000, 3);
                         txtgzg.Text = SigmaZG.ToString();
                         CurrentDepth = Stamp.depth.Value;

@@ -8,6 +8,7 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using Microsoft.Win32;
 using System.IO;
+using DBUtil;
 using dorvatra.models;
 
 namespace dorvatra.forms

@@ -410,7 +410,7 @@ namespace dorvatra.forms
             }
             else
             {
-                List<TPCylinderSet> cyls = _Visualization.GetTpCylinders();
+                var cyls = _Visualization.GetTpCylinders();
                 int j = 0;
                 foreach (TPCylinderSet f in cyls)
                 {

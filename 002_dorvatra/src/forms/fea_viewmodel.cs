@@ -49,6 +49,8 @@ namespace dorvatra.forms
         public bool cbaxes = true;
         public bool showTPNames = true;
 
+        private System.ComponentModel.PropertyChangedEventHandler ary;
+
         #endregion
 
         #region Конструктор
@@ -196,9 +198,9 @@ namespace dorvatra.forms
                 OnPropertyChanged("SelectedValueExpFrm");
                 OnPropertyChanged("SelectedValue");
                 // GraphValInfo is set before ViewGraph so the redraw uses the new value. Without
-                // results (LastResult is NULL) only the selection changes.
+                // results (LastResult is ResNone) only the selection changes.
                 this._Visualization.GraphValInfo = value;
-                if (LastResult != ResultType.NULL)
+                if (LastResult != ResultType.ResNone)
                 {
                     ViewGraph(true, true, false, false);
                 }
@@ -229,7 +231,7 @@ namespace dorvatra.forms
                 OnPropertyChanged("SelectedValueExpFrm");
                 OnPropertyChanged("SelectedValue");
                 this._Visualization.GraphValInfo = value;
-                if (LastResult != ResultType.NULL)
+                if (LastResult != ResultType.ResNone)
                 {
                     ViewGraph(true, true, false, false);
                 }
@@ -313,7 +315,7 @@ namespace dorvatra.forms
         {
             get
             {
-                if (LastResult == ResultType.NULL)
+                if (LastResult == ResultType.ResNone)
                 {
                     return Visibility.Collapsed;
                 }
@@ -332,7 +334,7 @@ namespace dorvatra.forms
         {
             get
             {
-                if (_Visualization.CalcType == CalcType.Slope || LastResult == ResultType.NULL)
+                if (_Visualization.CalcType == CalcType.Slope || LastResult == ResultType.ResNone)
                 {
                     return Visibility.Collapsed;
                 }
@@ -360,7 +362,7 @@ namespace dorvatra.forms
         {
             get
             {
-                if (LastResult == ResultType.NULL && Is3DVisible == System.Windows.Visibility.Visible)
+                if (LastResult == ResultType.ResNone && Is3DVisible == System.Windows.Visibility.Visible)
                 {
                     this.IsGeoSectionVis = Visibility.Collapsed;
                     return Visibility.Collapsed;

@@ -15,10 +15,17 @@ namespace dorvatra.graphmodels
     GeoRadarPlan
   }
 
+  /// <summary>
+  /// Shape of model bounds: Standard is the rectangle (trapezoid) of four corners kept as a
+  /// closed ring of five points; Trapezoid and занести_в_горизонтальном_разрезе (the default of
+  /// models stored without a type) are other names of it. Additional is a free polygon.
+  /// </summary>
   public enum BuildType
   {
     Standard,
-    Additional
+    Additional,
+    Trapezoid = Standard,
+    занести_в_горизонтальном_разрезе = Standard
   }
 
   public interface IPlanItem

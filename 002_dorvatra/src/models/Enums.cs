@@ -85,7 +85,9 @@ namespace dorvatra.models
     CircleFlexibleElastic,
     RigidElasticVariableRigidity,
     CircleRigidElasticPlastic,
-    RoughSmoothElasticPlasticVariableStiffness
+    RoughSmoothElasticPlasticVariableStiffness,
+    FracturesGrid,
+    NULL
   }
   public enum GeomCalcType
   {
@@ -107,7 +109,8 @@ namespace dorvatra.models
   {
     ResNone,
     Res2D,
-    Res3D
+    Res3D,
+    Shift
   }
   public enum ElementType
   {

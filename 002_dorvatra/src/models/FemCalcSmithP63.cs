@@ -19,7 +19,7 @@ namespace dorvatra.models
         public override void FillData(bool LightMode = false)
         {
             Visualization.VisData.ApproxyList.Clear();
-            Visualization.ElementType = common.ElementType.Quadrilateral8Nodes;
+            Visualization.ElementType = ElementType.Quadrilateral8Nodes;
             Visualization.NumerateInfo = new NumerateInfo(AxisType.X, AxisType.Z, AxisType.Z, true, false, false, false, false);
             Visualization.VisData.ApproxyList.Add(new ApproxyInfo()
             {

@@ -308,7 +308,7 @@ namespace dorvatra.models
 
           if (vartype != null)
           {
-            IcKriging = new Kriging(Visualization.VisData.IcDataEntries, vartype);
+            IcKriging = new Kriging(Visualization.VisData.IcDataEntries, vartype, 1, null);
             IcKriging.Init();
           }
           else

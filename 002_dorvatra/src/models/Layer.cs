@@ -256,7 +256,7 @@ namespace dorvatra.models
                         foreach (DissipationTest dt in dtests)
                         {
                             if (dt.depth == this.depth)
-                                iv.Add("tproc", dt.GetT(iv["t, %"], t.GetU0(this.depth)));
+                                iv.Add("tproc", dt.GetT(iv["t, %"], t.GetU0(this.depth, 10)));
                         }
                     }
                 }

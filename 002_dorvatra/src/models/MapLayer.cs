@@ -115,7 +115,7 @@ namespace dorvatra.models
                 double dblWMean = DBUtil.Helper.getDbl(satt.Split(':')[1]);
                 // The extra 20 m is added to the tile width, so neighbouring tiles are laid out 20
                 // m wider apart than the computed width.
-                double wMap = dorvatra.Coordinates.get_width_m(App.prj.latitude, dblWMean) + 20;
+                double wMap = dorvatra.models.Coordinates.get_width_m(App.prj.latitude, dblWMean) + 20;
                 // Tile height keeps the pixel aspect ratio; for example a 600 m wide, 600x400 px
                 // tile is 400 m tall.
                 double hMap = (wMap * iHpx) / iWpx;

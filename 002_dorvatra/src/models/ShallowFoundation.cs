@@ -139,23 +139,23 @@ namespace dorvatra.models
             double Ny = App.TableShallowTerzaghi.GetNy(phi);
             switch (SelectedSection.Type)
             {
-                case SectionType.Plate:
+                case dorvatra.forms.SectionType.Plate:
                     // Shape terms use B/L. For example, B = 2 and L = 4 give 1 + 0.3 * 0.5 = 1.15
                     // on the cohesion term and 1 - 0.2 * 0.5 = 0.9 on the width term.
                     calcresist = Math.Round(cn * Nc * (1 + 0.3 * (B / L)) + gi * depth * Nq + 0.5 * gn2 * B * Ny * (1-0.2*(B/L)));
                     limitresist = Math.Round(B *L * calcresist);
                     break;
-                case SectionType.Quad:
+                case dorvatra.forms.SectionType.Quad:
                     calcresist = Math.Round(1.3 * cn * Nc + gi * depth * Nq + 0.4 * gn2 * B * Ny);
                     // Square area uses B only; length is ignored.
                     limitresist = Math.Round(B * B * calcresist);
                     break;
-                case SectionType.Band:
+                case dorvatra.forms.SectionType.Band:
                     calcresist = Math.Round(cn * Nc + gi * depth * Nq + 0.5 * gn2 * B * Ny);
                     // Strip result is per unit length, so only B multiplies.
                     limitresist = Math.Round(B * calcresist);
                     break;
-                case SectionType.Round:
+                case dorvatra.forms.SectionType.Round:
                     calcresist = Math.Round(cn * Nc + gi * depth * Nq + 0.3 * gn2 * B * Ny);
                     limitresist = Math.Round(Math.PI*(B/2)*(B / 2) * calcresist);
                     break;
@@ -299,7 +299,7 @@ namespace dorvatra.models
                 double sq=1.2;
                 // Foundation angle is converted to radians. At 0 degrees ic is 1.
                 double ic=1-2*(foundationangle*(Math.PI/180))/(Math.PI+2);
-                if (SelectedSection.Type == SectionType.Plate)
+                if (SelectedSection.Type == dorvatra.forms.SectionType.Plate)
                 {
                     // Only the rectangular plate derives sq from B/L; the other shapes keep 1.2.
                     sq = 1 + 0.2 * (B / L);
@@ -315,7 +315,7 @@ namespace dorvatra.models
                     }
                     limitresist = Math.Round(B * L * calcresist);
                 }
-                else if (SelectedSection.Type == SectionType.Quad)
+                else if (SelectedSection.Type == dorvatra.forms.SectionType.Quad)
                 {
                     if (cu == 0)
                     {
@@ -329,7 +329,7 @@ namespace dorvatra.models
                     }
                     limitresist = Math.Round(B * B * calcresist);
                 }
-                else if (SelectedSection.Type == SectionType.Round)
+                else if (SelectedSection.Type == dorvatra.forms.SectionType.Round)
                 {
                     if (cu == 0)
                     {
@@ -376,21 +376,21 @@ namespace dorvatra.models
                 double cf=B*L*delta*Nc1;
                 double tg1 = Math.Pow(1 - (Eh / (Ev + cf)), m + 1);
                 double tgc = tg - (1 - tg) / (Nc * Math.Tan(phirad));
-                if (SelectedSection.Type == SectionType.Plate)
+                if (SelectedSection.Type == dorvatra.forms.SectionType.Plate)
                 {
                     s = 1+(B/L)*Math.Sin(phirad);
                     s1 =  1 - 0.3* (B / L) * Math.Sin(phirad);
                     calcresist = Math.Round( delta * Nc * ic * iqc * tgc+ sigmaq * Nq * iq * s * tg+ 0.5 * gn2 * B * Ny * iy * s1 * tg1 );
                     limitresist = Math.Round(B * L * calcresist);
                 }
-                else if (SelectedSection.Type == SectionType.Quad)
+                else if (SelectedSection.Type == dorvatra.forms.SectionType.Quad)
                 {
                     s = 1 + Math.Sin(phirad);
                     s1 = 0.7;
                     calcresist = Math.Round(delta * Nc * ic * iqc * tgc + sigmaq * Nq * iq * s * tg + 0.5 * gn2 * B * Ny * iy * s1 * tg1);
                     limitresist = Math.Round(B * B * calcresist);
                 }
-                else if (SelectedSection.Type== SectionType.Round)
+                else if (SelectedSection.Type== dorvatra.forms.SectionType.Round)
                 {
                     s = 1 + Math.Sin(phirad);
                     s1 = 0.7;

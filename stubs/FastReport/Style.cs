@@ -1,0 +1,17 @@
+// Stand-in for FastReport .NET (report designer/engine by Fast Reports Inc.), which is not served
+// here. It keeps the report's object tree as the program builds it; Prepare lays the objects out on
+// pages in a plain way (bands stacked top to bottom, data bands repeated per data row), Show puts the
+// pages as text into the preview control, Export writes them to PDF (pages drawn as pictures) or to
+// an .xlsx workbook (the texts, through ClosedXML), Print sends the drawn pages to a printer.
+namespace FastReport
+{
+    /// <summary>
+    /// A named look that bands and tables refer to by name; here only a background fill.
+    /// </summary>
+    public class Style
+    {
+        public string Name { get; set; }
+
+        public SolidFill Fill { get; set; }
+    }
+}
