@@ -35,4 +35,4 @@ rm -f "$DORVATRA_TEST_DB"
 isql-fb -q -b -i /tmp/dorvatra-schema.sql
 
 dotnet build dorvatra.sln
-xvfb-run -a dotnet test tests/tests.csproj --no-build
+MONO_IOMAP=all xvfb-run -a dotnet test tests/tests.csproj --no-build --blame-hang-timeout 5min

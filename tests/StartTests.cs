@@ -44,7 +44,8 @@ namespace dorvatra.tests
         public void TheLicenceRefuses()
         {
             TestDb.Open();
-            LicenseInfo lic = new LicenseInfo("http://127.0.0.1:9/auth");
+            App.InitLicence();
+            LicenseInfo lic = App.LicInfo;
             Assert.False(lic.CheckLic());
             Assert.False(lic.CheckLic(false));
             Assert.Equal("", lic.SerNumD);

@@ -1,6 +1,10 @@
 using System;
 using System.IO;
 using DBUtil;
+using Xunit;
+
+// The tests share the program's one database connection, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace dorvatra.tests
 {

@@ -143,7 +143,7 @@ namespace dorvatra
             AppVer = Assembly.GetExecutingAssembly().GetName().Version.ToString();
             MainTitle = "dorvatra " + AppVer;
             Init(new IniFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "dorvatra.ini")));
-            LicInfo = new LicenseInfo(ini.Read("Common", "AuthUrl", "http://127.0.0.1:8080/auth"));
+            InitLicence();
             LoadReferenceData();
 
             mainWnd = new MainWindow();
@@ -182,6 +182,16 @@ namespace dorvatra
             idLng = Helper.getInt(db.GetOneIdP("select id from languages where locale = @p1", new object[] { lng }, false, false));
             adm = Helper.getInt(ini.Read("Common", "Admin", "0"));
             Dict = new AppDictionary(db, idLng);
+        }
+
+        /// <summary>
+        /// The licence, read from the licence folder (made here, so that a first start finds
+        /// it); the licence server's address is the ini setting AuthUrl.
+        /// </summary>
+        public static void InitLicence()
+        {
+            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "JalrovanField"));
+            LicInfo = new LicenseInfo(ini.Read("Common", "AuthUrl", "http://127.0.0.1:8080/auth"));
         }
 
         /// <summary>

@@ -90,8 +90,21 @@ namespace dorvatra.models
         public double R { get; set; }
         /// <summary>
         /// Engineering-geological elements marked on this place; kept as XML in testplaces.igelist.
+        /// Made on first use.
         /// </summary>
-        public TPIGEData IGEData { get; set; }
+        public TPIGEData IGEData
+        {
+            get
+            {
+                if (_IGEData == null)
+                {
+                    _IGEData = new TPIGEData();
+                }
+                return _IGEData;
+            }
+            set { _IGEData = value; }
+        }
+        private TPIGEData _IGEData;
 
         #endregion
 
@@ -185,7 +198,6 @@ namespace dorvatra.models
             equipcode = "";
             equipnm = "";
             Tests = new List<Test>();
-            IGEData = new TPIGEData();
         }
 
         /// <summary>
@@ -289,7 +301,7 @@ namespace dorvatra.models
                         guid = Guid.NewGuid().ToString();
                         App.db.ExecSQLP("update testplaces set guid = @p1 where id = @p2", new object[] { guid, id });
                     }
-                    IGEData = new TPIGEData();
+                    _IGEData = null;
                     string xml = dr["igelist"].ToString();
                     if (xml != "")
                     {
@@ -373,7 +385,7 @@ namespace dorvatra.models
             }
             App.db.ExecSQLP("update or insert into testplaces (id, nm, link_buildings, link_gensoiltypes, x, y, z, leadwelldepth, latitude, longitude, maxseisacc, color, dsc, infinalrep, guid, isvirtual, hc, hct, s, k, r, igelist) " +
                 "values (@p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12, @p13, @p14, @p15, @p16, @p17, @p18, @p19, @p20, @p21, @p22)",
-                new object[] { id, nm, bld, gst, x, y, z, leadwelldepth, latitude, longitude, maxseisacc, color, dsc, infinalrep, guid, isVirtual ? "1" : "0", Hc, Hct, S, K, R, IGEData != null ? IGEData.IGEListXml : null });
+                new object[] { id, nm, bld, gst, x, y, z, leadwelldepth, latitude, longitude, maxseisacc, color, dsc, infinalrep, guid, isVirtual ? "1" : "0", Hc, Hct, S, K, R, _IGEData != null ? _IGEData.IGEListXml : null });
         }
 
         /// <summary>
