@@ -31,6 +31,7 @@ rm -f "$DORVATRA_TEST_DB"
 {
   echo "create database 'localhost:$DORVATRA_TEST_DB' user 'SYSDBA' password '$ISC_PASSWORD' default character set UTF8;"
   cat 002_dorvatra/db/dorvatra.sql
+  for f in $(ls 002_dorvatra/db/*.sql | grep -v '/dorvatra.sql$' | sort); do cat "$f"; done
 } > /tmp/dorvatra-schema.sql
 isql-fb -q -b -i /tmp/dorvatra-schema.sql
 

@@ -69,7 +69,7 @@ namespace dorvatra.tests
         public void SaveXmlThenLoadXmlGiveTheSameRows()
         {
             int prj = TestDb.NewProject("xml");
-            db.ExecSQLP("update projects set k = @p1, ordernum = @p2 where id = @p3", new object[] { 1.25, "N-7", prj });
+            db.ExecSQLP("update projects set k = @p1, ordernum = @p2 where id = @p3", new object[] { 1.25, "X-" + prj, prj });
             string file = Path.GetTempFileName();
             db.SaveXML("select id, nm, k, ordernum from projects where id = @p1", new object[] { prj }, "projects", file);
 

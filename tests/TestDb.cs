@@ -28,6 +28,7 @@ namespace dorvatra.tests
                     File.WriteAllText(ini, "[Common]\nDbPath=" + Environment.GetEnvironmentVariable("DORVATRA_TEST_DB") +
                         "\nDbUser=SYSDBA\nDbPassword=" + Environment.GetEnvironmentVariable("DORVATRA_TEST_PASSWORD") + "\nLanguage=ru-RU\n");
                     App.Init(new IniFile(ini));
+                    App.LoadReferenceData();
                     started = true;
                 }
                 return App.db;

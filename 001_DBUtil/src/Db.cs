@@ -830,11 +830,9 @@ namespace DBUtil
             {
                 if (wherestr.Length > 0)
                 {
-                    wherestr += " and";
+                    wherestr += " and ";
                 }
 
-                // No separating space is added before s_Where, so the caller's clause must begin
-                // with a space. For example, id_ = 7 and " x = 1" give "id = 7 and x = 1".
                 wherestr = wherestr + s_Where;
             }
 

@@ -2705,8 +2705,8 @@ insert into paramtypes (id, nm, mnemo, utfnm, ord) values (41, 'v', 'PRM_V', 'v'
 insert into chartypes (id, nm, mnemo, unitsmnemo, utfnm, datatype, user_char, ord) values (1, 'E', 'CHR_E', 'UNT_MPA', 'E', 'F', '0', 1);
 insert into chartypes (id, nm, mnemo, unitsmnemo, utfnm, datatype, user_char, ord) values (2, 'v', 'CHR_V', null, 'v', 'F', '0', 2);
 insert into chartypes (id, nm, mnemo, unitsmnemo, utfnm, datatype, user_char, ord) values (3, 'cIc', 'CHR_CIC', 'UNT_KPA', 'cIc', 'F', '0', 3);
-insert into chartypes (id, nm, mnemo, unitsmnemo, utfnm, datatype, user_char, ord) values (4, 'SigmaZP', 'CHR_SIGMAZP', 'UNT_KPA', 'SigmaZP', 'F', '0', 4);
-insert into chartypes (id, nm, mnemo, unitsmnemo, utfnm, datatype, user_char, ord) values (5, 'SigmaZG', 'CHR_SIGMAZG', 'UNT_KPA', 'SigmaZG', 'F', '0', 5);
+insert into chartypes (id, nm, mnemo, unitsmnemo, utfnm, datatype, user_char, ord) values (37, 'SigmaZP', 'CHR_SIGMAZP', 'UNT_KPA', 'SigmaZP', 'F', '0', 37);
+insert into chartypes (id, nm, mnemo, unitsmnemo, utfnm, datatype, user_char, ord) values (38, 'SigmaZG', 'CHR_SIGMAZG', 'UNT_KPA', 'SigmaZG', 'F', '0', 38);
 insert into chartypes (id, nm, mnemo, unitsmnemo, utfnm, datatype, user_char, ord) values (17, 'phi', 'CHR_PHI', 'UNT_GRAD', 'phi', 'F', '0', 17);
 insert into chartypes (id, nm, mnemo, unitsmnemo, utfnm, datatype, user_char, ord) values (20, 'c', 'CHR_C', 'UNT_KPA', 'c', 'F', '0', 20);
 insert into chartypes (id, nm, mnemo, unitsmnemo, utfnm, datatype, user_char, ord) values (26, 'IL', 'CHR_IL', null, 'IL', 'F', '0', 26);

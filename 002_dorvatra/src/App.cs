@@ -144,6 +144,7 @@ namespace dorvatra
             MainTitle = "dorvatra " + AppVer;
             Init(new IniFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "dorvatra.ini")));
             InitLicence();
+            LoadDisplaySettings();
             LoadReferenceData();
 
             mainWnd = new MainWindow();
@@ -195,9 +196,9 @@ namespace dorvatra
         }
 
         /// <summary>
-        /// The lists, reference tables and display settings that the windows read.
+        /// The display settings of the plan, from table SETTINGS.
         /// </summary>
-        public static void LoadReferenceData()
+        public static void LoadDisplaySettings()
         {
             object v = Settings.Read(Define.SET_LINETHICKNESS);
             if (v != null)
@@ -220,7 +221,13 @@ namespace dorvatra
             {
                 MinLayerThickness = Helper.getDbl(v);
             }
+        }
 
+        /// <summary>
+        /// The lists and reference tables that the windows read.
+        /// </summary>
+        public static void LoadReferenceData()
+        {
             CSSettings = new CalcSettlementsList();
             regOptions = new RegOptions();
             soiltypes = new SoilTypesList();

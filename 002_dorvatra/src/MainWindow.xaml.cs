@@ -822,8 +822,20 @@ namespace dorvatra
 
         private void GaussianFieldBtn_Click(object sender, RoutedEventArgs e)
         {
-            if (HasProject())
-                ShowModal(new GaussianField_Form());
+            if (!HasProject())
+                return;
+            GaussianField_Form frm;
+            try
+            {
+                frm = new GaussianField_Form();
+            }
+            catch (Exception ex)
+            {
+                // The window refuses a project without CPT test places.
+                MessageBox.Show(ex.Message);
+                return;
+            }
+            ShowModal(frm);
         }
 
         /// <summary>

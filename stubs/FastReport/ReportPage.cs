@@ -1,30 +1,24 @@
-// Stand-in for FastReport .NET (report designer/engine by Fast Reports Inc.), which is not served
-// here. It keeps the report's object tree as the program builds it; Prepare lays the objects out on
-// pages in a plain way (bands stacked top to bottom, data bands repeated per data row), Show puts the
-// pages as text into the preview control, Export writes them to PDF (pages drawn as pictures) or to
-// an .xlsx workbook (the texts, through ClosedXML), Print sends the drawn pages to a printer.
+// Plain stand-in for FastReport .NET (the report engine of Fast Reports Inc.), which is not served
+// here. The object model holds the report as the program builds it or loads it (.frx). Prepare,
+// Show, Print and the PDF and XLSX exports are plain: no FastReport layout or rendering, only the
+// report's texts (data fields filled in) page by page and line by line, shown in the preview as
+// text, printed and written to PDF as lines of text, and to .xlsx one line a row.
 using System.Collections.Generic;
 
 namespace FastReport
 {
     /// <summary>
-    /// A page of the report design (A4). It prints as many sheets as its bands need.
+    /// A page of the report design (A4).
     /// </summary>
     public class ReportPage : ComponentBase
     {
-        /// <summary>
-        /// A4 size in millimetres.
-        /// </summary>
-        internal const float PaperWidthMm = 210f;
-        internal const float PaperHeightMm = 297f;
-
         /// <summary>
         /// The bands, printed top to bottom in this order after the title.
         /// </summary>
         public List<BandBase> Bands { get; } = new List<BandBase>();
 
         /// <summary>
-        /// The frame drawn around the printable area of each sheet.
+        /// The frame around the printable area of the page.
         /// </summary>
         public Border Border { get; } = new Border();
 
@@ -40,12 +34,12 @@ namespace FastReport
         public float BottomMargin { get; set; } = 10f;
 
         /// <summary>
-        /// Sheets are printed across (297 x 210 mm) rather than upright.
+        /// The page is printed across (297 x 210 mm) rather than upright.
         /// </summary>
         public bool Landscape { get; set; }
 
         /// <summary>
-        /// Printed once at the top of the first sheet.
+        /// Printed once at the top of the page.
         /// </summary>
         public ReportTitleBand ReportTitle { get; set; }
 

@@ -11,7 +11,7 @@ namespace dorvatra.forms
     {
         
         /// <summary>
-        /// The matching layout declares only an empty grid, so this control shows nothing.
+        /// Approximation settings of a geo model field; DataContext is an ApproxySettings_ViewModel.
         /// </summary>
         public ApproxySettingsUC()
         {

@@ -56,6 +56,9 @@ namespace dorvatra.forms
 
         private void SaveData()
         {
+            // A new line (opened without one) is created below.
+            if (line == null)
+                line = new BuildingPlan();
             line.linenum = Helper.getInt(tb_linenum.Text);
             line.link_buildings = bld.id;
             line.x1 = Helper.getDbl(tb_x1.Text);

@@ -365,9 +365,8 @@ namespace dorvatra.forms
                 if (eq.testtype == "2")
                 {
                     // IndexOf returns -1 when the stored id is not in the list, which leaves the
-                    // combo box with no selection; int.Parse throws if the stored value is empty
-                    // or not a number.
-                    cbs["EquipTypesDynamic"].SelectedIndex = lEquiptypesdynamic.IndexOf(int.Parse(eq.link_eqtypes_dynamic));
+                    // combo box with no selection, as for new equipment, which has none stored.
+                    cbs["EquipTypesDynamic"].SelectedIndex = lEquiptypesdynamic.IndexOf(DBUtil.Helper.getInt(eq.link_eqtypes_dynamic));
                     if (eq.link_eqtypes_dynamic == "1") //штанга
                     {
                         Title = App.Dict.GetValue("TTL_SAMPLERTEST").ToString();

@@ -629,10 +629,10 @@ namespace dorvatra.forms
             if (LastResult != ResultType.ResNone)
             {
                 FeaGraph_Form FGfrm = null;
-                if (_Visualization.FeaType == FeaType.SmithP63)
+                if (_Visualization.FeaType == FeaType.ClmFeaTherm)
                 {
-                    // SmithP63 charts every result step. Other types chart only the last step's
-                    // ResultList against Presc − Incs.
+                    // The thermal task charts the temperature of every result step. Other types
+                    // chart only the last step's ResultList against Presc − Incs.
                     FGfrm = new FeaGraph_Form(_Visualization.FeaDataList.ToList(), _Visualization.qStep, NodeNum);
                 }
                 else

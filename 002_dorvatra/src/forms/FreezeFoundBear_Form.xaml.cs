@@ -553,6 +553,8 @@ namespace dorvatra.forms
             {
                 k = Convert.ToInt32(row[0]);
             }
+            // An empty town table has no nearest town (Min of no values throws).
+            if (k == 0) return;
             double[] Y = new double[k];
             string[] S1 = new string[k];
             string[] S2 = new string[k];

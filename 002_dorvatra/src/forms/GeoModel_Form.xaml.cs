@@ -15,6 +15,9 @@ namespace dorvatra.forms
         public GeoModel_Form()
         {
             InitializeComponent();
+            // The engineering-geological and the geotechnical 3-D models each need their licence.
+            btnCIGM.IsEnabled = App.LicInfo.Is3digmActive;
+            btnCGM.IsEnabled = App.LicInfo.Is3dgtmActive;
         }
 
         /// <summary>

@@ -37,7 +37,32 @@ namespace dorvatra.forms
         /// SelectedModel is assigned last because its setter loads the model, fills the check lists
         /// and draws the plan. Those steps need the collections and the canvas to be set already.
         /// </summary>
-        public GeoModel_ViewModel(Canvas pcanv, GeoModel pModel = null)
+        public GeoModel_ViewModel(Canvas pcanv, GeoModel pModel = null) : this(pcanv, pModel, true)
+        {
+        }
+
+        /// <summary>
+        /// For windows that create the view model in XAML (slope stability): no model is selected
+        /// and there is no plan canvas, so nothing is drawn; the check lists hold every section,
+        /// building and test place of the open project.
+        /// </summary>
+        public GeoModel_ViewModel() : this(null, null, false)
+        {
+            foreach (GeoSection s in App.prj.GeoSections)
+            {
+                Sections.Add(new SectionInfo(this) { Section = s, Checked = false });
+            }
+            foreach (Building b in App.prj.Buildings)
+            {
+                Objects.Add(new BuildingInfo(this) { Building = b, Checked = false });
+                foreach (TestPlace tp in b.TestPlaces)
+                {
+                    TestPlaces.Add(new TPInfo(this) { TP = tp, Checked = false });
+                }
+            }
+        }
+
+        private GeoModel_ViewModel(Canvas pcanv, GeoModel pModel, bool pSelectModel)
         {
             _Canv = pcanv;
             Settings = new ObservableCollection<SettingsInfo>();
@@ -100,7 +125,7 @@ namespace dorvatra.forms
                 // model gets selected.
                 SelectedModel = GeoModels.FirstOrDefault(x => x == pModel);
             }
-            else
+            else if (pSelectModel)
             {
                 if (GeoModels.Count > 0)
                 {

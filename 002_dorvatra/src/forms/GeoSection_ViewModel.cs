@@ -31,8 +31,9 @@ namespace dorvatra.forms
             if (MessageBox.Show(App.Dict.GetValue("MSG_DELGEOPLAN", "Удалить блок?").ToString(), App.Dict.GetValue("MSG_DELGEOPLAN_HEAD", "Удаление").ToString(), MessageBoxButton.YesNo) == MessageBoxResult.Yes)
             {
                 // Runs only after the user answers Yes. The section is taken out of the project's
-                // list.
+                // list, and saving the sections removes its rows.
                 App.prj.GeoSections.Remove(_Section);
+                _Section.Save();
                 this.OnClose();
             }
         }

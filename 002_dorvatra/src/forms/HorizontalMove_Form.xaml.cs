@@ -284,6 +284,7 @@ namespace dorvatra.forms
 
 		private void BTN_XLS_Click(object sender, RoutedEventArgs e)
 		{
+			Helper.exportDatagrid(new DataGrid[] { HorMoveGrd }, (string)Settings.Read("SET_REPORTPATH"), App.Dict.GetValue("LBL_EXCELSAVE").ToString(), App.Dict.GetValue("LBL_EXCELFILTER").ToString());
 		}
 	}
 }

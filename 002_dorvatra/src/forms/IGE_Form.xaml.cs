@@ -123,7 +123,7 @@ namespace dorvatra.forms
         private void updateDG()
         {
             error_msg.Content = @"";
-            var dt = App.db.OpenSQLP("select * from IGE_CHARTYPES where isdefault=1");
+            var dt = App.db.OpenSQLP("select * from IGE_CHARTYPES where isdefault=1 order by num");
             this.IGEsDG.Columns.Clear();
             this.IGEsDGHeader.Columns.Clear();
             

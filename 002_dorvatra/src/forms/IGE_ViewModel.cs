@@ -49,7 +49,7 @@ namespace dorvatra.forms
             bool mnfg = false;
             bool ge = false;
             ObservableCollection<IgeChar> list = new ObservableCollection<IgeChar>();
-            var chars = App.db.OpenSQLP("select * from IGE_CHARTYPES where isdefault=1", new string[0]);
+            var chars = App.db.OpenSQLP("select * from IGE_CHARTYPES where isdefault=1 order by num", new string[0]);
             foreach (DataRow igeSt in chars.Data.Rows)
             {
                 // A num 0 row is held back and appended after all other characteristics, so it
@@ -146,9 +146,70 @@ namespace dorvatra.forms
                 }
             }
         }
+        /// <summary>
+        /// Writes the table to an Excel workbook in the layout the import reads (IGE_Form
+        /// ImportData): four title lines, the characteristic numbers in line 5, then three lines
+        /// per IGE: the value (or XH) of every characteristic, then XI and XII of the three-value
+        /// ones (characteristic 16 holds the labels XH, XI, XII that the import looks for), then a
+        /// legend. The columns are those of the first IGE. An empty path (the save dialog was
+        /// cancelled) writes nothing.
+        /// </summary>
         public void SaveXls(string path)
         {
-
+            if (string.IsNullOrEmpty(path) || IgeList.Count == 0)
+            {
+                return;
+            }
+            try
+            {
+                var names = App.db.OpenSQLP("select num, name from IGE_CHARTYPES", null, false, true);
+                using (var wb = new ClosedXML.Excel.XLWorkbook())
+                {
+                    var ws = wb.Worksheets.Add("IGE");
+                    ws.Cell(1, 1).Value = App.Dict.GetValue("MM_IGE", "", false).ToString();
+                    ws.Cell(2, 1).Value = App.prj.nm ?? "";
+                    int col = 1;
+                    foreach (IgeChar c in IgeList[0].IgeCharList)
+                    {
+                        foreach (DataRow r in names.Data.Rows)
+                        {
+                            if (r["num"].ToString() == c.Col_num)
+                            {
+                                ws.Cell(4, col).Value = r["name"].ToString();
+                            }
+                        }
+                        ws.Cell(5, col).Value = c.Col_num;
+                        int row = 6;
+                        foreach (Ige ige in IgeList)
+                        {
+                            IgeChar v = ige.IgeCharList.FirstOrDefault(x => x.Col_num == c.Col_num);
+                            if (v is OneChar)
+                            {
+                                ws.Cell(row, col).Value = ((OneChar)v).X ?? "";
+                            }
+                            else if (v is ThreeChar)
+                            {
+                                ws.Cell(row, col).Value = ((ThreeChar)v).XH ?? "";
+                                ws.Cell(row + 1, col).Value = ((ThreeChar)v).XI ?? "";
+                                ws.Cell(row + 2, col).Value = ((ThreeChar)v).XII ?? "";
+                            }
+                            row += 3;
+                        }
+                        col++;
+                    }
+                    // The legend also ends the import, which stops at a line without an "XH" cell
+                    // and reads the two lines after it.
+                    int end = 6 + 3 * IgeList.Count;
+                    ws.Cell(end, 1).Value = "XH - нормативное значение";
+                    ws.Cell(end + 1, 1).Value = "XI - расчётное значение для расчётов по I группе предельных состояний";
+                    ws.Cell(end + 2, 1).Value = "XII - расчётное значение для расчётов по II группе предельных состояний";
+                    wb.SaveAs(path);
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
         public event PropertyChangedEventHandler PropertyChanged;
         public void OnPropertyChanged([CallerMemberName] string prop = "")

@@ -247,7 +247,7 @@ namespace dorvatra.forms
             }
             else
             {
-                eqfs = new EqFileStruct(1, "\t", "", "UNT_M", 0, 0.0, 1);
+                eqfs = new EqFileStruct(1, @"\t", "", "UNT_M", 0, 0.0, 1);
 
                 var units2 = App.db.OpenSQLP("select pt.id, pt.utfnm, pt.unitsmnemo from v_paramtypes pt where pt.link_eqtypes = @p1",
                     new object[] { eq.equiptype }, false, true);

@@ -164,10 +164,10 @@ namespace dorvatra.forms
             // Defaults are fixed here on every open: one header line, tab delimiter, no filter.
             // Detail ids 63 and 64 must match the Tag of the comboboxes and text boxes built in
             // PrepareUnits, because ShowUnits and SetupUnits look details up by that Tag.
-            eqfs = new EqFileStruct(1, "\t", "", "UNT_МPA", 1, 5, 1);
+            eqfs = new EqFileStruct(1, "\t", "", "UNT_MPA", 1, 5, 1);
 
-            eqfs.AddDetl(63, "UNT_МPA", 6, App.Dict.GetValue("LBL_STRESS_UNDER_STAMP", "", false).ToString() + ", " + App.Dict.GetValue("UNT_MPA", "", false).ToString(), "UNT_МPA");
-            eqfs.AddDetl(64, "UNT_МM", 10, App.Dict.GetValue("LBL_STAMP_SETTL", "", false).ToString() + ", " + App.Dict.GetValue("UNT_MM", "", false).ToString(), "UNT_МM");
+            eqfs.AddDetl(63, "UNT_MPA", 6, App.Dict.GetValue("LBL_STRESS_UNDER_STAMP", "", false).ToString() + ", " + App.Dict.GetValue("UNT_MPA", "", false).ToString(), "UNT_MPA");
+            eqfs.AddDetl(64, "UNT_MM", 10, App.Dict.GetValue("LBL_STAMP_SETTL", "", false).ToString() + ", " + App.Dict.GetValue("UNT_MM", "", false).ToString(), "UNT_MM");
         }
 
         private void PrepareUnits()

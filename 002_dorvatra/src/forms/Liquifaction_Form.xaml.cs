@@ -357,7 +357,10 @@ namespace dorvatra.forms
                 // longer shows the old values.
                 tp.ClearParam("Vs");
                 if (tp.LF != null)
+                {
                     tp.LF.LoadInpData();
+                    inpDataDG.ItemsSource = tp.LF.inpDataDT.DefaultView;
+                }
             }
         }
 

@@ -710,7 +710,9 @@ namespace dorvatra.forms
 					// number after the leading "n" in the section item's Name, which is the
 					// sectiontype row id.
 					int sectIndex = IsEN97Selected() ? 8 : Convert.ToInt32(((ComboBoxItem)SectionTB.SelectedItem).Name.Remove(0, 1));
-					int pileTypeIndex = ((ComboBoxItem)TensCB.SelectedItem) is null ? 0 : sectIndex;
+					// The pile type is the piletypes id in the Name of the TensCB item (the EN 1997-2
+					// items have none).
+					int pileTypeIndex = ((ComboBoxItem)TensCB.SelectedItem) is null || IsEN97Selected() ? 0 : Convert.ToInt32(((ComboBoxItem)TensCB.SelectedItem).Name.Remove(0, 1));
 					L = BoxToDouble(LengthTB);
 					D = BoxToDouble(DiametrTB);
 					W = BoxToDouble(WidthTB);
@@ -770,14 +772,13 @@ namespace dorvatra.forms
 					SafeFactor.Text = Math.Round(pile.capaform / AvgLoad, 2).ToString();
 					Refresh2(pile.capacitys, pile.depths, pile.Flist, pile.Rlist);
 
-					// These lists are new and empty, so for database methods the report data holds
-					// no series; the charts were drawn from the pile's own lists.
+					// The report gets the series the charts were drawn from.
 					return new PileChartValues
 					{
-						Capacities = qF,
-						Depths = depths2,
-						Fs = F,
-						Rs = R,
+						Capacities = pile.capacitys,
+						Depths = pile.depths,
+						Fs = pile.Flist,
+						Rs = pile.Rlist,
 						GroundwaterOptional = null,
 					};
 				}
@@ -1170,17 +1171,61 @@ namespace dorvatra.forms
 		#endregion
 		private void SP24Btn_Drill_Click(object sender, RoutedEventArgs e)
 		{
-
+			OpenSP24Form(false, true);
 		}
 
 		private void SP24Btn_Screw_Click(object sender, RoutedEventArgs e)
 		{
-
+			OpenSP24Form(true, false);
 		}
 
 		private void SP24Btn_Click(object sender, RoutedEventArgs e)
 		{
+			OpenSP24Form(false, false);
+		}
 
+		/// <summary>
+		/// The SP 24.13330.2021 CPT calculation through its input window, for a driven (neither
+		/// flag), screw or bored pile. The values entered there go to the fields of this window
+		/// (a driven pile of the given width is square, the others round), the CPT item and the
+		/// pile type are chosen, and the calculation runs as by "Calc".
+		/// </summary>
+		private void OpenSP24Form(bool screw, bool drill)
+		{
+			СП24_Form form = new СП24_Form(screw, drill);
+			form.Owner = this;
+			form.PileLength.Text = LengthTB.Text;
+			form.PileWidth.Text = DiametrTB.Text;
+			form.ScrewDiameter.Text = HeightTB.Text;
+			form.Y1.Text = ExtraDouble1.Text;
+			form.Y2.Text = ExtraDouble2.Text;
+			form.LoadType.Items.Add("На вдавливание");
+			form.LoadType.Items.Add("На выдергивание");
+			form.LoadType.SelectedIndex = 0;
+			form.ConcreteType.Items.Add("Насухо");
+			form.ConcreteType.Items.Add("Под водой, под глинистым раствором, с обсадными трубами");
+			form.ConcreteType.SelectedIndex = 0;
+			if (form.ShowDialog() != true)
+				return;
+
+			// Item 0 is the CPT calculation; its pile types are the five strings of
+			// MethCB2_SelectionChanged, in the order of ТипУстановкиСваи.
+			MethCB2.SelectedIndex = 0;
+			if (screw)
+				TensCB.SelectedIndex = 1 + form.LoadType.SelectedIndex;
+			else if (drill)
+				TensCB.SelectedIndex = 3 + form.ConcreteType.SelectedIndex;
+			else
+				TensCB.SelectedIndex = 0;
+			SectionTB.SelectedIndex = screw || drill ? 0 : 1;
+			LengthTB.Text = form.PileLength.Text;
+			DiametrTB.Text = form.PileWidth.Text;
+			// The blade diameter of a screw pile is read from HeightTB.
+			if (screw)
+				HeightTB.Text = form.ScrewDiameter.Text;
+			ExtraDouble1.Text = form.Y1.Text;
+			ExtraDouble2.Text = form.Y2.Text;
+			mnuCalc_Click(this, e: null);
 		}
 
 		private double BoxToDouble(TextBox box)

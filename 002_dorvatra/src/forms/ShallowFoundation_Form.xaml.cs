@@ -394,6 +394,11 @@ namespace dorvatra.forms
 
         private void SectionCB_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // The list is bound one way and empties while the method changes; a chosen section is
+            // handed to the view model here.
+            if (SectionTB.SelectedItem == null)
+                return;
+            (this.DataContext as ShallowFoundation_ViewModel).SelectedSectionFrm = (ShallowSection)SectionTB.SelectedItem;
             // Method fixes which input rows are shown; Hidden keeps a row's space in the layout,
             // Collapsed removes it.
             switch ((this.DataContext as ShallowFoundation_ViewModel).SelectedType.method)
@@ -469,6 +474,12 @@ namespace dorvatra.forms
                     };
                     break;
             }
+        }
+
+        private void DrainCB_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (DrainTB.SelectedItem != null)
+                (this.DataContext as ShallowFoundation_ViewModel).SelectedDrainFrm = (ShallowDrain)DrainTB.SelectedItem;
         }
 
         private void Window_Closed(object sender, EventArgs e)

@@ -283,6 +283,15 @@ namespace dorvatra.forms
         public ShallowFoundation _ShallowFoundation { get; set; }
 
         public ObservableCollection<ShallowType> ShallowTypes { get; private set; }
+        /// <summary>
+        /// The form's XAML creates the view model this way: a new calculation, whose factor
+        /// fields start from the model's defaults of 1.
+        /// </summary>
+        public ShallowFoundation_ViewModel() : this(new ShallowFoundation())
+        {
+            cfactor = _ShallowFoundation.Cfactor;
+            sfactor = _ShallowFoundation.Sfactor;
+        }
         public ShallowFoundation_ViewModel(ShallowFoundation pShallowFoundation)
         {
             this._ShallowFoundation = pShallowFoundation;

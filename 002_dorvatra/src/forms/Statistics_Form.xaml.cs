@@ -228,6 +228,8 @@ namespace dorvatra.forms {
             if (statPrj.selVarCrit != null) {
                 this.VarsPredictDG.DataContext = statPrj.selVarCrit;
                 this.DepsDG.DataContext = null;
+                this.corrCoefDG.DataContext = null;
+                this.corrCoefDG.DataContext = statPrj;
             }
         }
         private void AddVarCrit(object sender, RoutedEventArgs e) {

@@ -533,7 +533,7 @@ namespace dorvatra.forms
       
       // The data form may change the test date, so it is read back into the picker. A null date
       // falls back to the current time.
-      TB_DT.Text = (string)App.db.GetOneIdP("select coalesce(t.dt, current_timestamp) from tests t where t.link_testplaces = @p1", new object[]{idTp});
+      TB_DT.SelectedDate = App.db.GetOneIdP("select coalesce(t.dt, current_timestamp) from tests t where t.link_testplaces = @p1", new object[]{idTp}) as DateTime?;
     }
 
     private void TB_X_TextChanged(object sender, TextChangedEventArgs e)

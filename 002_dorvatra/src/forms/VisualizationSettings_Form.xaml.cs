@@ -15,9 +15,13 @@ namespace dorvatra.forms
 
         private void BTN_OK_Click(object sender, RoutedEventArgs e)
         {
-            // DataContext may be unset; then OK only closes. When set, it must be a
-            // FeaSettings_ViewModel or the cast throws.
-            if (DataContext != null)
+            // DataContext may be unset; then OK only closes. The FEA window hands a
+            // FeaSettings_ViewModel, the 3D model window a VisualizationSettings_ViewModel.
+            if (DataContext is VisualizationSettings_ViewModel)
+            {
+                ((VisualizationSettings_ViewModel)DataContext).VUpdateObjects();
+            }
+            else if (DataContext != null)
             {
                 ((FeaSettings_ViewModel)DataContext).VUpdateObjects();
             }

@@ -109,6 +109,17 @@ namespace dorvatra.forms
             lInfo.AddValueInfo(new GraphValueInfo(App.Dict.GetValue("FEA_KU").ToString(), "Ku", App.Dict.GetValue("UNT_UNT").ToString()));
             FeaTypes.Add(lInfo);
 
+            // The Smith P63 task (a rigid footing pushed down step by step) shows the displacements
+            // and strains of its elements; its load-settlement results go to the table.
+            lInfo = new FeaTypeInfo(FeaType.SmithP63, App.Dict.GetValue("LBL_NONLINEARFOUNDATIONTASK").ToString(), CalcType.Displacement);
+
+            lInfo.AddValueInfo(new GraphValueInfo(App.Dict.GetValue("FEA_VERTMOVE").ToString(), "v", App.Dict.GetValue("UNT_M").ToString()));
+            lInfo.AddValueInfo(new GraphValueInfo(App.Dict.GetValue("FEA_HORIZMOVE").ToString(), "u", App.Dict.GetValue("UNT_M").ToString()));
+            lInfo.AddValueInfo(new GraphValueInfo(App.Dict.GetValue("FEA_HORIZSTRAIN").ToString(), "stx", ""));
+            lInfo.AddValueInfo(new GraphValueInfo(App.Dict.GetValue("FEA_VERTSTRAIN").ToString(), "stz", ""));
+            lInfo.AddValueInfo(new GraphValueInfo(App.Dict.GetValue("FEA_SHEARSTRAIN").ToString(), "stxz", ""));
+            FeaTypes.Add(lInfo);
+
             // The thermal task has a single result value, "temp". Its input counterpart is
             // "inptemp", which FeaTypeInpValues supplies.
             lInfo = new FeaTypeInfo(FeaType.ClmFeaTherm, App.Dict.GetValue("LBL_THERMOTASK").ToString(), CalcType.Freeze);

@@ -190,6 +190,8 @@ namespace dorvatra.forms
             "vvedenie",
             "vvedenie",
             "vvedenie",
+            "vvedenie",
+            "vvedenie",
         };
 
         public info_help_Form()

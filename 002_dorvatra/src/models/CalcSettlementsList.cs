@@ -135,10 +135,12 @@ namespace dorvatra.models
                 false, true
             );
 
-            // Only the first row is taken; an empty table throws here.
-            CalcSettlements.Add(new CalcSettlement(Convert.ToInt32(res.Data.Rows[0]["id"]),
-                res.Data.Rows[0]["mnemo"].ToString(),
-                res.Data.Rows[0]["method"].ToString()));
+            foreach (DataRow dr in res.Data.Rows)
+            {
+                CalcSettlements.Add(new CalcSettlement(Convert.ToInt32(dr["id"]),
+                    dr["mnemo"].ToString(),
+                    dr["method"].ToString()));
+            }
 
             // Assumes the scheme with id 1 exists; if the first row has another id, method returns
             // null.

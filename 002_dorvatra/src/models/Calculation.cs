@@ -1924,7 +1924,7 @@ namespace dorvatra.models
             {
                 z = 30;
             }
-            double t = (((1 / (34 - z)) + (z / 135)) + (50 / Math.Pow(1 - z + 45, 2))) - 0.0;
+            double t = (((1 / (34 - z)) + (z / 135)) + (50 / Math.Pow(10 * z + 45, 2))) - 0.0;
             double js = SrcData["MSF"];
             if (SrcData["soiltypeclass"] == 2)
             {   // работает только для достаточно плотных грунтов
@@ -1966,8 +1966,8 @@ namespace dorvatra.models
         }
         public void CalcCRRAndrus1997SCPTU()
         {
-            // Vs is normalized by SigmaV2^(−0.25).
-            double z1 = SrcData["Vs"] * Math.Pow(SrcData["SigmaV2"], -0.25);
+            // Vs1 = Vs (Pa / SigmaV2)^0.25.
+            double z1 = SrcData["Vs"] * Math.Pow(Pa / SrcData["SigmaV2"], 0.25);
             double b = SrcData["FC"];
             double z2;
             // The limiting velocity z2 depends on fines content FC: 215 up to 5 %, falling
@@ -2059,7 +2059,7 @@ namespace dorvatra.models
             // Each pass updates qc1n from the previous m.
             for (i = 0; !(m <= 1.70) && (i < 10); i++)
             {
-                m = Math.Pow(SrcData["SigmaV2"] / Pa, 1.338 - 0.249 * Math.Pow((qc1n / Pa), 0.264));
+                m = Math.Pow(Pa / SrcData["SigmaV2"], 1.338 - 0.249 * Math.Pow((qc1n / Pa), 0.264));
                 qc1n = qc * m;
             }
             // m is capped at 1.7 so that low effective stress cannot inflate qc1n more than 1.7

@@ -11,15 +11,15 @@ namespace dorvatra.models
     public class Chartype : IGeoModelSrcData
     {
         public int id { get; private set; }
-        public string charnm { get; private set; }
-        public string utfnm { get; private set; }
-        public string nm { get; private set; }
-        public string mnemo { get; private set; }
+        public string charnm { get; set; }
+        public string utfnm { get; set; }
+        public string nm { get; set; }
+        public string mnemo { get; set; }
         public bool userChar { get; private set; }
         public bool geomUse { get; private set; }
         public string paramNM { get; private set; }
 
-        public string unitsMnemo { get; private set; }
+        public string unitsMnemo { get; set; }
         public String unitsName
         {
             get { return this.unitsNm; }

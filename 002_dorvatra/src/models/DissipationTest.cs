@@ -28,12 +28,13 @@ namespace dorvatra.models
         public DataTable FinalData;
 
         /// <summary>
-        /// Creates a new test with a fresh id; nothing is written until Save or insertTestData.
+        /// Creates a new test with a fresh id for the test of test place ptpid; nothing is written
+        /// until Save or insertTestData.
         /// </summary>
         public DissipationTest(int ptpid)
         {
             id = App.db.GetId("dissipationtests");
-            link_tests = ptpid;
+            link_tests = DBUtil.Helper.getInt(App.db.GetOneIdP("select first 1 id from tests where link_testplaces = @p1", new object[] { ptpid }));
         }
 
 
@@ -92,7 +93,7 @@ namespace dorvatra.models
 
             List<DissipationTest> res = new List<DissipationTest>();
             ResultData rd = new ResultData();
-            rd = App.db.OpenSQLP("select * from DISSIPATIONTESTS where LINK_TESTS =  @p1", new string[] { pidTestPlace.ToString() });
+            rd = App.db.OpenSQLP("select * from DISSIPATIONTESTS where LINK_TESTS in (select id from tests where link_testplaces = @p1)", new string[] { pidTestPlace.ToString() });
             if (rd.Data.Rows.Count == 0)
             {
                 DissipationTest dst = new DissipationTest(pidTestPlace);

@@ -152,17 +152,9 @@ namespace dorvatra.models
                 int cl = lineStart[2 * i], m = lineStart[2 * i + 1], cr = lineStart[2 * i + 2];
                 double xc = (i + 0.5) * _dx;
                 Point sp = sectionPoints[2 * i + 1];
-                double objLoad = double.NaN;
                 double planX, planY, planZ;
                 vd.DecodeCoordinates(sp.X, sp.Y, _heights[2 * i + 1], out planX, out planY, out planZ);
-                foreach (Building obj in vd.ObjectList)
-                {
-                    if (obj.PlanPolygon != null && obj.PlanPolygon.PointInPolygon(planX, planY))
-                    {
-                        objLoad = obj.avgload;
-                        break;
-                    }
-                }
+                double objLoad = ObjectLoad(planX, planY);
                 for (int j = 0; j < _nz; j++)
                 {
                     int e = i * _nz + j;
@@ -212,6 +204,22 @@ namespace dorvatra.models
                 }
             }
             Visualization.NodeList.AddRange(nodes);
+        }
+
+        /// <summary>
+        /// Average load (MPa) of the first object whose plan outline holds the plan point, NaN
+        /// where no object stands.
+        /// </summary>
+        protected virtual double ObjectLoad(double pPlanX, double pPlanY)
+        {
+            foreach (Building obj in Visualization.VisData.ObjectList)
+            {
+                if (obj.PlanPolygon != null && obj.PlanPolygon.PointInPolygon(pPlanX, pPlanY))
+                {
+                    return obj.avgload;
+                }
+            }
+            return double.NaN;
         }
 
         /// <summary>

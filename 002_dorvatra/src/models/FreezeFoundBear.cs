@@ -10,7 +10,7 @@ namespace dorvatra.models
     /// parameters, Calc walks the layers below the footing, fills dto with per-depth values and
     /// sets fif to "Да" or "Нет".
     /// </summary>
-    class FreezeFoundBear
+    public class FreezeFoundBear
     {
         DataView dv = new DataView();
         //параметры для расчета абсолютной деформации

@@ -4,7 +4,7 @@ using System.Data;
 
 namespace dorvatra.models
 {
-    class FreezeFoundHeave
+    public class FreezeFoundHeave
     {
         public double zfr;
         public double zfr0;

@@ -9,7 +9,7 @@ namespace dorvatra.models
     /// Settlement of a foundation on thawing ground, computed layer by layer from the layer table
     /// into dto, with three yes/no checks in fif0, fif1 and fif2.
     /// </summary>
-    class FreezeFoundSettl
+    public class FreezeFoundSettl
     {
         #region Parametres
         public double s0, s1, s2;

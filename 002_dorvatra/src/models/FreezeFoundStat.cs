@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace dorvatra.models
 {
-    class FreezeFoundStat
+    public class FreezeFoundStat
     {
         public double zfu,//Значение глубины заложения нормативной глубины сезонного промерзания
                       z,//Глубина заложения

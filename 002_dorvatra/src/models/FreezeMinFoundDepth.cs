@@ -57,16 +57,6 @@ namespace dorvatra.models
             { 100, 100, 1.00, 0.75, 0.73, 0.70, 0.68, 0.66 }
         };
 
-        // Normative seasonal thaw depth, m, when neither an observed depth nor temperatures are
-        // given: soils of the soil list (rows) by climatic region I to IV (columns).
-        private static readonly double[,] ThawByRegion =
-        {
-            { 1.2, 1.6, 2.0, 2.4 },
-            { 1.0, 1.4, 1.8, 2.2 },
-            { 0.7, 1.0, 1.3, 1.6 },
-            { 0.8, 1.1, 1.5, 1.8 }
-        };
-
         // Typical dry density, total moisture, plastic limit and plasticity index of the soils of
         // the soil list, used by the normative method, which has no laboratory data.
         private static readonly double[,] DefaultSoil =
@@ -102,7 +92,6 @@ namespace dorvatra.models
         public FreezeMinFoundDepth()
         {
             method = 1;
-            af = 1;
         }
 
         /// <summary>
@@ -112,8 +101,9 @@ namespace dorvatra.models
         /// the duration of the freezing season, Tthm and tthm those of the thaw season; Tf, tf,
         /// Tth and tth are design surface values that replace them when given; df and dth are
         /// observed normative depths; Mt is the frost index of SP 22.13330 (sum of the negative
-        /// monthly mean temperatures); dw the groundwater depth; af the surface factor of the
-        /// freezing index (snow, 1 when 0); T0 the mean annual ground temperature.
+        /// monthly mean temperatures); dw the groundwater depth; af the distance from the outer
+        /// face of the wall to the edge of the foundation, m (SP 22.13330 table 5.2, note 1); T0
+        /// the mean annual ground temperature.
         /// pconstructType 0 heated, 1 unheated; pfoundationType 0 strip, 1 column; pfloorType
         /// and pinsideTemp index SP 22.13330 table 5.2; pfoundationSoil 0 rock, 1 coarse, 2 sand,
         /// 3 clay; pclimatRegion 0..3 for I..IV; presult 0 thawing (Dth), 1 freezing (Df); psal
@@ -150,8 +140,6 @@ namespace dorvatra.models
                 Tfm = p(0); tfm = p(1); Mt = p(2); dw = p(3); af = p(4); Tthm = p(5); tthm = p(6); dth = p(7);
                 P = p(8); Ip = p(9); Wp = p(10); itot = p(11); wtot = p(12); wm = p(13); T0 = p(14); dsal = p(15);
             }
-            if (af <= 0)
-                af = 1;
         }
 
         /// <summary>
@@ -188,7 +176,8 @@ namespace dorvatra.models
         /// <summary>
         /// Normative method: the observed depth when given; otherwise frost after SP 22.13330
         /// (dfn = d0·√Mt, Mt from the freezing season when not given) and thaw by Stefan's
-        /// solution with typical properties of the soil, or by the climatic region.
+        /// solution with typical properties of the soil; without a thaw depth and thaw-season
+        /// temperatures the thaw depth stays 0.
         /// </summary>
         public void Calc2()
         {
@@ -201,8 +190,6 @@ namespace dorvatra.models
                     double days = tth > 0 ? tth : (tthm > 0 ? fttc0(tthm) : 0);
                     if (tsurf > 0 && days > 0)
                         dthn = FrontDepth(new List<LayerProps> { DefaultLayer() }, tsurf, days, true);
-                    else
-                        dthn = ThawByRegion[Clamp(soil, 0, 3), Clamp(climatRegion, 0, 3)];
                 }
                 SetThaw(dthn);
             }
@@ -214,7 +201,7 @@ namespace dorvatra.models
                     double mt = Mt;
                     if (mt <= 0)
                     {
-                        double temp = Tf != 0 ? Tf : af * Tfm;
+                        double temp = Tf != 0 ? Tf : Tfm;
                         double days = tf > 0 ? tf : tfm;
                         // Sum of the monthly mean temperatures of the season, 30.4 days a month.
                         if (temp < 0 && days > 0)
@@ -240,13 +227,19 @@ namespace dorvatra.models
         }
 
         /// <summary>
-        /// Df = kh·dfn (SP 22.13330 table 5.2, 1.1 for unheated buildings) and the minimum
+        /// Df = kh·dfn (SP 22.13330 table 5.2, 1.1 for unheated buildings; for heated ones kh
+        /// rises by 0.1, at most to 1, as af goes from 0.5 to 1.5 m, note 1) and the minimum
         /// foundation depth of SP 22.13330 table 5.3 by the soil under the base and the
         /// groundwater depth dw (unknown dw counts as high water).
         /// </summary>
         private void SetFreeze(double dfn)
         {
-            double kh = constructType == 0 ? KhHeated[Clamp(floorType, 0, 3), Clamp(insideTemp, 0, 4)] : 1.1;
+            double kh = 1.1;
+            if (constructType == 0)
+            {
+                kh = KhHeated[Clamp(floorType, 0, 3), Clamp(insideTemp, 0, 4)];
+                kh = Math.Min(1.0, kh + 0.1 * Math.Max(0, Math.Min(1, af - 0.5)));
+            }
             Df = kh * Math.Max(0, dfn);
             bool highWater = dw <= 0 || dw <= Df + 2;
             switch (foundationSoil)
@@ -276,7 +269,7 @@ namespace dorvatra.models
 
         private void FreezingSeason(out double tsurf, out double days)
         {
-            tsurf = af * Tfm;
+            tsurf = Tfm;
             days = tfm;
             if (days <= 0)
                 days = 150;

@@ -136,7 +136,10 @@ namespace dorvatra.models
                     // The edge angle is turned by 180 degrees towards zero. For example, -30
                     // becomes 150 and 30 becomes -150. ConvXY2Plan and ConvXYFromPlan depend on
                     // this exact value, so changing it moves every converted point.
-                    this.Angle = GeoUtils.GetLinesAngle(this.Bounds[leftPoint], this.Bounds[leftBottom]);
+                    // GetLinesAngle(p1, p2) is the direction from p1 to p2, so the edge is passed
+                    // reversed: the turn by 180 degrees below gives the direction of the first
+                    // edge, and the model frame has the rectangle in [0, Width] x [0, Length].
+                    this.Angle = GeoUtils.GetLinesAngle(this.Bounds[leftBottom], this.Bounds[leftPoint]);
                     if (this.Angle < 0)
                     {
                         this.Angle += 180;

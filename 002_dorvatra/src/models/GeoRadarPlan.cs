@@ -160,6 +160,7 @@ namespace dorvatra.models
       // Without a guid a new one is generated, so every plan created this way gets a unique guid.
       if (guid == "")
         guid = System.Guid.NewGuid().ToString();
+      this.guid = guid;
       if (pid > 0)
       {
         Id = pid;

@@ -26,10 +26,10 @@ namespace dorvatra.models
         private double _NullPointZ;
 
         /// <summary>
-        /// Tops of the test places in model coordinates; the fallback ground surface when the
-        /// project has no relief.
+        /// Tops of the test places in model coordinates (x, y, z); the fallback ground surface when
+        /// the project has no relief.
         /// </summary>
-        private List<Point3D> _TPTops = new List<Point3D>();
+        private List<double[]> _TPTops = new List<double[]>();
 
         public GeoVisData(GeoVisualization pVisualization)
         {
@@ -37,8 +37,6 @@ namespace dorvatra.models
             ApproxyList = new List<ApproxyInfo>();
             DataEntries = new List<ApproxyEntry>();
             IcDataEntries = new List<ApproxyEntry>();
-            DataSurfaces = new List<Surface>();
-            GWSurfaces = new List<Surface>();
             ObjectList = new List<Building>();
             TestPlaces = new List<TestPlace>();
             ModelSection = new ModelSection(this);
@@ -57,10 +55,14 @@ namespace dorvatra.models
         /// <summary> Approximations of the values; the first one is the source value of the model </summary>
         public List<ApproxyInfo> ApproxyList { get; private set; }
 
-        /// <summary> Approximation method of the model settings </summary>
+        /// <summary>
+        /// Approximation method of the model settings for the additional approximations (the FEA
+        /// soil properties); a random field (code -1) stands only for the model's source value, so
+        /// then, as without a method, the properties are approximated by Shepard's method.
+        /// </summary>
         public GeomApproxyType ApprType
         {
-            get { return Settings.ApproxyType; }
+            get { return Settings.ApproxyType != null && Settings.ApproxyType.code != -1 ? Settings.ApproxyType : new GeomApproxyType(0, "Shepard") { ShepardNum = 4 }; }
         }
 
         /// <summary> Colour bands of the model settings </summary>
@@ -85,13 +87,34 @@ namespace dorvatra.models
         /// Surfaces bounding the measured data, plan coordinates with absolute heights: [0] the
         /// tops of the test places, [1] their bottoms.
         /// </summary>
-        public List<Surface> DataSurfaces { get; private set; }
+        public List<Surface> DataSurfaces
+        {
+            get
+            {
+                if (_DataSurfaces == null)
+                    _DataSurfaces = new List<Surface>();
+                return (List<Surface>)_DataSurfaces;
+            }
+        }
 
         /// <summary>
         /// Ground water surfaces in pairs, plan coordinates with absolute heights: the even index
         /// is the water level, the odd index the bottom of the water-bearing zone.
         /// </summary>
-        public List<Surface> GWSurfaces { get; private set; }
+        public List<Surface> GWSurfaces
+        {
+            get
+            {
+                if (_GWSurfaces == null)
+                    _GWSurfaces = new List<Surface>();
+                return (List<Surface>)_GWSurfaces;
+            }
+        }
+
+        // The surfaces (WPF-based vertices) are kept as object, so that the class also loads
+        // where WPF does not run (the FEA is tested under Mono).
+        private object _DataSurfaces;
+        private object _GWSurfaces;
 
         /// <summary> Objects (buildings) of the model </summary>
         public List<Building> ObjectList { get; private set; }
@@ -201,10 +224,10 @@ namespace dorvatra.models
 
         public void ConvertCoordinates(double px, double py, double pz, out double x, out double y, out double z)
         {
-            Point3D p = ConvertCoordinates(new Point3D(px, py, pz));
+            Point p = ConvertCoordinates2D(new Point(px, py));
             x = p.X;
             y = p.Y;
-            z = p.Z;
+            z = pz - NullPointZ;
         }
 
         /// <summary>
@@ -231,13 +254,13 @@ namespace dorvatra.models
             if (_TPTops.Count == 0)
                 return _Depth;
             double sw = 0, sv = 0;
-            foreach (Point3D t in _TPTops)
+            foreach (double[] t in _TPTops)
             {
-                double d2 = (t.X - x) * (t.X - x) + (t.Y - y) * (t.Y - y);
+                double d2 = (t[0] - x) * (t[0] - x) + (t[1] - y) * (t[1] - y);
                 if (d2 < 1e-12)
-                    return t.Z;
+                    return t[2];
                 sw += 1 / d2;
-                sv += t.Z / d2;
+                sv += t[2] / d2;
             }
             return sv / sw;
         }
@@ -580,7 +603,7 @@ namespace dorvatra.models
             foreach (TestPlace tp in tps)
             {
                 Point p = ConvertCoordinates2D(new Point(tp.x, tp.y));
-                _TPTops.Add(new Point3D(p.X, p.Y, tp.z - _NullPointZ));
+                _TPTops.Add(new double[] { p.X, p.Y, tp.z - _NullPointZ });
             }
         }
 
@@ -642,7 +665,11 @@ namespace dorvatra.models
                     pts.Add(p);
             if (pts.Count == 0)
                 return s;
-            double mz = pts.Average(x => x.Z);
+            // A loop rather than a lambda over Point3D: the class's shared lambdas must load where
+            // WPF does not run.
+            double mz = 0;
+            foreach (Point3D p in pts)
+                mz += p.Z / pts.Count;
             double margin = Math.Max(Width, Length) * 2;
             foreach (Point c in new Point[] { new Point(-margin, -margin), new Point(Width + margin, -margin), new Point(Width + margin, Length + margin), new Point(-margin, Length + margin) })
             {

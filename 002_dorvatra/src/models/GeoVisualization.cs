@@ -51,7 +51,6 @@ namespace dorvatra.models
             GeomNodesList = new List<GridPoint>();
             cubes = new List<SoilLayer>();
             failure_area = new GeomLayer();
-            path3 = new Polyline();
 
             FeaType = FeaType.ClFeaElastic;
             ElementType = ElementType.Quadrilateral8Nodes;
@@ -66,7 +65,7 @@ namespace dorvatra.models
             Nu = 0.3;
             q = 100;
             qMin = 0;
-            qStep = 10;
+            qStep = 0.01;
             Currq = 0;
             Tol = 0.0001;
             Limit = 500;
@@ -275,13 +274,13 @@ namespace dorvatra.models
         public double E { get; set; }
         /// <summary> Poisson's ratio </summary>
         public double Nu { get; set; }
-        /// <summary> Load </summary>
+        /// <summary> Surcharge beside the footing of the P63 task, kPa </summary>
         public double q { get; set; }
-        /// <summary> First load of a stepped loading </summary>
+        /// <summary> First extra load of a stepped loading, MPa </summary>
         public double qMin { get; set; }
-        /// <summary> Load step </summary>
+        /// <summary> Extra load step, MPa </summary>
         public double qStep { get; set; }
-        /// <summary> Current (last applied) load </summary>
+        /// <summary> Current (last applied) extra load, MPa (added to the objects' average loads) </summary>
         public double Currq { get; set; }
         /// <summary> Convergence tolerance of the plastic iterations </summary>
         public double Tol { get; set; }
@@ -319,6 +318,7 @@ namespace dorvatra.models
             switch (pType)
             {
                 case FeaType.ClFeaSlope: return CalcType.Slope;
+                case FeaType.SmithP63: return CalcType.Displacement;
                 case FeaType.ClmFeaTherm:
                 case FeaType.ClmFeaTherm3D: return CalcType.Freeze;
                 case FeaType.StabilitySlope: return CalcType.StabilitySlope;
@@ -360,13 +360,26 @@ namespace dorvatra.models
         public GeomLayer failure_area { get; private set; }
 
         /// <summary> Outline of the ground of the drawn section, canvas coordinates </summary>
-        public Polyline path3 { get; private set; }
+        public Polyline path3
+        {
+            get
+            {
+                if (_path3 == null)
+                    _path3 = new Polyline();
+                return (Polyline)_path3;
+            }
+            private set { _path3 = value; }
+        }
+
+        // The WPF objects are kept as object, so that the class also loads where WPF does not
+        // run (the calculations are tested under Mono).
+        private object _path3;
 
         /// <summary> Section of the last drawing </summary>
         private ModelSection _DrawnSection;
 
         /// <summary> Elements drawn by ShowGridNode </summary>
-        private List<UIElement> _GridNodeElements = new List<UIElement>();
+        private List<object> _GridNodeElements = new List<object>();
 
         #endregion
 

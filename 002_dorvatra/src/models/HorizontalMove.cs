@@ -108,8 +108,8 @@ namespace dorvatra.models
         }
         private void CalcDh(double S)
         {
-            // Example: S = 0.03 and LDI = 2 give DH = 0.05 * 2 = 0.1.
-            DH = (S + 0.02) * LDI;
+            // Zhang et al. (2004), gently sloping ground: LD = (S + 0.2) LDI with S in %.
+            DH = (S + 0.2) * LDI;
         }
         //Метод Zhang et al. (2004)
 		/// <summary>
@@ -119,9 +119,9 @@ namespace dorvatra.models
         /// <param name="H">Расстояние между пограничным слоем и растягивающимся NL грунтом</param>
         private void CalcDh(double L, double H)
         {
-            // H/L is raised to -0.8, so L = 0 or H = 0 gives an infinite or zero factor. Example:
-            // H/L = 0.1 gives 0.1^-0.8 ≈ 6.31, so DH ≈ 37.9 * LDI.
-            DH = 6 * Math.Pow((H / L), -0.8) * LDI;
+            // Zhang et al. (2004), level ground with a free face: LD = 6 (L/H)^-0.8 LDI. Example:
+            // L/H = 10 gives 10^-0.8 ≈ 0.158, so DH ≈ 0.95 * LDI.
+            DH = 6 * Math.Pow((L / H), -0.8) * LDI;
         }
         /// <summary>
         /// Метод вычисляет LDI - потенциал разжижения
@@ -266,11 +266,11 @@ namespace dorvatra.models
             R = Math.Abs(R);
             a = R + (Math.Pow(10, (-0.89 * M - 5.64)));
             //Вычисляем среднее q1c и d50, предполагаем, что это пограничный слой SPL, глубина которого не была определена ранее
-            int i = 0;
-            // i counts only soiltypeclass 2 layers, so outDataDT rows are read by the index among
-            // sand layers, not by the layer position as in the other methods.
+            // outDataDT has one row per layer, in layer order.
+            int i = -1;
             foreach (Layer la in tp.Tests[0].layers)
             {
+                i++;
                 if (la.soiltypeclass == 2)
                 {
                     if (la.depth > maxdepth && maxdepth != 0)
@@ -284,7 +284,6 @@ namespace dorvatra.models
                             d50list.Add(CalcD50(Convert.ToDouble(tp.LF.outDataDT.Rows[i][4].ToString())));
                         }
                     }
-                    i++;
                 }
             }
             q1c = q1clist.Sum() / q1clist.Count;
@@ -349,6 +348,8 @@ namespace dorvatra.models
         private void CalcGammaMaxZhang()
         {
             double yUpper = 0, yLower = 0;
+            // FS is column 9 for CPT and 8 for SPT (Liquifaction.fssNum).
+            int fsc = tp.LF.fssNum ?? 9;
             for (int i = 0; i < tp.Tests[0].layers.Count; i++)
             {
                 // Column 6 is banded in steps of 10 down from 90, and strain is interpolated
@@ -358,87 +359,87 @@ namespace dorvatra.models
                 {
                     // Rows with a factor of safety of 1.0 or more add nothing here; the common
                     // branch below handles them, so each row adds exactly one entry.
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 0.7)                      //FS
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 0.7)                      //FS
                         ymax.Add(6);
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) >= 0.7 &&
-                        Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 1.0)
-                        ymax.Add(GetLinearInter(0.7, Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()), 1.0, 6, 4));
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) >= 0.7 &&
+                        Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 1.0)
+                        ymax.Add(GetLinearInter(0.7, Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()), 1.0, 6, 4));
                 }
                 if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][6].ToString()) >= 80 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][6].ToString()) < 90)
                 {
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 0.7)
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 0.7)
                         yUpper = 6;
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) >= 0.7 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 1.0)
-                        yUpper = GetLinearInter(0.7, Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()), 1.0, 6, 4);
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 0.55)
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) >= 0.7 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 1.0)
+                        yUpper = GetLinearInter(0.7, Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()), 1.0, 6, 4);
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 0.55)
                         yLower = 10;
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) >= 0.55 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 1.0)
-                        yLower = GetLinearInter(0.55, Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()), 1.0, 10, 4);
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) >= 0.55 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 1.0)
+                        yLower = GetLinearInter(0.55, Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()), 1.0, 10, 4);
                     // Example: column 6 = 85 lies halfway between 90 and 80, so ymax is the mean
                     // of yUpper and yLower.
                     ymax.Add(GetLinearInter(90, Convert.ToDouble(tp.LF.outDataDT.Rows[i][6].ToString()), 80, yUpper, yLower));
                 }
                 if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][6].ToString()) >= 70 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][6].ToString()) < 80)
                 {
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 0.55)
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 0.55)
                         yUpper = 10;
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) >= 0.55 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 1.0)
-                        yUpper = GetLinearInter(0.55, Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()), 1.0, 10, 4);
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 0.6)
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) >= 0.55 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 1.0)
+                        yUpper = GetLinearInter(0.55, Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()), 1.0, 10, 4);
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 0.6)
                         yLower = 15;
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) >= 0.6 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 1.0)
-                        yLower = GetLinearInter(0.6, Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()), 1.0, 15, 4);
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) >= 0.6 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 1.0)
+                        yLower = GetLinearInter(0.6, Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()), 1.0, 15, 4);
                     ymax.Add(GetLinearInter(80, Convert.ToDouble(tp.LF.outDataDT.Rows[i][6].ToString()), 70, yUpper, yLower));
                 }
                 if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][6].ToString()) >= 60 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][6].ToString()) < 70)
                 {
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 0.6)
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 0.6)
                         yUpper = 15;
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) >= 0.6 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 1.0)
-                        yUpper = GetLinearInter(0.6, Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()), 1.0, 15, 4);
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 0.65)
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) >= 0.6 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 1.0)
+                        yUpper = GetLinearInter(0.6, Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()), 1.0, 15, 4);
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 0.65)
                         yLower = 23;
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) >= 0.65 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 1.0)
-                        yLower = GetLinearInter(0.65, Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()), 1.0, 23, 4);
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) >= 0.65 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 1.0)
+                        yLower = GetLinearInter(0.65, Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()), 1.0, 23, 4);
                     ymax.Add(GetLinearInter(70, Convert.ToDouble(tp.LF.outDataDT.Rows[i][6].ToString()), 60, yUpper, yLower));
                 }
                 if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][6].ToString()) >= 50 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][6].ToString()) < 60)
                 {
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 0.65)
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 0.65)
                         yUpper = 23;
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) >= 0.65 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 1.0)
-                        yUpper = GetLinearInter(0.65, Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()), 1.0, 23, 4);
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 0.7)
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) >= 0.65 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 1.0)
+                        yUpper = GetLinearInter(0.65, Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()), 1.0, 23, 4);
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 0.7)
                         yLower = 34;
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) >= 0.7 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 1.0)
-                        yLower = GetLinearInter(0.7, Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()), 1.0, 34, 4);
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) >= 0.7 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 1.0)
+                        yLower = GetLinearInter(0.7, Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()), 1.0, 34, 4);
                     ymax.Add(GetLinearInter(60, Convert.ToDouble(tp.LF.outDataDT.Rows[i][6].ToString()), 50, yUpper, yLower));
                 }
                 if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][6].ToString()) >= 40 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][6].ToString()) < 50)
                 {
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 0.7)
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 0.7)
                         yUpper = 34;
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) >= 0.7 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 1.0)
-                        yUpper = GetLinearInter(0.7, Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()), 1.0, 34, 4);
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 0.8)
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) >= 0.7 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 1.0)
+                        yUpper = GetLinearInter(0.7, Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()), 1.0, 34, 4);
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 0.8)
                         yLower = 51;
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) >= 0.8 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 1.0)
-                        yLower = GetLinearInter(0.8, Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()), 1.0, 51, 4);
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) >= 0.8 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 1.0)
+                        yLower = GetLinearInter(0.8, Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()), 1.0, 51, 4);
                     ymax.Add(GetLinearInter(50, Convert.ToDouble(tp.LF.outDataDT.Rows[i][6].ToString()), 40, yUpper, yLower));
                 }
                 //q1c = 30%
                 if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][6].ToString()) < 40)
                 {
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 0.8)
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 0.8)
                         ymax.Add(51);
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) >= 0.8 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 1.0)
-                        ymax.Add(GetLinearInter(0.8, Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()), 1.0, 51, 4));
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) >= 0.8 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 1.0)
+                        ymax.Add(GetLinearInter(0.8, Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()), 1.0, 51, 4));
                 }
                 // Between 1.0 and 2.0 strain falls linearly from 4 to 0 for every band. Example: a
                 // factor of safety of 1.5 gives 2.
-                if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) >= 1.0 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) < 2.0)
-                    ymax.Add(GetLinearInter(1.0, Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()), 2.0, 4, 0));
-                if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) >= 2)
+                if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) >= 1.0 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) < 2.0)
+                    ymax.Add(GetLinearInter(1.0, Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()), 2.0, 4, 0));
+                if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc].ToString()) >= 2)
                     ymax.Add(0);
             }
         }

@@ -66,8 +66,10 @@ namespace dorvatra.models
                     IgeCharList.Add(ic);
                 }
                 // Sorts numerically through Convert.ToInt16, so "16" follows "5" rather than
-                // following string order. GetSoilType and AddNewRow rely on this order.
-                var orderedIgeChar = IgeCharList.OrderBy(IgeChar => Convert.ToInt16(IgeChar.Col_num));
+                // following string order, with "0" last as AddNewRow and AddEmptyRow place it, so
+                // that every IGE of the table has its characteristics at the same positions.
+                // GetSoilType and AddNewRow rely on this order.
+                var orderedIgeChar = IgeCharList.OrderBy(IgeChar => IgeChar.Col_num == "0").ThenBy(IgeChar => Convert.ToInt16(IgeChar.Col_num));
                 IgeCharList = new ObservableCollection<IgeChar>(orderedIgeChar);
                 // Save does not store NameGost25100, so it is rebuilt here on every load.
                 GetSoilType();

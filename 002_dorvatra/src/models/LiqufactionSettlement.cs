@@ -26,6 +26,8 @@ namespace dorvatra.models
         {
             double S = 0;
             TestPlace tp = App.prj.GetTestPlace(TpId);
+            // FS is column 9 for CPT and 8 for SPT (Liquifaction.fssNum).
+            int fsc = tp.LF.fssNum ?? 9;
 
             for (int i = 0; i < tp.Tests[0].layers.Count; i++)
             {
@@ -49,31 +51,29 @@ namespace dorvatra.models
                         F0 = Convert.ToDouble(tp.LF.outDataDT.Rows[i][3].ToString());
                         F35min = 0;
                     }
-                    double i_c = 1.859 * (1.1 - Math.Sqrt(F0 / 46));                            //Коэф. приведения к чистому песку            
+                    double i_c = 1.859 * Math.Pow(1.1 - Math.Sqrt(F0 / 46), 3);                            //Коэф. приведения к чистому песку            
                     double Result = 0;
 
                     // Strain is 0 at a factor of safety of 2 or more, the formula capped by i_c
                     // above F35min, and i_c at or below it.
-                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9]) >= 2.0)
+                    if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc]) >= 2.0)
                         Result = 0;
-                    else if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9]) < 2.0 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][9]) > F35min)
+                    else if (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc]) < 2.0 && Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc]) > F35min)
                     {
-                        Result = 0.035 * (2 - Convert.ToDouble(tp.LF.outDataDT.Rows[i][9])) * ((1 - F35min) / (Convert.ToDouble(tp.LF.outDataDT.Rows[i][9]) - F35min));
+                        Result = 0.035 * (2 - Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc])) * ((1 - F35min) / (Convert.ToDouble(tp.LF.outDataDT.Rows[i][fsc]) - F35min));
                         if (Result > i_c)
                             Result = i_c;
                     }
                     else
                         Result = i_c;
                     double efv = 1.5 * Math.Exp(-0.369 * Math.Sqrt(F0));
-                    // The volumetric strain factor uses 0.08 whenever strain exceeds 0.008, so it
-                    // is not continuous at that point.
-                    if (Result > 0.008)
+                    // Volumetric strain 1.5 exp(-0.369 sqrt(N1(60)cs)) min(0.08, gamma max).
+                    if (Result > 0.08)
                         efv *= 0.08;
                     else
                         efv *= Result;
 
-                    // Thickness times 100 scales the sum, so S is larger than efv * thickness by a
-                    // factor of 100.
+                    // Thickness in m times 100 gives the settlement in cm.
                     S += efv * tp.Tests[0].layers[i].thickness * 100;
                 }
             }

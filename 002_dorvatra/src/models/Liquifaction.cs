@@ -28,8 +28,9 @@ namespace dorvatra.models
         private static readonly string[] CRRMethodsSPT = { "CalcCRRNCEERSPT", "CalcCRRIdriss2004SPT", "CalcCRRNCEER75SPT" };
 
         /// <summary>
-        /// Value given to FS of layers that cannot liquefy (soil class other than 2); FS of 2 or
-        /// more means no strain in the horizontal move and settlement methods.
+        /// Value given to FS of layers that cannot liquefy (soil class other than 2, or not below
+        /// the groundwater table); FS of 2 or more means no strain in the horizontal move and
+        /// settlement methods.
         /// </summary>
         public const double NonLiquefiableFS = 2.0;
 
@@ -374,7 +375,11 @@ namespace dorvatra.models
             CalcMethods csrCm = FindMethod(CSRMethods[Index(CSRMethod, CSRMethods.Length)], "CSR");
             CalcMethods fsCm = FindMethod("CalcFS", "FS");
             CalcMethods qc1nCm = FindMethod("Calcqc1nCPT", "qc1n");
-            CalcMethods n160csCm = FindMethod("CalcN60csSPT", "N160cs");
+            // The fines correction of the CRR curve: Idriss-Boulanger (2004) for their curve,
+            // Idriss-Seed (Youd et al. 2001) otherwise.
+            CalcMethods n160csCm = CRRCm != null && CRRCm.method == "CalcCRRIdriss2004SPT"
+                ? FindMethod("CalcN60csIdriss2004SPT", "N160cs") : FindMethod("CalcN60csSPT", "N160cs");
+            double gwl = test.GetGwLevel();
 
             foreach (Layer l in test.layers)
             {
@@ -412,6 +417,9 @@ namespace dorvatra.models
                 else
                 {
                     ic = Get(data, "Ic");
+                    // Without a pore pressure reading qt equals qc (kPa).
+                    if (!data.ContainsKey("qt"))
+                        data["qt"] = Get(data, "qc") * 1000;
                     penetration = Run(l, qc1nCm, data);
                     data["qc1n"] = penetration;
                     // Relative density after Idriss-Boulanger (2008), Dr = 0.478 qc1N^0.264 - 1.063.
@@ -426,7 +434,11 @@ namespace dorvatra.models
 
                 double crr = CRRCm != null ? Run(l, CRRCm, data) : 0;
                 data["CRR"] = crr;
-                double fs = Run(l, fsCm, data, stclass == 2 ? (double?)null : NonLiquefiableFS);
+                // Only saturated sands liquefy: a layer whose bottom lies at or above the
+                // groundwater table, or any layer where no groundwater was met, keeps the FS
+                // of non-liquefiable soil.
+                bool saturated = gwl > 0 && l.depth > gwl;
+                double fs = Run(l, fsCm, data, stclass == 2 && saturated ? (double?)null : NonLiquefiableFS);
 
                 DataRow r = outDataDT.NewRow();
                 r[0] = l.id;

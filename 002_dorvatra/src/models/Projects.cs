@@ -846,7 +846,7 @@ namespace dorvatra.models
 
                         if (!ifstop)
                         {
-                            last_insert = query + ") " + values + ")";
+                            last_insert1 = query + ") " + values + ")";
                         }
                         else
                         {

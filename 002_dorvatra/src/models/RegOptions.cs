@@ -61,11 +61,10 @@ namespace dorvatra.models
                     ret = new RegOptionsET(etid, etnm);
                     regOptionsET.Add(ret);
                     lstetid = etid;
+                    lststid = 0;
                 }
 
-                // The soil group resets only when stid changes, so two elements sharing the same
-                // stid back to back would leave the second element's rows in the first element's
-                // group.
+                // A change of stid, or of the element, starts a new soil group.
                 if (lststid != stid)
                 { 
                     rst = new RegOptionsST(stid, stnm);

@@ -443,8 +443,7 @@ namespace dorvatra.models
 
         /// <summary>
         /// Durbin–Watson statistic over residuals in layer and row order. Rows of excluded layers
-        /// are skipped without resetting the previous residual. The denominator leaves out the last
-        /// residual.
+        /// are skipped without resetting the previous residual.
         /// </summary>
         public double d
         {
@@ -466,8 +465,8 @@ namespace dorvatra.models
                             if (!frst)
                             {
                                 sumDiff += Math.Pow(diff - prevDiff, 2);
-                                sumPrevDiff += Math.Pow(prevDiff, 2);
                             }
+                            sumPrevDiff += Math.Pow(diff, 2);
 
                             frst = false;
                             prevDiff = diff;

@@ -1433,7 +1433,7 @@ namespace dorvatra.models
             {
                 SafeRollback(tran);
                 SYSTEM_Logging.ErrorLog("StatProject.SaveDataFromDT: " + ex.Message);
-                System.Windows.MessageBox.Show(ex.Message);
+                ShowError(ex.Message);
             }
             finally
             {
@@ -1463,7 +1463,7 @@ namespace dorvatra.models
             {
                 SafeRollback(tran);
                 SYSTEM_Logging.ErrorLog("StatProject.SaveRows: " + ex.Message);
-                System.Windows.MessageBox.Show(ex.Message);
+                ShowError(ex.Message);
             }
             finally
             {
@@ -2587,6 +2587,15 @@ namespace dorvatra.models
         private static bool IsValue(double v)
         {
             return !double.IsNaN(v) && !double.IsInfinity(v);
+        }
+
+        /// <summary>
+        /// Shows an error to the user. Kept apart so that the methods calling it do not name a
+        /// WPF type themselves and still load where WPF does not run.
+        /// </summary>
+        private static void ShowError(string pmsg)
+        {
+            System.Windows.MessageBox.Show(pmsg);
         }
 
         private static string Txt(string pmnemo, string pdef)

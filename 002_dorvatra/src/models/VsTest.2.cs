@@ -27,7 +27,7 @@ namespace dorvatra.models
             // The id is taken from the database when the object is created, before anything is
             // saved, so each call to this constructor uses up one id.
             id = App.db.GetId("vstests", false, true); // id нового теста
-            link_tests = ptpid; // добавл€ем id испытани€, чтобы записать тест именно сюда
+            link_tests = Helper.getInt(App.db.GetOneIdP("select first 1 id from tests where link_testplaces = @p1", new object[] { ptpid })); // добавл€ем id испытани€, чтобы записать тест именно сюда
         }
 
         public void Select(int pid)
@@ -52,7 +52,7 @@ namespace dorvatra.models
         {
             List<VsTest> lti = new List<VsTest>(); // создаем лист типа VsTest
             ResultData dsr = new ResultData();
-            dsr = App.db.OpenSQLP("select * from VSTESTS where LINK_TESTS =  @p1", new string[] { pidTestPlace.ToString() }, false, true);
+            dsr = App.db.OpenSQLP("select * from VSTESTS where LINK_TESTS in (select id from tests where link_testplaces = @p1)", new string[] { pidTestPlace.ToString() }, false, true);
             // An empty test place always yields a list of one new, unsaved test, so callers never
             // get an empty list.
             if (dsr.Data.Rows.Count == 0) // если в результирующей таблице нет записей, то ...

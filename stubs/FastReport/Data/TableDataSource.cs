@@ -1,8 +1,8 @@
-// Stand-in for FastReport .NET (report designer/engine by Fast Reports Inc.), which is not served
-// here. It keeps the report's object tree as the program builds it; Prepare lays the objects out on
-// pages in a plain way (bands stacked top to bottom, data bands repeated per data row), Show puts the
-// pages as text into the preview control, Export writes them to PDF (pages drawn as pictures) or to
-// an .xlsx workbook (the texts, through ClosedXML), Print sends the drawn pages to a printer.
+// Plain stand-in for FastReport .NET (the report engine of Fast Reports Inc.), which is not served
+// here. The object model holds the report as the program builds it or loads it (.frx). Prepare,
+// Show, Print and the PDF and XLSX exports are plain: no FastReport layout or rendering, only the
+// report's texts (data fields filled in) page by page and line by line, shown in the preview as
+// text, printed and written to PDF as lines of text, and to .xlsx one line a row.
 using System.Data;
 
 namespace FastReport.Data

@@ -1,9 +1,10 @@
-// Stand-in for FastReport .NET (report designer/engine by Fast Reports Inc.), which is not served
-// here. It keeps the report's object tree as the program builds it; Prepare lays the objects out on
-// pages in a plain way (bands stacked top to bottom, data bands repeated per data row), Show puts the
-// pages as text into the preview control, Export writes them to PDF (pages drawn as pictures) or to
-// an .xlsx workbook (the texts, through ClosedXML), Print sends the drawn pages to a printer.
+// Plain stand-in for FastReport .NET (the report engine of Fast Reports Inc.), which is not served
+// here. The object model holds the report as the program builds it or loads it (.frx). Prepare,
+// Show, Print and the PDF and XLSX exports are plain: no FastReport layout or rendering, only the
+// report's texts (data fields filled in) page by page and line by line, shown in the preview as
+// text, printed and written to PDF as lines of text, and to .xlsx one line a row.
 using System.Collections.Generic;
+using System.Drawing;
 using System.Drawing.Imaging;
 using System.Globalization;
 using System.IO;
@@ -13,20 +14,20 @@ using System.Text;
 namespace FastReport.Engine
 {
     /// <summary>
-    /// Writes sheets as a PDF file: each sheet is drawn at twice its pixel size and stored as a JPEG
-    /// picture covering a page of the sheet's paper size.
+    /// Writes the pages as a PDF file: each page's lines of text are drawn on a white A4 picture
+    /// (see TextPageDrawer), stored as a JPEG covering the PDF page.
     /// </summary>
     internal static class PdfWriter
     {
-        private const float DrawScale = 2f;
+        private const float Dpi = 150f;
         private const long JpegQuality = 90L;
 
         public static void Write(IList<PreparedPage> pages, string fileName)
         {
             if (pages.Count == 0)
             {
-                // A PDF needs a page: an empty report gives one blank sheet.
-                pages = new List<PreparedPage> { new PreparedPage(new ReportPage()) };
+                // A PDF needs a page: an empty report gives one blank page.
+                pages = new List<PreparedPage> { new PreparedPage(false) };
             }
             var jpeg = ImageCodecInfo.GetImageEncoders().First(c => c.FormatID == ImageFormat.Jpeg.Guid);
             using (var file = new FileStream(fileName, FileMode.Create, FileAccess.Write))
@@ -35,7 +36,7 @@ namespace FastReport.Engine
                 WriteAscii(file, "%PDF-1.4\n");
                 file.Write(new byte[] { (byte)'%', 0xE2, 0xE3, 0xCF, 0xD3, (byte)'\n' }, 0, 6);
 
-                // Objects: 1 catalog, 2 page tree, then per sheet: page, contents, picture.
+                // Objects: 1 catalog, 2 page tree, then per page: page, contents, picture.
                 var kids = string.Join(" ", Enumerable.Range(0, pages.Count).Select(i => (3 + 3 * i) + " 0 R"));
                 BeginObject(file, offsets, 1);
                 WriteAscii(file, "<< /Type /Catalog /Pages 2 0 R >>\nendobj\n");
@@ -45,12 +46,13 @@ namespace FastReport.Engine
                 for (int i = 0; i < pages.Count; i++)
                 {
                     int pageId = 3 + 3 * i;
-                    float widthPt = pages[i].WidthMm / 25.4f * 72f;
-                    float heightPt = pages[i].HeightMm / 25.4f * 72f;
+                    var paper = TextPageDrawer.PaperSize(pages[i]);
+                    float widthPt = paper.Width / 100f * 72f;
+                    float heightPt = paper.Height / 100f * 72f;
                     byte[] picture;
                     int pixelWidth;
                     int pixelHeight;
-                    using (var bitmap = PageRenderer.Render(pages[i], DrawScale))
+                    using (var bitmap = Draw(pages[i], paper))
                     using (var stream = new MemoryStream())
                     using (var parameters = new EncoderParameters(1))
                     {
@@ -87,6 +89,22 @@ namespace FastReport.Engine
                 table.Append("trailer\n<< /Size ").Append(offsets.Count + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
                 WriteAscii(file, table.ToString());
             }
+        }
+
+        /// <summary>
+        /// The page as a white picture at Dpi, its text inside margins of half an inch.
+        /// </summary>
+        private static Bitmap Draw(PreparedPage page, Size paper)
+        {
+            var bitmap = new Bitmap((int)(paper.Width * Dpi / 100f), (int)(paper.Height * Dpi / 100f), PixelFormat.Format24bppRgb);
+            bitmap.SetResolution(Dpi, Dpi);
+            using (var g = Graphics.FromImage(bitmap))
+            {
+                g.Clear(Color.White);
+                float margin = Dpi / 2;
+                TextPageDrawer.Draw(g, page, new RectangleF(margin, margin, bitmap.Width - 2 * margin, bitmap.Height - 2 * margin));
+            }
+            return bitmap;
         }
 
         /// <summary>

@@ -1,60 +1,25 @@
-// Stand-in for FastReport .NET (report designer/engine by Fast Reports Inc.), which is not served
-// here. It keeps the report's object tree as the program builds it; Prepare lays the objects out on
-// pages in a plain way (bands stacked top to bottom, data bands repeated per data row), Show puts the
-// pages as text into the preview control, Export writes them to PDF (pages drawn as pictures) or to
-// an .xlsx workbook (the texts, through ClosedXML), Print sends the drawn pages to a printer.
+// Plain stand-in for FastReport .NET (the report engine of Fast Reports Inc.), which is not served
+// here. The object model holds the report as the program builds it or loads it (.frx). Prepare,
+// Show, Print and the PDF and XLSX exports are plain: no FastReport layout or rendering, only the
+// report's texts (data fields filled in) page by page and line by line, shown in the preview as
+// text, printed and written to PDF as lines of text, and to .xlsx one line a row.
 using System.Collections.Generic;
-using System.Drawing;
 
 namespace FastReport.Engine
 {
     /// <summary>
-    /// One printed sheet of a prepared report.
+    /// The texts of one design page: lines top to bottom, each line its cells left to right (a
+    /// text object is a line of one cell, a table row a line of its cells).
     /// </summary>
     internal class PreparedPage
     {
-        /// <summary>
-        /// Pixels (at 96 dpi) per millimetre.
-        /// </summary>
-        public const float PixelsPerMm = 96f / 25.4f;
-
-        public PreparedPage(ReportPage design)
+        public PreparedPage(bool landscape)
         {
-            Landscape = design.Landscape;
-            float widthMm = Landscape ? ReportPage.PaperHeightMm : ReportPage.PaperWidthMm;
-            float heightMm = Landscape ? ReportPage.PaperWidthMm : ReportPage.PaperHeightMm;
-            WidthMm = widthMm;
-            HeightMm = heightMm;
-            ContentArea = new RectangleF(
-                design.LeftMargin * PixelsPerMm,
-                design.TopMargin * PixelsPerMm,
-                (widthMm - design.LeftMargin - design.RightMargin) * PixelsPerMm,
-                (heightMm - design.TopMargin - design.BottomMargin) * PixelsPerMm);
-            if (design.Border.Lines != BorderLines.None)
-            {
-                Objects.Add(new PreparedObject { Kind = PreparedKind.Frame, Bounds = ContentArea, Border = design.Border });
-            }
+            Landscape = landscape;
         }
 
         public bool Landscape { get; }
 
-        public float WidthMm { get; }
-
-        public float HeightMm { get; }
-
-        /// <summary>
-        /// The sheet's size in pixels.
-        /// </summary>
-        public SizeF Size
-        {
-            get { return new SizeF(WidthMm * PixelsPerMm, HeightMm * PixelsPerMm); }
-        }
-
-        /// <summary>
-        /// The area inside the margins, in pixels.
-        /// </summary>
-        public RectangleF ContentArea { get; }
-
-        public List<PreparedObject> Objects { get; } = new List<PreparedObject>();
+        public List<string[]> Lines { get; } = new List<string[]>();
     }
 }

@@ -1,8 +1,8 @@
-// Stand-in for FastReport .NET (report designer/engine by Fast Reports Inc.), which is not served
-// here. It keeps the report's object tree as the program builds it; Prepare lays the objects out on
-// pages in a plain way (bands stacked top to bottom, data bands repeated per data row), Show puts the
-// pages as text into the preview control, Export writes them to PDF (pages drawn as pictures) or to
-// an .xlsx workbook (the texts, through ClosedXML), Print sends the drawn pages to a printer.
+// Plain stand-in for FastReport .NET (the report engine of Fast Reports Inc.), which is not served
+// here. The object model holds the report as the program builds it or loads it (.frx). Prepare,
+// Show, Print and the PDF and XLSX exports are plain: no FastReport layout or rendering, only the
+// report's texts (data fields filled in) page by page and line by line, shown in the preview as
+// text, printed and written to PDF as lines of text, and to .xlsx one line a row.
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Printing;
@@ -11,13 +11,11 @@ using System.Windows.Forms;
 namespace FastReport.Engine
 {
     /// <summary>
-    /// Prints sheets: asks for the printer, then prints each sheet as drawn by PageRenderer, upright
-    /// or across as the sheet is.
+    /// Prints the pages' texts: asks for the printer, then prints each page as lines of text,
+    /// upright or across as the page is.
     /// </summary>
     internal static class ReportPrinter
     {
-        private const float DrawScale = 2f;
-
         public static void Print(IList<PreparedPage> pages)
         {
             if (pages.Count == 0)
@@ -37,14 +35,7 @@ namespace FastReport.Engine
                 document.QueryPageSettings += (sender, e) => e.PageSettings.Landscape = pages[index].Landscape;
                 document.PrintPage += (sender, e) =>
                 {
-                    var page = pages[index];
-                    using (var bitmap = PageRenderer.Render(page, DrawScale))
-                    {
-                        // Page units are hundredths of an inch, counted from the printable area.
-                        var size = page.Size;
-                        e.Graphics.DrawImage(bitmap, new RectangleF(-e.PageSettings.HardMarginX, -e.PageSettings.HardMarginY,
-                            size.Width / 96f * 100f, size.Height / 96f * 100f));
-                    }
+                    TextPageDrawer.Draw(e.Graphics, pages[index], e.MarginBounds);
                     index++;
                     e.HasMorePages = index < pages.Count;
                 };

@@ -1,8 +1,8 @@
-// Stand-in for FastReport .NET (report designer/engine by Fast Reports Inc.), which is not served
-// here. It keeps the report's object tree as the program builds it; Prepare lays the objects out on
-// pages in a plain way (bands stacked top to bottom, data bands repeated per data row), Show puts the
-// pages as text into the preview control, Export writes them to PDF (pages drawn as pictures) or to
-// an .xlsx workbook (the texts, through ClosedXML), Print sends the drawn pages to a printer.
+// Plain stand-in for FastReport .NET (the report engine of Fast Reports Inc.), which is not served
+// here. The object model holds the report as the program builds it or loads it (.frx). Prepare,
+// Show, Print and the PDF and XLSX exports are plain: no FastReport layout or rendering, only the
+// report's texts (data fields filled in) page by page and line by line, shown in the preview as
+// text, printed and written to PDF as lines of text, and to .xlsx one line a row.
 using System.Drawing;
 using System.Windows.Forms;
 using FastReport.Engine;
@@ -10,7 +10,7 @@ using FastReport.Engine;
 namespace FastReport.Preview
 {
     /// <summary>
-    /// Shows a prepared report as text: sheet by sheet, one line per row of objects.
+    /// Shows a prepared report as text: page by page, line by line.
     /// </summary>
     public class PreviewControl : UserControl
     {
@@ -34,7 +34,7 @@ namespace FastReport.Preview
         }
 
         /// <summary>
-        /// The report shown; setting it shows its prepared sheets (nothing before Prepare).
+        /// The report shown; setting it shows its prepared pages (nothing before Prepare).
         /// </summary>
         public Report Report
         {
@@ -42,7 +42,7 @@ namespace FastReport.Preview
             set
             {
                 report = value;
-                text.Text = report?.PreparedPages == null ? "" : TextLayout.ToText(report.PreparedPages);
+                text.Text = report?.PreparedPages == null ? "" : ReportEngine.ToText(report.PreparedPages);
                 text.Select(0, 0);
             }
         }
