@@ -58,42 +58,7 @@ namespace dorvatra.tests
                 Exec("update or insert into rmm_eqtypes_calcmethods (id, link_eqtypes, link_calcmethods) values (@p1, 1, @p1)", new object[] { m[0] });
                 Exec("update or insert into rmm_stc_calcmethods (id, link_soiltypeclasses, link_calcmethods) values (@p1, @p2, @p1)", new object[] { m[0], m[2] });
             }
-            // The lists and tables of App.LoadReferenceData that these calculations read (the
-            // method as a whole names WPF colours and can't run under Mono).
-            App.soiltypes = new SoilTypesList();
-            App.STCList = new SoilTypeClasses();
-            App.ParamtypeList = new Paramtypes();
-            App.ChartypeList = new Chartypes();
-            App.ParamTypes = new Dictionary<string, int>();
-            App.ParamTypes2 = new Dictionary<int, string>();
-            foreach (DataRow dr in App.db.OpenSQLP("select id, nm from paramtypes", null).Data.Rows)
-            {
-                App.ParamTypes[dr["nm"].ToString()] = Convert.ToInt32(dr["id"]);
-                App.ParamTypes2[Convert.ToInt32(dr["id"])] = dr["nm"].ToString();
-            }
-            App.CharTypes = new Dictionary<string, int>();
-            App.CharTypes2 = new Dictionary<int, string>();
-            foreach (DataRow dr in App.db.OpenSQLP("select id, nm from chartypes", null).Data.Rows)
-            {
-                App.CharTypes[dr["nm"].ToString()] = Convert.ToInt32(dr["id"]);
-                App.CharTypes2[Convert.ToInt32(dr["id"])] = dr["nm"].ToString();
-            }
-            App.update_eqtypes();
-            App.CSSettings = new CalcSettlementsList();
-            App.Foundationtypes = new Dictionary<int, double>();
-            foreach (DataRow dr in App.db.OpenSQLP("select id, def_tens_ratio from foundationtypes", null).Data.Rows)
-                App.Foundationtypes[Convert.ToInt32(dr["id"])] = DBUtil.Helper.getDbl(dr["def_tens_ratio"]);
-            App.T58 = new TableT58();
-            App.TableSoilResistSP22T54 = new TableSoilResistSP22T54();
-            App.TableSoilResistanceSP22T55 = new TableSoilResistanceSP22T55();
-            App.TablePileSP24T716 = new TablePileSP24T716();
-            App.TablePileSP2472Lab = new TablePileSP2472Lab();
-            App.TablePileSP2473Lab = new TablePileSP2473Lab();
-            App.TablePileSP2477Lab = new TablePileSP2477Lab();
-            App.TablePileSP24710Lab = new TablePileSP24710Lab();
-            App.TableShallowSP22 = new TableShallowSP22();
-            App.TableShallowTerzaghi = new TableShallowTerzaghi();
-            App.TableShallowMeyerhof = new TableShallowMeyerhof();
+            App.LoadReferenceData();
             App.PileReportData = new PileReportData();
             equipment = App.db.GetId("equipment");
             Exec("insert into equipment (id, nm, link_testtypes, link_equiptypes) values (@p1, 'CPT', 1, 1)", new object[] { equipment });

@@ -34,28 +34,8 @@ namespace dorvatra.tests
                 return;
             Exec("insert into soiltypes (id, mnemo, color, link_testtypes, num, link_soiltypeclasses) select 3, 'ST_CLAY', '255|70|130|180', 1, 3, 1 from rdb$database where not exists (select 1 from soiltypes where id = 3)");
             Exec("insert into soiltypes (id, mnemo, color, link_testtypes, num, link_soiltypeclasses) select 6, 'ST_SAND', '255|240|230|140', 1, 6, 2 from rdb$database where not exists (select 1 from soiltypes where id = 6)");
-            // The lists of App.LoadReferenceData that the layers and the calculation read (the
-            // method as a whole names WPF colours and can't run under Mono).
-            App.soiltypes = new SoilTypesList();
-            App.STCList = new SoilTypeClasses();
-            App.ParamtypeList = new Paramtypes();
-            App.ChartypeList = new Chartypes();
-            App.ParamTypes = new Dictionary<string, int>();
-            App.ParamTypes2 = new Dictionary<int, string>();
-            foreach (DataRow dr in App.db.OpenSQLP("select id, nm from paramtypes", null).Data.Rows)
-            {
-                App.ParamTypes[dr["nm"].ToString()] = Convert.ToInt32(dr["id"]);
-                App.ParamTypes2[Convert.ToInt32(dr["id"])] = dr["nm"].ToString();
-            }
-            App.CharTypes = new Dictionary<string, int>();
-            App.CharTypes2 = new Dictionary<int, string>();
-            foreach (DataRow dr in App.db.OpenSQLP("select id, nm from chartypes", null).Data.Rows)
-            {
-                App.CharTypes[dr["nm"].ToString()] = Convert.ToInt32(dr["id"]);
-                App.CharTypes2[Convert.ToInt32(dr["id"])] = dr["nm"].ToString();
-            }
-            App.update_eqtypes();
-            App.TableTokimatsu = new TableTokimatsu();
+            // The lists that the layers and the calculation read, with the rows above.
+            App.LoadReferenceData();
             cptEq = App.db.GetId("equipment");
             Exec("insert into equipment (id, nm, link_testtypes, link_equiptypes) values (@p1, 'CPT', 1, 1)", new object[] { cptEq });
             sptEq = App.db.GetId("equipment");

@@ -306,14 +306,6 @@ namespace dorvatra.tests
                 TestPlace b = NewCpt(bld, "2", 4, 0, 2, 4, 6);
                 TestPlace c = NewCpt(bld, "3", 0, 3, 1, 2, 4);
                 Assert.Equal(3, a.testdepth);
-                // App.LoadReferenceData (a WPF colour inside) doesn't run under Mono; the layers
-                // look qc up in its parameter names.
-                if (App.ParamTypes == null)
-                {
-                    App.ParamTypes = new Dictionary<string, int>();
-                    foreach (DataRow dr in App.db.OpenSQLP("select id, nm from paramtypes").Data.Rows)
-                        App.ParamTypes[dr["nm"].ToString()] = Helper.getInt(dr["id"]);
-                }
                 OpenProject(prj, LoadedBuilding(bld, a, b, c));
 
                 Type otd = typeof(App).Assembly.GetType("dorvatra.computing.OptimalTestDistance");

@@ -21,19 +21,11 @@ namespace dorvatra.tests
         private static readonly double[] Y = { 13.6, 19.0, 10.2, 21.5, 27.2, 16.7, 24.2, 33.15, 29.8, 23.95, 30.15, 30.25, 26.25, 31.2, 35.55 };
 
         /// <summary>
-        /// The database and the reference lists the statistics read (App.LoadReferenceData, which
-        /// names a WPF type and cannot run under Mono, loads them at the start).
+        /// The database, with the reference lists the statistics read.
         /// </summary>
         private static void Open()
         {
             TestDb.Open();
-            App.soiltypes = App.soiltypes ?? new SoilTypesList();
-            App.STCList = App.STCList ?? new SoilTypeClasses();
-            App.ChartypeList = App.ChartypeList ?? new Chartypes();
-            App.ParamtypeList = App.ParamtypeList ?? new Paramtypes();
-            App.fTable = App.fTable ?? new FTable();
-            App.dwTable = App.dwTable ?? new DWTable();
-            App.TableGostSoiltypes = App.TableGostSoiltypes ?? new TableGostSoiltypes();
         }
 
         /// <summary>

@@ -488,40 +488,12 @@ namespace dorvatra.tests
         }
 
         /// <summary>
-        /// The lists and tables of App.LoadReferenceData that the import and the processing read
-        /// (the method as a whole names WPF colours and can't run under Mono).
+        /// The lists and tables that the import and the processing read, loaded anew.
         /// </summary>
         private static void Reference()
         {
             TestDb.Open();
-            App.soiltypes = new SoilTypesList();
-            App.STCList = new SoilTypeClasses();
-            App.ParamtypeList = new Paramtypes();
-            App.ChartypeList = new Chartypes();
-            App.ParamTypes = new Dictionary<string, int>();
-            App.ParamTypes2 = new Dictionary<int, string>();
-            foreach (DataRow dr in App.db.OpenSQLP("select id, nm from paramtypes", null).Data.Rows)
-            {
-                App.ParamTypes[dr["nm"].ToString()] = Convert.ToInt32(dr["id"]);
-                App.ParamTypes2[Convert.ToInt32(dr["id"])] = dr["nm"].ToString();
-            }
-            App.CharTypes = new Dictionary<string, int>();
-            App.CharTypes2 = new Dictionary<int, string>();
-            foreach (DataRow dr in App.db.OpenSQLP("select id, nm from chartypes", null).Data.Rows)
-            {
-                App.CharTypes[dr["nm"].ToString()] = Convert.ToInt32(dr["id"]);
-                App.CharTypes2[Convert.ToInt32(dr["id"])] = dr["nm"].ToString();
-            }
-            App.units = new Units();
-            App.UnitList = App.units.items;
-            App.update_eqtypes();
-            App.regOptions = new RegOptions();
-            App.I2 = new TableI2();
-            App.I3 = new TableI3();
-            App.I4 = new TableI4();
-            App.I5 = new TableI5();
-            App.I7 = new TableI7();
-            App.Ch = new TableChTehHoulsby();
+            App.LoadReferenceData();
             App.MinLayerThickness = 0;
         }
     }
