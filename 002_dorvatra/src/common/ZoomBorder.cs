@@ -88,6 +88,8 @@ namespace dorvatra.common
                 // The horizontal ruler starts at x * RasterRes * Divider, rounded to a multiple of
                 // 10. For example, x 123 with both factors 1 gives 120. The vertical ruler counts
                 // from the canvas bottom: with CanvHeight 1000 and y 200 it starts at 800.
+                App.mainWnd.HorRuler.Zoom = st.ScaleX;
+                App.mainWnd.VertRuler.Zoom = st.ScaleY;
                 App.mainWnd.HorRuler.StartValue = System.Math.Round((-tt.X / st.ScaleX * App.RasterRes * App.mainWnd.HorRuler.Divider / 10)) * 10;
                 App.mainWnd.VertRuler.StartValue = System.Math.Round(((App.CanvHeight + tt.Y / st.ScaleY) * App.RasterRes * App.mainWnd.VertRuler.Divider / 10)) * 10;
             }
