@@ -25,11 +25,6 @@ namespace dorvatra.tests
         private const double Gamma = 19;
         private static int equipment;
 
-        private static void Exec(string sql, params object[] p)
-        {
-            Assert.False(App.db.ExecSQLP(sql, p, true, false).bError, sql);
-        }
-
         /// <summary>
         /// Reference rows of other areas that the layers need (CPT soil types 3 clay and 6 sand,
         /// the characteristic type 11 of E that the settlement asks for), added where
@@ -40,9 +35,9 @@ namespace dorvatra.tests
             TestDb.Open();
             if (equipment != 0)
                 return;
-            Exec("insert into soiltypes (id, mnemo, color, link_testtypes, num, link_soiltypeclasses) select 3, 'ST_CLAY', '255|70|130|180', 1, 3, 1 from rdb$database where not exists (select 1 from soiltypes where id = 3)");
-            Exec("insert into soiltypes (id, mnemo, color, link_testtypes, num, link_soiltypeclasses) select 6, 'ST_SAND', '255|240|230|140', 1, 6, 2 from rdb$database where not exists (select 1 from soiltypes where id = 6)");
-            Exec("insert into chartypes (id, nm, mnemo) select 11, 'E', 'CHR_E' from rdb$database where not exists (select 1 from chartypes where id = 11)");
+            TestDb.Exec("insert into soiltypes (id, mnemo, color, link_testtypes, num, link_soiltypeclasses) select 3, 'ST_CLAY', '255|70|130|180', 1, 3, 1 from rdb$database where not exists (select 1 from soiltypes where id = 3)");
+            TestDb.Exec("insert into soiltypes (id, mnemo, color, link_testtypes, num, link_soiltypeclasses) select 6, 'ST_SAND', '255|240|230|140', 1, 6, 2 from rdb$database where not exists (select 1 from soiltypes where id = 6)");
+            TestDb.Exec("insert into chartypes (id, nm, mnemo) select 11, 'E', 'CHR_E' from rdb$database where not exists (select 1 from chartypes where id = 11)");
             // id, characteristic, soil class, equation
             object[][] methods =
             {
@@ -53,15 +48,15 @@ namespace dorvatra.tests
             };
             foreach (object[] m in methods)
             {
-                Exec("update or insert into calcmethods (id, mnemo, method, equation, link_chartypes, isdefault, calcorder) values (@p1, @p2, '', @p3, @p4, 1, 0)",
+                TestDb.Exec("update or insert into calcmethods (id, mnemo, method, equation, link_chartypes, isdefault, calcorder) values (@p1, @p2, '', @p3, @p4, 1, 0)",
                     new object[] { m[0], "TST_CM" + m[0], m[3], m[1] });
-                Exec("update or insert into rmm_eqtypes_calcmethods (id, link_eqtypes, link_calcmethods) values (@p1, 1, @p1)", new object[] { m[0] });
-                Exec("update or insert into rmm_stc_calcmethods (id, link_soiltypeclasses, link_calcmethods) values (@p1, @p2, @p1)", new object[] { m[0], m[2] });
+                TestDb.Exec("update or insert into rmm_eqtypes_calcmethods (id, link_eqtypes, link_calcmethods) values (@p1, 1, @p1)", new object[] { m[0] });
+                TestDb.Exec("update or insert into rmm_stc_calcmethods (id, link_soiltypeclasses, link_calcmethods) values (@p1, @p2, @p1)", new object[] { m[0], m[2] });
             }
             App.LoadReferenceData();
             App.PileReportData = new PileReportData();
             equipment = App.db.GetId("equipment");
-            Exec("insert into equipment (id, nm, link_testtypes, link_equiptypes) values (@p1, 'CPT', 1, 1)", new object[] { equipment });
+            TestDb.Exec("insert into equipment (id, nm, link_testtypes, link_equiptypes) values (@p1, 'CPT', 1, 1)", new object[] { equipment });
         }
 
         /// <summary>
@@ -123,14 +118,14 @@ namespace dorvatra.tests
             TestPlace tp = new TestPlace { nm = nm, x = x, y = y, z = 100, link_buildings = bld, infinalrep = "1" };
             tp.Create();
             int test = App.db.GetId("tests");
-            Exec("insert into tests (id, link_testplaces, link_testtypes, link_equipment) values (@p1, @p2, 1, @p3)", new object[] { test, tp.id, equipment });
+            TestDb.Exec("insert into tests (id, link_testplaces, link_testtypes, link_equipment) values (@p1, @p2, 1, @p3)", new object[] { test, tp.id, equipment });
             for (int d = 1; d <= depth; d++)
             {
                 bool clay = d <= clayTo;
                 int layer = App.db.GetId("layers");
-                Exec("insert into layers (id, link_tests, depth, link_soiltypes, num) values (@p1, @p2, @p3, @p4, @p5)", new object[] { layer, test, (double)d, clay ? 3 : 6, d });
+                TestDb.Exec("insert into layers (id, link_tests, depth, link_soiltypes, num) values (@p1, @p2, @p3, @p4, @p5)", new object[] { layer, test, (double)d, clay ? 3 : 6, d });
                 foreach (KeyValuePair<string, double> p in new Dictionary<string, double> { { "qc", clay ? 1.5 : 10 }, { "fs", clay ? 40 : 80 }, { "Gamma", Gamma }, { "SigmaV2", Gamma * d } })
-                    Exec("insert into testparams (id, link_layers, link_paramtypes, val) values (@p1, @p2, @p3, @p4)", new object[] { App.db.GetId("testparams"), layer, App.ParamTypes[p.Key], p.Value });
+                    TestDb.Exec("insert into testparams (id, link_layers, link_paramtypes, val) values (@p1, @p2, @p3, @p4)", new object[] { App.db.GetId("testparams"), layer, App.ParamTypes[p.Key], p.Value });
             }
             tp.Select(tp.id);
             foreach (int cm in new[] { 9101, 9103, 9105, 9107, 9108 })
@@ -193,7 +188,7 @@ namespace dorvatra.tests
             NewTestPlace(bld, "Т-1", 1, 3, 3, 20);
             NewTestPlace(bld, "Т-2", 11, 3, 3, 20);
             int excluded = NewTestPlace(bld, "Т-3", 6, 3, 3, 20);
-            Exec("update testplaces set infinalrep = '0' where id = @p1", new object[] { excluded });
+            TestDb.Exec("update testplaces set infinalrep = '0' where id = @p1", new object[] { excluded });
             Building b = ReadBuilding(bld);
             Assert.Equal(0, b.GetKShepard(6, 3, 2));
             // The method of the list (CalcSettlements itself ends with the colour bands of the

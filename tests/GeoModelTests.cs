@@ -24,11 +24,6 @@ namespace dorvatra.tests
     {
         private static int equipment;
 
-        private static void Exec(string sql, params object[] p)
-        {
-            Assert.False(App.db.ExecSQLP(sql, p, true, false).bError, sql);
-        }
-
         /// <summary>
         /// CPT soil types 3 (clay) and 6 (sand), the reference lists that reading a test needs,
         /// and a CPT.
@@ -38,11 +33,11 @@ namespace dorvatra.tests
             TestDb.Open();
             if (equipment != 0)
                 return;
-            Exec("insert into soiltypes (id, mnemo, color, link_testtypes, num, link_soiltypeclasses) select 3, 'ST_CLAY', '255|70|130|180', 1, 3, 1 from rdb$database where not exists (select 1 from soiltypes where id = 3)");
-            Exec("insert into soiltypes (id, mnemo, color, link_testtypes, num, link_soiltypeclasses) select 6, 'ST_SAND', '255|240|230|140', 1, 6, 2 from rdb$database where not exists (select 1 from soiltypes where id = 6)");
+            TestDb.Exec("insert into soiltypes (id, mnemo, color, link_testtypes, num, link_soiltypeclasses) select 3, 'ST_CLAY', '255|70|130|180', 1, 3, 1 from rdb$database where not exists (select 1 from soiltypes where id = 3)");
+            TestDb.Exec("insert into soiltypes (id, mnemo, color, link_testtypes, num, link_soiltypeclasses) select 6, 'ST_SAND', '255|240|230|140', 1, 6, 2 from rdb$database where not exists (select 1 from soiltypes where id = 6)");
             App.LoadReferenceData();
             equipment = App.db.GetId("equipment");
-            Exec("insert into equipment (id, nm, link_testtypes, link_equiptypes) values (@p1, 'CPT', 1, 1)", new object[] { equipment });
+            TestDb.Exec("insert into equipment (id, nm, link_testtypes, link_equiptypes) values (@p1, 'CPT', 1, 1)", new object[] { equipment });
         }
 
         /// <summary>
@@ -72,13 +67,13 @@ namespace dorvatra.tests
             TestPlace tp = new TestPlace { nm = nm, x = x, y = y, z = 100, link_buildings = b.id, infinalrep = "1" };
             tp.Create();
             int test = App.db.GetId("tests");
-            Exec("insert into tests (id, link_testplaces, link_testtypes, link_equipment) values (@p1, @p2, 1, @p3)", new object[] { test, tp.id, equipment });
+            TestDb.Exec("insert into tests (id, link_testplaces, link_testtypes, link_equipment) values (@p1, @p2, 1, @p3)", new object[] { test, tp.id, equipment });
             int num = 1;
             foreach (double d in depths)
             {
                 int layer = App.db.GetId("layers");
-                Exec("insert into layers (id, link_tests, depth, link_soiltypes, num) values (@p1, @p2, @p3, @p4, @p5)", new object[] { layer, test, d, qc(d) < 5 ? 3 : 6, num++ });
-                Exec("insert into testparams (id, link_layers, link_paramtypes, val) values (@p1, @p2, @p3, @p4)", new object[] { App.db.GetId("testparams"), layer, App.ParamTypes["qc"], qc(d) });
+                TestDb.Exec("insert into layers (id, link_tests, depth, link_soiltypes, num) values (@p1, @p2, @p3, @p4, @p5)", new object[] { layer, test, d, qc(d) < 5 ? 3 : 6, num++ });
+                TestDb.Exec("insert into testparams (id, link_layers, link_paramtypes, val) values (@p1, @p2, @p3, @p4)", new object[] { App.db.GetId("testparams"), layer, App.ParamTypes["qc"], qc(d) });
             }
             TestPlace read = new TestPlace();
             read.Select(tp.id);

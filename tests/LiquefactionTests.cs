@@ -21,25 +21,19 @@ namespace dorvatra.tests
     {
         private static int cptEq, sptEq;
 
-        private static void Exec(string sql, params object[] p)
-        {
-            DBUtil.ResultQuery r = App.db.ExecSQLP(sql, p, true, false);
-            Assert.False(r.bError, sql + " " + r.ErrorText);
-        }
-
         private static void Reference()
         {
             TestDb.Open();
             if (cptEq != 0)
                 return;
-            Exec("insert into soiltypes (id, mnemo, color, link_testtypes, num, link_soiltypeclasses) select 3, 'ST_CLAY', '255|70|130|180', 1, 3, 1 from rdb$database where not exists (select 1 from soiltypes where id = 3)");
-            Exec("insert into soiltypes (id, mnemo, color, link_testtypes, num, link_soiltypeclasses) select 6, 'ST_SAND', '255|240|230|140', 1, 6, 2 from rdb$database where not exists (select 1 from soiltypes where id = 6)");
+            TestDb.Exec("insert into soiltypes (id, mnemo, color, link_testtypes, num, link_soiltypeclasses) select 3, 'ST_CLAY', '255|70|130|180', 1, 3, 1 from rdb$database where not exists (select 1 from soiltypes where id = 3)");
+            TestDb.Exec("insert into soiltypes (id, mnemo, color, link_testtypes, num, link_soiltypeclasses) select 6, 'ST_SAND', '255|240|230|140', 1, 6, 2 from rdb$database where not exists (select 1 from soiltypes where id = 6)");
             // The lists that the layers and the calculation read, with the rows above.
             App.LoadReferenceData();
             cptEq = App.db.GetId("equipment");
-            Exec("insert into equipment (id, nm, link_testtypes, link_equiptypes) values (@p1, 'CPT', 1, 1)", new object[] { cptEq });
+            TestDb.Exec("insert into equipment (id, nm, link_testtypes, link_equiptypes) values (@p1, 'CPT', 1, 1)", new object[] { cptEq });
             sptEq = App.db.GetId("equipment");
-            Exec("insert into equipment (id, nm, link_testtypes, link_equiptypes) values (@p1, 'SPT', 2, 5)", new object[] { sptEq });
+            TestDb.Exec("insert into equipment (id, nm, link_testtypes, link_equiptypes) values (@p1, 'SPT', 2, 5)", new object[] { sptEq });
         }
 
         /// <summary>
@@ -60,19 +54,19 @@ namespace dorvatra.tests
             TestPlace tp = new TestPlace { nm = "T-1", link_buildings = b.id, infinalrep = "1" };
             tp.Create();
             int test = App.db.GetId("tests");
-            Exec("insert into tests (id, link_testplaces, link_testtypes, link_equipment) values (@p1, @p2, @p3, @p4)", new object[] { test, tp.id, testtype, eq });
-            Exec("insert into groundwaters (id, link_testplaces, initdepth, finaldepth, num) values (@p1, @p2, @p3, @p3, 1)", new object[] { App.db.GetId("groundwaters"), tp.id, gwl });
+            TestDb.Exec("insert into tests (id, link_testplaces, link_testtypes, link_equipment) values (@p1, @p2, @p3, @p4)", new object[] { test, tp.id, testtype, eq });
+            TestDb.Exec("insert into groundwaters (id, link_testplaces, initdepth, finaldepth, num) values (@p1, @p2, @p3, @p3, 1)", new object[] { App.db.GetId("groundwaters"), tp.id, gwl });
             for (int i = 0; i < layers.Length; i++)
             {
                 double d = i + 1;
                 int layer = App.db.GetId("layers");
-                Exec("insert into layers (id, link_tests, depth, link_soiltypes, num) values (@p1, @p2, @p3, @p4, @p5)", new object[] { layer, test, d, layers[i][0], i + 1 });
+                TestDb.Exec("insert into layers (id, link_tests, depth, link_soiltypes, num) values (@p1, @p2, @p3, @p4, @p5)", new object[] { layer, test, d, layers[i][0], i + 1 });
                 double u0 = Math.Max(0, d - gwl) * 10;
                 var p = new Dictionary<string, double> { { "Gamma", 18 }, { "SigmaV", 18 * d }, { "u0", u0 }, { "SigmaV2", 18 * d - u0 } };
                 for (int k = 1; k < layers[i].Length; k += 2)
                     p[(string)layers[i][k]] = Convert.ToDouble(layers[i][k + 1]);
                 foreach (KeyValuePair<string, double> v in p)
-                    Exec("insert into testparams (id, link_layers, link_paramtypes, val) values (@p1, @p2, @p3, @p4)", new object[] { App.db.GetId("testparams"), layer, App.ParamTypes[v.Key], v.Value });
+                    TestDb.Exec("insert into testparams (id, link_layers, link_paramtypes, val) values (@p1, @p2, @p3, @p4)", new object[] { App.db.GetId("testparams"), layer, App.ParamTypes[v.Key], v.Value });
             }
             b.Select(b.id);
             b.TestPlaces = new ObservableCollection<TestPlace>();

@@ -35,6 +35,15 @@ namespace dorvatra.tests
             }
         }
 
+        /// <summary>
+        /// Runs a statement of a test's own data, failing the test when the statement fails.
+        /// </summary>
+        public static void Exec(string sql, params object[] p)
+        {
+            ResultQuery r = Open().ExecSQLP(sql, p, true, false);
+            Assert.False(r.bError, sql + " " + r.ErrorText);
+        }
+
         public static int NewProject(string nm)
         {
             int id = Open().GetId("projects");

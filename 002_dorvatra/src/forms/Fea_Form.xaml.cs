@@ -336,18 +336,15 @@ namespace dorvatra.forms
             if (e.RightButton != MouseButtonState.Pressed || !Is3D)
                 return;
             Point p = e.GetPosition(ViewGrid);
-            Vector d = p - _LastMouse;
+            Fea_Form.TurnCamera(VM, p - _LastMouse);
             _LastMouse = p;
-            VM.CamXAngle = VM.CamXAngle - d.X * 0.01;
-            VM.CamYAngle = Math.Max(-1.5, Math.Min(1.5, VM.CamYAngle + d.Y * 0.01));
         }
 
         private void ViewGrid_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
             if (!Is3D)
                 return;
-            double dist = VM.CamDistance * (e.Delta > 0 ? 0.9 : 1.1);
-            VM.CamDistance = Math.Max(SL_DISTANCE.Minimum, Math.Min(SL_DISTANCE.Maximum, dist));
+            Fea_Form.ZoomCamera(VM, e.Delta, SL_DISTANCE);
             e.Handled = true;
         }
 
@@ -433,6 +430,25 @@ namespace dorvatra.forms
             {
                 ShowError(ex);
             }
+        }
+
+        /// <summary>
+        /// Turns the camera around the model by a right-button drag of d pixels (both 3-D
+        /// windows use it).
+        /// </summary>
+        public static void TurnCamera(Fea_ViewModel pVM, Vector d)
+        {
+            pVM.CamXAngle = pVM.CamXAngle - d.X * 0.01;
+            pVM.CamYAngle = Math.Max(-1.5, Math.Min(1.5, pVM.CamYAngle + d.Y * 0.01));
+        }
+
+        /// <summary>
+        /// Moves the camera nearer (wheel forward) or farther, within the distance slider's range.
+        /// </summary>
+        public static void ZoomCamera(Fea_ViewModel pVM, int pDelta, Slider pDistance)
+        {
+            double dist = pVM.CamDistance * (pDelta > 0 ? 0.9 : 1.1);
+            pVM.CamDistance = Math.Max(pDistance.Minimum, Math.Min(pDistance.Maximum, dist));
         }
 
         /// <summary>

@@ -179,18 +179,15 @@ namespace dorvatra.forms
             if (e.RightButton != MouseButtonState.Pressed || !Is3D)
                 return;
             Point p = e.GetPosition(ViewGrid);
-            Vector d = p - _LastMouse;
+            Fea_Form.TurnCamera(VM, p - _LastMouse);
             _LastMouse = p;
-            VM.CamXAngle = VM.CamXAngle - d.X * 0.01;
-            VM.CamYAngle = Math.Max(-1.5, Math.Min(1.5, VM.CamYAngle + d.Y * 0.01));
         }
 
         private void ViewGrid_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
             if (!Is3D)
                 return;
-            double dist = VM.CamDistance * (e.Delta > 0 ? 0.9 : 1.1);
-            VM.CamDistance = Math.Max(SL_DISTANCE.Minimum, Math.Min(SL_DISTANCE.Maximum, dist));
+            Fea_Form.ZoomCamera(VM, e.Delta, SL_DISTANCE);
             e.Handled = true;
         }
 
