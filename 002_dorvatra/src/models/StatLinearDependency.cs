@@ -116,7 +116,7 @@ namespace dorvatra.models
             int len = Math.Min(xCol.Length, yCol.Length);
             for (int i = 0; i < len; i++)
             {
-                if (!IsValue(xCol[i]) || !IsValue(yCol[i]))
+                if (!StatProject.IsValue(xCol[i]) || !StatProject.IsValue(yCol[i]))
                 {
                     continue;
                 }
@@ -173,7 +173,7 @@ namespace dorvatra.models
             double yavg = 0;
             for (int i = 0; i < len; i++)
             {
-                if (IsValue(xCol[i]) && IsValue(yCol[i]))
+                if (StatProject.IsValue(xCol[i]) && StatProject.IsValue(yCol[i]))
                 {
                     yavg += yCol[i];
                     n++;
@@ -188,26 +188,21 @@ namespace dorvatra.models
             double sstot = 0;
             for (int i = 0; i < len; i++)
             {
-                if (IsValue(xCol[i]) && IsValue(yCol[i]))
+                if (StatProject.IsValue(xCol[i]) && StatProject.IsValue(yCol[i]))
                 {
                     double calc = Calculate(xCol[i]);
                     ssres += Math.Pow(yCol[i] - calc, 2);
                     sstot += Math.Pow(yCol[i] - yavg, 2);
                 }
             }
-            if (sstot > 0 && IsValue(ssres))
+            if (sstot > 0 && StatProject.IsValue(ssres))
             {
                 r2 = Math.Max(0, 1 - ssres / sstot);
             }
-            if (n > 2 && IsValue(ssres))
+            if (n > 2 && StatProject.IsValue(ssres))
             {
                 se = Math.Sqrt(ssres / (n - 2));
             }
-        }
-
-        private static bool IsValue(double v)
-        {
-            return !double.IsNaN(v) && !double.IsInfinity(v);
         }
     }
 }

@@ -2584,7 +2584,10 @@ namespace dorvatra.models
             return IsValue(v) ? (object)v : null;
         }
 
-        private static bool IsValue(double v)
+        /// <summary>
+        /// A number that takes part in the statistics: neither NaN nor infinite.
+        /// </summary>
+        internal static bool IsValue(double v)
         {
             return !double.IsNaN(v) && !double.IsInfinity(v);
         }

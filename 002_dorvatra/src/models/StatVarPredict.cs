@@ -57,7 +57,7 @@ namespace dorvatra.models
                 int len = Math.Min(critCol.Length, predictCol.Length);
                 for (int i = 0; i < len; i++)
                 {
-                    if (IsValue(critCol[i]) && IsValue(predictCol[i]))
+                    if (StatProject.IsValue(critCol[i]) && StatProject.IsValue(predictCol[i]))
                     {
                         res++;
                     }
@@ -79,7 +79,7 @@ namespace dorvatra.models
                 int cnt = 0;
                 for (int i = 0; i < len; i++)
                 {
-                    if (IsValue(critCol[i]) && IsValue(predictCol[i]))
+                    if (StatProject.IsValue(critCol[i]) && StatProject.IsValue(predictCol[i]))
                     {
                         xs += predictCol[i];
                         ys += critCol[i];
@@ -95,7 +95,7 @@ namespace dorvatra.models
                 double sxy = 0, sxx = 0, syy = 0;
                 for (int i = 0; i < len; i++)
                 {
-                    if (IsValue(critCol[i]) && IsValue(predictCol[i]))
+                    if (StatProject.IsValue(critCol[i]) && StatProject.IsValue(predictCol[i]))
                     {
                         sxy += (predictCol[i] - xavg) * (critCol[i] - yavg);
                         sxx += Math.Pow(predictCol[i] - xavg, 2);
@@ -251,11 +251,6 @@ namespace dorvatra.models
                 res[i] = double.NaN;
             }
             return res;
-        }
-
-        private static bool IsValue(double v)
-        {
-            return !double.IsNaN(v) && !double.IsInfinity(v);
         }
     }
 }
