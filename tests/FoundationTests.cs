@@ -182,6 +182,23 @@ namespace dorvatra.tests
         }
 
         [Fact]
+        public void SchmertmannGivesIdenticalTestPlacesTheSameSettlement()
+        {
+            // Base 1.6 m below the surface: the zone of 12 m ends between layer bottoms.
+            int bld = NewBuilding();
+            TestDb.Exec("update buildings set embedment = 98.4 where id = @p1", new object[] { bld });
+            NewTestPlace(bld, "Т-1", 1, 3, 3, 20);
+            NewTestPlace(bld, "Т-2", 11, 3, 3, 20);
+            Building b = ReadBuilding(bld);
+            App.CSSettings.err = false;
+            App.CSSettings.outmsg = "";
+            b.CalcSettlementsSchmertmann();
+            Assert.False(App.CSSettings.err, App.CSSettings.outmsg);
+            Assert.True(b.TestPlaces[0].S > 0);
+            Assert.Equal(b.TestPlaces[0].S, b.TestPlaces[1].S, 9);
+        }
+
+        [Fact]
         public void BedCoefficientAtAPointIsTheShepardMeanOfTheTestPlaces()
         {
             int bld = NewBuilding();
@@ -308,6 +325,24 @@ namespace dorvatra.tests
             Assert.Equal(20, pipe.depths.Last());
             Assert.True(Pile.InterpolateUltimateStrength(19.5, pipe.depths, pipe.capacitys) > 0);
             Assert.True(double.IsNaN(Pile.InterpolateUltimateStrength(25, pipe.depths, pipe.capacitys)));
+        }
+
+        [Fact]
+        public void EuropeanMethodTakesTheOcrOfAClayLayer()
+        {
+            int bld = NewBuilding();
+            int tpId = NewTestPlace(bld, "Т-1", 6, 3, 3, 20);
+            // qt and sigma_v of the clay, as the CPT import stores them (no pore pressure).
+            foreach (DataRow dr in App.db.OpenSQLP("select l.id, l.depth from layers l join tests t on t.id = l.link_tests where t.link_testplaces = @p1 and l.depth <= 3", new object[] { tpId }).Data.Rows)
+                foreach (KeyValuePair<string, double> p in new Dictionary<string, double> { { "qt", 1500 }, { "SigmaV", Gamma * Dbl(dr["depth"]) } })
+                    TestDb.Exec("insert into testparams (id, link_layers, link_paramtypes, val) values (@p1, @p2, @p3, @p4)", new object[] { App.db.GetId("testparams"), dr["id"], App.ParamTypes[p.Key], p.Value });
+            ReadBuilding(bld);
+            Pile pile = FormPile(0, 2, 1);
+            pile.EuropeanMethod(tpId);
+            // Clay at 1 m (qt 1500 kPa, sigma_v = sigma'v = 19 kPa): OCR by method 95 (Mayne
+            // 2017) is 0.3 (1500 - 19) / 19 = 23 > 1, so tau = 1500 / 20 is halved over the 1 m layer.
+            Assert.Equal(0.5 * 1500 / 20.0 * Math.PI * 0.3, pile.Flist[1], 6);
+            Assert.Equal(9 * 1500 / 15.0 * Math.PI * 0.3 * 0.3 / 4, pile.Rlist[1], 6);
         }
 
         /// <summary>

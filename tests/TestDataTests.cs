@@ -200,6 +200,46 @@ namespace dorvatra.tests
         }
 
         [Fact]
+        public void DynamicProbingPdTakesK1AndK2FromTheGost19912Tables()
+        {
+            // A medium probe of GOST 19912 (equipment type 6) as Equipment_FormList saves it:
+            // TypeEquip is the item index of its probe list (0 light, 1 medium, 2 heavy); A, which
+            // CalcPds reads, is typed in (choosing the probe presets only SpecBlowEnergy).
+            Place p = NewPlace(6, 2, "6");
+            Equipment eq = new Equipment { id = p.eq.id, nm = p.eq.nm, EqParams = new List<EquipParams>() };
+            eq.AddParam("TypeEquip", "1");
+            eq.AddParam("A", "1120");
+            eq.AddParam("CorrelationCoef", "1");
+            eq.AddParam("TipArea", "10");
+            eq.SavePart();
+
+            // InputData_Form's import of the place's test, ImportData_Form.Import: N per depth,
+            // every layer of the soil chosen for K2 (k2st 6, sand), CalcPds, saving.
+            Test t = App.prj.GetTestByTestplace(p.tp.id);
+            t.k2st = 6;
+            foreach (double[] r in new[] { new[] { 4.125, 8.0 }, new[] { 4.375, 10.0 } })
+            {
+                Layer l = t.AddLayer(0, r[0]);
+                l.AddParam(0, App.ParamTypes["N"], r[1]);
+                l.soiltype = t.k2st;
+            }
+            t.CalcPds();
+            t.GetAllIds(false);
+            t.SaveParams();
+            p.tp.AddTPCalcMethods();
+
+            // At 4.375 m, midway between the midpoints 2.75 (1.5-4 m) and 6 (4-8 m) of the rows:
+            // K1 (eqtype 1) = 0.56 + (0.48 - 0.56) * (4.375 - 2.75) / (6 - 2.75) = 0.52;
+            // K2 (sand, soil class 2) = 0.875 + (0.795 - 0.875) * 0.5 = 0.835;
+            // h = 4.375 - 4.125 = 0.25 m, N = 10, A = 1120:
+            // Pd = A * K1 * K2 * N / (h * 100) / 100 = 1120 * 0.52 * 0.835 * 10 / 25 / 100 = 1.945216.
+            Layer read = new Test(t.id).GetLayerByDepth(4.375);
+            Assert.Equal(0.52, read.GetParamVal("K1"), 9);
+            Assert.Equal(0.835, read.GetParamVal("K2"), 9);
+            Assert.Equal(1.945216, read.GetParamVal("Pd"), 9);
+        }
+
+        [Fact]
         public void SoilColumnLayersAreSavedAndReadBack()
         {
             Place p = NewPlace(3, 1, "3");

@@ -37,10 +37,10 @@ create table rasterimg (
   filename varchar(500),
   filedata blob sub_type binary,
   layer integer default 0 not null,
-  x double precision,
-  y double precision,
-  angle double precision,
-  scale double precision
+  x double precision default 0,
+  y double precision default 0,
+  angle double precision default 0,
+  scale double precision default 100
 );
 create generator gen_rasterimg_id;
 

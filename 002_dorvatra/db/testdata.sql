@@ -240,7 +240,7 @@ insert into rmm_eqtypes_calcmethods (link_eqtypes, link_calcmethods) select 7, c
 insert into rmm_stc_calcmethods (link_soiltypeclasses, link_calcmethods) select 1, cm.id from calcmethods cm where cm.method = 'CalcCuSenneset1982' and not exists (select 1 from rmm_stc_calcmethods r where r.link_soiltypeclasses = 1 and r.link_calcmethods = cm.id);
 insert into dictionary (mnemo, link_languages, shortname, fullname) select 'CLM_CUSENNESET1982', 1, 'Cu: Senneset 1982', 'Недренированная прочность, Senneset 1982' from rdb$database where not exists (select 1 from dictionary where mnemo = 'CLM_CUSENNESET1982' and link_languages = 1);
 insert into dictionary (mnemo, link_languages, shortname, fullname) select 'CLM_CUSENNESET1982', 2, 'Cu: Senneset 1982', 'Undrained shear strength, Senneset 1982' from rdb$database where not exists (select 1 from dictionary where mnemo = 'CLM_CUSENNESET1982' and link_languages = 2);
-insert into calcmethods (id, mnemo, calctypes, calcorder, method, addprmnm, addprmval, equation, link_chartypes, isdefault, regoptions) select 1012, 'CLM_OCRMAYNE2017', null, 10, 'CalcOCRMayne2017', null, null, null, (select first 1 id from chartypes where nm = 'OCR' order by id), 1, '0' from rdb$database where not exists (select 1 from calcmethods where method = 'CalcOCRMayne2017' or id = 1012);
+insert into calcmethods (id, mnemo, calctypes, calcorder, method, addprmnm, addprmval, equation, link_chartypes, isdefault, regoptions) select 95, 'CLM_OCRMAYNE2017', null, 10, 'CalcOCRMayne2017', null, null, null, (select first 1 id from chartypes where nm = 'OCR' order by id), 1, '0' from rdb$database where not exists (select 1 from calcmethods where method = 'CalcOCRMayne2017' or id = 95);
 insert into rmm_eqtypes_calcmethods (link_eqtypes, link_calcmethods) select 1, cm.id from calcmethods cm where cm.method = 'CalcOCRMayne2017' and not exists (select 1 from rmm_eqtypes_calcmethods r where r.link_eqtypes = 1 and r.link_calcmethods = cm.id);
 insert into rmm_eqtypes_calcmethods (link_eqtypes, link_calcmethods) select 3, cm.id from calcmethods cm where cm.method = 'CalcOCRMayne2017' and not exists (select 1 from rmm_eqtypes_calcmethods r where r.link_eqtypes = 3 and r.link_calcmethods = cm.id);
 insert into rmm_eqtypes_calcmethods (link_eqtypes, link_calcmethods) select 7, cm.id from calcmethods cm where cm.method = 'CalcOCRMayne2017' and not exists (select 1 from rmm_eqtypes_calcmethods r where r.link_eqtypes = 7 and r.link_calcmethods = cm.id);
@@ -1775,6 +1775,46 @@ insert into ch_teh_houlsby (tperc, t0, t1) select 50.0, 0.118, 0.245 from rdb$da
 insert into ch_teh_houlsby (tperc, t0, t1) select 60.0, 0.226, 0.439 from rdb$database where not exists (select 1 from ch_teh_houlsby where tperc = 60.0);
 insert into ch_teh_houlsby (tperc, t0, t1) select 70.0, 0.463, 0.804 from rdb$database where not exists (select 1 from ch_teh_houlsby where tperc = 70.0);
 insert into ch_teh_houlsby (tperc, t0, t1) select 80.0, 1.04, 1.6 from rdb$database where not exists (select 1 from ch_teh_houlsby where tperc = 80.0);
+
+/* GOST 19912 dynamic probing: K1 (energy losses at the blow and in the rods) and K2 (losses to
+   rod friction) of Test.CalcPds, Pd = A*K1*K2*N/(100*h). The values are those a public
+   implementation of GOST 19912 dynamic probing gives (with A = 280, 1120, 2800 for the light,
+   medium and heavy probe); the printed standard could not be checked, and no other source of
+   them was found. EQTYPE is the equipment parameter TypeEquip, the item index of the probe list
+   in the equipment window: 0 light, 1 medium, 2 heavy. That source gives one K2 column for every
+   soil, here for soil class 1 (cohesive) and 2 (non-cohesive). Depths in m; Test.GetK1/GetK2
+   interpolate over the midpoint of each interval, so the source's open last interval
+   ("over 16 m") is given the bound 20 m. */
+insert into dynamictest_k1 (mindepth, maxdepth, eqtype, k1) select 0.0, 1.5, 0, 0.49 from rdb$database where not exists (select 1 from dynamictest_k1 where eqtype = 0 and mindepth = 0.0);
+insert into dynamictest_k1 (mindepth, maxdepth, eqtype, k1) select 1.5, 4.0, 0, 0.43 from rdb$database where not exists (select 1 from dynamictest_k1 where eqtype = 0 and mindepth = 1.5);
+insert into dynamictest_k1 (mindepth, maxdepth, eqtype, k1) select 4.0, 8.0, 0, 0.37 from rdb$database where not exists (select 1 from dynamictest_k1 where eqtype = 0 and mindepth = 4.0);
+insert into dynamictest_k1 (mindepth, maxdepth, eqtype, k1) select 8.0, 12.0, 0, 0.32 from rdb$database where not exists (select 1 from dynamictest_k1 where eqtype = 0 and mindepth = 8.0);
+insert into dynamictest_k1 (mindepth, maxdepth, eqtype, k1) select 12.0, 16.0, 0, 0.28 from rdb$database where not exists (select 1 from dynamictest_k1 where eqtype = 0 and mindepth = 12.0);
+insert into dynamictest_k1 (mindepth, maxdepth, eqtype, k1) select 16.0, 20.0, 0, 0.25 from rdb$database where not exists (select 1 from dynamictest_k1 where eqtype = 0 and mindepth = 16.0);
+insert into dynamictest_k1 (mindepth, maxdepth, eqtype, k1) select 0.0, 1.5, 1, 0.62 from rdb$database where not exists (select 1 from dynamictest_k1 where eqtype = 1 and mindepth = 0.0);
+insert into dynamictest_k1 (mindepth, maxdepth, eqtype, k1) select 1.5, 4.0, 1, 0.56 from rdb$database where not exists (select 1 from dynamictest_k1 where eqtype = 1 and mindepth = 1.5);
+insert into dynamictest_k1 (mindepth, maxdepth, eqtype, k1) select 4.0, 8.0, 1, 0.48 from rdb$database where not exists (select 1 from dynamictest_k1 where eqtype = 1 and mindepth = 4.0);
+insert into dynamictest_k1 (mindepth, maxdepth, eqtype, k1) select 8.0, 12.0, 1, 0.42 from rdb$database where not exists (select 1 from dynamictest_k1 where eqtype = 1 and mindepth = 8.0);
+insert into dynamictest_k1 (mindepth, maxdepth, eqtype, k1) select 12.0, 16.0, 1, 0.37 from rdb$database where not exists (select 1 from dynamictest_k1 where eqtype = 1 and mindepth = 12.0);
+insert into dynamictest_k1 (mindepth, maxdepth, eqtype, k1) select 16.0, 20.0, 1, 0.34 from rdb$database where not exists (select 1 from dynamictest_k1 where eqtype = 1 and mindepth = 16.0);
+insert into dynamictest_k1 (mindepth, maxdepth, eqtype, k1) select 0.0, 1.5, 2, 0.72 from rdb$database where not exists (select 1 from dynamictest_k1 where eqtype = 2 and mindepth = 0.0);
+insert into dynamictest_k1 (mindepth, maxdepth, eqtype, k1) select 1.5, 4.0, 2, 0.64 from rdb$database where not exists (select 1 from dynamictest_k1 where eqtype = 2 and mindepth = 1.5);
+insert into dynamictest_k1 (mindepth, maxdepth, eqtype, k1) select 4.0, 8.0, 2, 0.57 from rdb$database where not exists (select 1 from dynamictest_k1 where eqtype = 2 and mindepth = 4.0);
+insert into dynamictest_k1 (mindepth, maxdepth, eqtype, k1) select 8.0, 12.0, 2, 0.51 from rdb$database where not exists (select 1 from dynamictest_k1 where eqtype = 2 and mindepth = 8.0);
+insert into dynamictest_k1 (mindepth, maxdepth, eqtype, k1) select 12.0, 16.0, 2, 0.46 from rdb$database where not exists (select 1 from dynamictest_k1 where eqtype = 2 and mindepth = 12.0);
+insert into dynamictest_k1 (mindepth, maxdepth, eqtype, k1) select 16.0, 20.0, 2, 0.42 from rdb$database where not exists (select 1 from dynamictest_k1 where eqtype = 2 and mindepth = 16.0);
+insert into dynamictest_k2 (mindepth, maxdepth, soiltypeclass, k2) select 0.5, 1.5, 1, 1.0 from rdb$database where not exists (select 1 from dynamictest_k2 where soiltypeclass = 1 and mindepth = 0.5);
+insert into dynamictest_k2 (mindepth, maxdepth, soiltypeclass, k2) select 1.5, 4.0, 1, 0.875 from rdb$database where not exists (select 1 from dynamictest_k2 where soiltypeclass = 1 and mindepth = 1.5);
+insert into dynamictest_k2 (mindepth, maxdepth, soiltypeclass, k2) select 4.0, 8.0, 1, 0.795 from rdb$database where not exists (select 1 from dynamictest_k2 where soiltypeclass = 1 and mindepth = 4.0);
+insert into dynamictest_k2 (mindepth, maxdepth, soiltypeclass, k2) select 8.0, 12.0, 1, 0.715 from rdb$database where not exists (select 1 from dynamictest_k2 where soiltypeclass = 1 and mindepth = 8.0);
+insert into dynamictest_k2 (mindepth, maxdepth, soiltypeclass, k2) select 12.0, 16.0, 1, 0.635 from rdb$database where not exists (select 1 from dynamictest_k2 where soiltypeclass = 1 and mindepth = 12.0);
+insert into dynamictest_k2 (mindepth, maxdepth, soiltypeclass, k2) select 16.0, 20.0, 1, 0.55 from rdb$database where not exists (select 1 from dynamictest_k2 where soiltypeclass = 1 and mindepth = 16.0);
+insert into dynamictest_k2 (mindepth, maxdepth, soiltypeclass, k2) select 0.5, 1.5, 2, 1.0 from rdb$database where not exists (select 1 from dynamictest_k2 where soiltypeclass = 2 and mindepth = 0.5);
+insert into dynamictest_k2 (mindepth, maxdepth, soiltypeclass, k2) select 1.5, 4.0, 2, 0.875 from rdb$database where not exists (select 1 from dynamictest_k2 where soiltypeclass = 2 and mindepth = 1.5);
+insert into dynamictest_k2 (mindepth, maxdepth, soiltypeclass, k2) select 4.0, 8.0, 2, 0.795 from rdb$database where not exists (select 1 from dynamictest_k2 where soiltypeclass = 2 and mindepth = 4.0);
+insert into dynamictest_k2 (mindepth, maxdepth, soiltypeclass, k2) select 8.0, 12.0, 2, 0.715 from rdb$database where not exists (select 1 from dynamictest_k2 where soiltypeclass = 2 and mindepth = 8.0);
+insert into dynamictest_k2 (mindepth, maxdepth, soiltypeclass, k2) select 12.0, 16.0, 2, 0.635 from rdb$database where not exists (select 1 from dynamictest_k2 where soiltypeclass = 2 and mindepth = 12.0);
+insert into dynamictest_k2 (mindepth, maxdepth, soiltypeclass, k2) select 16.0, 20.0, 2, 0.55 from rdb$database where not exists (select 1 from dynamictest_k2 where soiltypeclass = 2 and mindepth = 16.0);
 
 commit;
 

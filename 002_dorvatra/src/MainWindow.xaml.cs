@@ -137,8 +137,8 @@ namespace dorvatra
             if (App.mainWnd == null)
                 Diagnostics.InitializeDiagnosticsSystem(this);
 
-            // Without a project the plan code has nothing to work on, so the mouse is kept
-            // away from it.
+            // Without a project the plan code has nothing to work on, and without a licence the
+            // plan is as closed as the ribbon, so the mouse is kept away from it.
             PlanBorder.PreviewMouseMove += PlanBorder_PreviewMouse;
             PlanBorder.PreviewMouseDown += PlanBorder_PreviewMouse;
             PlanBorder.PreviewMouseUp += PlanBorder_PreviewMouse;
@@ -392,7 +392,7 @@ namespace dorvatra
 
         private void PlanBorder_PreviewMouse(object sender, InputEventArgs e)
         {
-            if (App.prj == null)
+            if (App.prj == null || App.LicInfo.isMenuVisible != Visibility.Visible)
                 e.Handled = true;
         }
 
@@ -864,7 +864,10 @@ namespace dorvatra
         {
             if (!HasProject())
                 return;
-            App.RepSet = new RepSettings(SelectedBuilding);
+            int bldid = SelectedBuilding;
+            if (bldid == 0 && App.prj.Buildings.Count > 0)
+                bldid = App.prj.Buildings[0].id;
+            App.RepSet = new RepSettings(bldid);
             ReportSettings_Form frm = new ReportSettings_Form();
             ShowModal(frm);
             if (frm.isok)

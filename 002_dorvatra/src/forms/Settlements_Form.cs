@@ -553,6 +553,10 @@ namespace dorvatra.forms
         // Раздел значения сетки
         private void TensCB_SelectionChanged(object sender, RoutedEventArgs e)
         {
+            // SelectedIndex="0" in the XAML fires this handler during InitializeComponent,
+            // before GridSize exists; GridSize starts collapsed.
+            if (GridSize == null)
+                return;
             // Index 2 is the "Задать шаг" item, which alone shows the grid step field.
             if (TensCB.SelectedIndex == 2)
             {

@@ -27,6 +27,9 @@ namespace dorvatra.forms
         public ShallowFoundation_Form(int pObjectId = 0)
         {
             InitializeComponent();
+            // Set once the elements exist: the method and section handlers that the bindings fire
+            // set the picture and the visible rows.
+            DataContext = new ShallowFoundation_ViewModel();
 
             // With no id given, the first building of the project is used; with no buildings, bld
             // stays null and no plan is drawn.

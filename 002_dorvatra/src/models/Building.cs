@@ -1797,9 +1797,6 @@ namespace dorvatra.models
                             Plast = l.depth - Tc;
                         }
                     }
-                    // zpstep2 is a method-level variable, so this assignment carries over to the
-                    // test places that follow.
-                    zpstep2 = Plast;
                     // S = Eps·dpn·Σ/1000, where dpn is in the avgload·1000 scale and E is not
                     // rescaled here. K uses the avgload·10^6 scale.
                     tp.S = Eps * dpn * d1 / 1000;//Коэффициент Eps говорит о неэквивалентности 

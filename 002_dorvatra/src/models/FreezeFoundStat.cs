@@ -172,9 +172,7 @@ namespace dorvatra.models
                     {
                         sum1 = fqcv(hi, qc, H, wdth);
                         rc = frc(sum1);
-                        // fsum ignores its array and depth arguments and always sums down to z, so
-                        // rci is the same on every row. Only rc and the rafci column change with
-                        // depth.
+                        // fsum sums the side friction of the layers down to this row's depth H.
                         rci = fsum(aafciArr, fafciArr, H, acpd, acp);
                         ffu = ffui(k, rc, acp, straf, rci);
                         double sum = mffu(n, yt, yg, ym, ffu);
@@ -250,7 +248,7 @@ namespace dorvatra.models
             double H = 0.0;
             for (int n1 = 0; n1 < hi.Length; n1++)
             {
-                if (!(H <= z)) break;
+                if (!(H <= zz)) break;
                 hh = bear.faafi(hi[n1], wdth, 0.0, 1);
                 fed = frafci(ab, a, fsi[n1], cb0);
                 sum += fed * hh;

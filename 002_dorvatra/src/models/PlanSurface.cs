@@ -225,9 +225,6 @@ namespace dorvatra.models
                         if (!Result.ContainsKey(currline))
                         {
                             Result.Add(currline, currline);
-                            // The loop stops after the first new layer name, so the result holds
-                            // at most one DXF layer.
-                            break;
                         }
                     }
 

@@ -85,6 +85,11 @@ namespace dorvatra.models
                 mnemo = Convert.ToString(rslt.Data.Rows[0]["mnemo"]);
                 icmin = DBUtil.Helper.getDbl(Convert.ToString(rslt.Data.Rows[0]["icmin"]));
                 icmax = DBUtil.Helper.getDbl(Convert.ToString(rslt.Data.Rows[0]["icmax"]));
+                color = Convert.ToString(rslt.Data.Rows[0]["color"]);
+                nmin = DBUtil.Helper.getInt(Convert.ToString(rslt.Data.Rows[0]["nmin"]));
+                nmax = DBUtil.Helper.getInt(Convert.ToString(rslt.Data.Rows[0]["nmax"]));
+                string g = Convert.ToString(rslt.Data.Rows[0]["guid"]);
+                guid = g != "" ? new System.Guid(g) : System.Guid.NewGuid();
             }
             catch 
             {
