@@ -3339,6 +3339,29 @@ insert into dictionary (mnemo, link_languages, shortname) values ('MM_UNDERLAY',
 insert into dictionary (mnemo, link_languages, shortname) values ('MM_VIRTUALTESTPLACE', 1, 'Виртуальная точка');
 insert into dictionary (mnemo, link_languages, shortname) values ('MM_VISUALIZATION', 1, 'Визуализация');
 
+/* Dictionary (ru-RU, en-US) of the plan, the building and the project windows (PlanCanvas,
+   Buildings_Form, Project_FormList, ProjectProperty_Form). */
+insert into dictionary (mnemo, link_languages, shortname) values ('LBL_LINE', 1, 'Линия');
+insert into dictionary (mnemo, link_languages, shortname) values ('LBL_LINE', 2, 'Line');
+insert into dictionary (mnemo, link_languages, shortname) values ('LBL_LINELEN', 1, 'Длина линии');
+insert into dictionary (mnemo, link_languages, shortname) values ('LBL_LINELEN', 2, 'Line length');
+insert into dictionary (mnemo, link_languages, shortname) values ('LBL_LINEANGLE', 1, 'Угол линии, °');
+insert into dictionary (mnemo, link_languages, shortname) values ('LBL_LINEANGLE', 2, 'Line angle, °');
+insert into dictionary (mnemo, link_languages, shortname) values ('LBL_VERTNUM', 1, '№ вершины');
+insert into dictionary (mnemo, link_languages, shortname) values ('LBL_VERTNUM', 2, 'Vertex No.');
+insert into dictionary (mnemo, link_languages, shortname) values ('LBL_Z', 1, 'Отметка устья');
+insert into dictionary (mnemo, link_languages, shortname) values ('LBL_Z', 2, 'Collar elevation');
+insert into dictionary (mnemo, link_languages, shortname) values ('MSG_DISTANCE', 1, 'Расстояние:');
+insert into dictionary (mnemo, link_languages, shortname) values ('MSG_DISTANCE', 2, 'Distance:');
+insert into dictionary (mnemo, link_languages, shortname) values ('TPI_METHOD', 1, 'Оборудование:');
+insert into dictionary (mnemo, link_languages, shortname) values ('TPI_METHOD', 2, 'Equipment:');
+insert into dictionary (mnemo, link_languages, shortname) values ('MSG_INCORRECTLOAD', 1, 'Средняя нагрузка не может быть отрицательной');
+insert into dictionary (mnemo, link_languages, shortname) values ('MSG_INCORRECTLOAD', 2, 'The average load cannot be negative');
+insert into dictionary (mnemo, link_languages, shortname) values ('MSG_DEL_PROJECT_DENY', 1, 'Открытый проект удалить нельзя');
+insert into dictionary (mnemo, link_languages, shortname) values ('MSG_DEL_PROJECT_DENY', 2, 'The open project cannot be deleted');
+insert into dictionary (mnemo, link_languages, shortname) values ('MSG_WRONG_COORDS', 1, 'Широта и долгота должны быть числами');
+insert into dictionary (mnemo, link_languages, shortname) values ('MSG_WRONG_COORDS', 2, 'Latitude and longitude must be numbers');
+
 /* Generators past the fixed ids given above. */
 set generator gen_languages_id to 2;
 set generator gen_units_id to 100;

@@ -163,6 +163,85 @@ update or insert into dictionary (mnemo, link_languages, shortname) values ('SFM
 update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_SHALLOW_DRAIN', 1, 'Дренированное') matching (mnemo, link_languages);
 update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_SHALLOW_NONDRAIN', 1, 'Недренированное') matching (mnemo, link_languages);
 
+/* Captions and messages of the foundation windows (ru, en) that the code reads without a
+   default text: Settlements_Form, SettlementsChars_Form, SettlementsDiagram_Form,
+   BedCoefficient_Form, Pile_Form, ShallowFoundation_Form and the messages of the settlement
+   calculation, which the code follows with the test place's name. Settlements are kept in
+   metres (the average is shown x 100, in cm), K in N/m3 (shown / 1000 in the bed coefficient
+   table), R in kPa. */
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_TPCNT', 1, 'Число точек испытаний') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_TPCNT', 2, 'Number of test places') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_AVGSETTLEMENT', 1, 'Средняя осадка, см') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_AVGSETTLEMENT', 2, 'Average settlement, cm') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_LNGROLL', 1, 'Крен продольный') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_LNGROLL', 2, 'Longitudinal tilt') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_TRROLL', 1, 'Крен поперечный') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_TRROLL', 2, 'Transverse tilt') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_SETTLEMENTDIFF', 1, 'Отличие от предыдущего расчёта, %') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_SETTLEMENTDIFF', 2, 'Difference from the previous run, %') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_TPNUM', 1, 'Точка испытания') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_TPNUM', 2, 'Test place') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_HCTBL', 1, 'Глубина сжимаемой толщи Hc, м') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_HCTBL', 2, 'Depth of the compressible stratum Hc, m') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_TPSETTLEMENT', 1, 'Осадка S, м') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_TPSETTLEMENT', 2, 'Settlement S, m') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_KTM', 1, 'Коэффициент постели K, Н/м³') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_KTM', 2, 'Coefficient of subgrade reaction K, N/m³') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_SOILRESISTANCE', 1, 'Расчётное сопротивление грунта R, кПа') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_SOILRESISTANCE', 2, 'Design soil resistance R, kPa') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_X', 1, 'X') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_X', 2, 'X') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_K', 1, 'K, кН/м³') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_K', 2, 'K, kN/m³') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_BEDCOEF', 1, 'Коэффициент постели') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_BEDCOEF', 2, 'Coefficient of subgrade reaction') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('MSG_CALCDEL', 1, 'Удалить все результаты расчёта осадок объекта?') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('MSG_CALCDEL', 2, 'Delete all settlement results of the building?') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('MSG_INCREASEDEPTH', 1, 'Глубина испытания недостаточна для расчёта осадки в точке ') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('MSG_INCREASEDEPTH', 2, 'The test is too shallow for the settlement calculation at test place ') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('MSG_NOCM_E', 1, 'Не выбран метод расчёта модуля деформации E в точке ') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('MSG_NOCM_E', 2, 'No method for the deformation modulus E is chosen at test place ') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('MSG_NOCM_PHI', 1, 'Не выбран метод расчёта угла внутреннего трения φ в точке ') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('MSG_NOCM_PHI', 2, 'No method for the friction angle φ is chosen at test place ') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('TTL_TPCHARS', 1, 'Характеристики грунтов в точке') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('TTL_TPCHARS', 2, 'Soil characteristics at test place') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_CHR_GAMMA', 1, 'γ, кН/м³') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_CHR_GAMMA', 2, 'γ, kN/m³') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_CHR_E', 1, 'E, МПа') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_CHR_E', 2, 'E, MPa') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_CHR_PHI', 1, 'φ, °') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_CHR_PHI', 2, 'φ, °') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_CHR_C', 1, 'c, кПа') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_CHR_C', 2, 'c, kPa') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_CHR_V', 1, 'ν') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_CHR_V', 2, 'ν') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_E', 1, 'E') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_E', 2, 'E') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_E_X', 1, 'E, МПа') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_E_X', 2, 'E, MPa') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_PHI_X', 1, 'φ, °') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_PHI_X', 2, 'φ, °') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_C_X', 1, 'c, кПа') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_C_X', 2, 'c, kPa') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_V', 1, 'ν') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_V', 2, 'ν') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_V_X', 1, 'ν') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_V_X', 2, 'ν') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_SZG', 1, 'σzg, кПа') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_SZG', 2, 'σzg, kPa') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_SZP', 1, 'σzp, кПа') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_SZP', 2, 'σzp, kPa') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_PILECAPACITY', 1, 'Несущая способность сваи') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_PILECAPACITY', 2, 'Pile bearing capacity') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('COLOR', 1, 'Цвет') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('COLOR', 2, 'Color') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_GW', 1, 'УГВ') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_GW', 2, 'GWL') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_SHALLOWWIDTH', 1, 'Ширина фундамента, м') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_SHALLOWWIDTH', 2, 'Foundation width, m') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_SHALLOWDIAMETER', 1, 'Диаметр фундамента, м') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_SHALLOWDIAMETER', 2, 'Foundation diameter, m') matching (mnemo, link_languages);
+
 /* SP 22.13330.2016, table 5.8: the coefficient alpha by ksi = 2z/b and eta = l/b, per
    foundation type: strip (eta >= 10), rectangular (eta 1.0 ... 5.0 and 10), square and
    round. The table is the Boussinesq solution of the elastic half-space under the centre of

@@ -89,6 +89,11 @@ update or insert into dictionary (mnemo, link_languages, shortname) values ('MFC
 update or insert into dictionary (mnemo, link_languages, shortname) values ('MFC_RAFC', 1, 'Raf,c') matching (mnemo, link_languages);
 update or insert into dictionary (mnemo, link_languages, shortname) values ('MFC_FUU', 1, 'Fu') matching (mnemo, link_languages);
 
+/* The message of the frozen-ground windows (and of the slope, settlement and shallow
+   foundation windows) when no test place is chosen (ru, en). */
+update or insert into dictionary (mnemo, link_languages, shortname) values ('MSG_MUSTCHOOSETP', 1, 'Выберите точку испытания') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('MSG_MUSTCHOOSETP', 2, 'Select a test place') matching (mnemo, link_languages);
+
 /* Foundation types of the Bear and Heave windows: 0-1 for a rectangular base, 2-6 for a round
    one. The names of the types are not known here; each item shows the working-condition
    factor γc that FreezeFoundBear.fyc gives it. */

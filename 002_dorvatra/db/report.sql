@@ -193,6 +193,10 @@ update or insert into dictionary (mnemo, link_languages, shortname) values ('RPT
 update or insert into dictionary (mnemo, link_languages, shortname) values ('RPT_TPLEGEND2', 1, 'Динамическое зондирование') matching (mnemo, link_languages);
 update or insert into dictionary (mnemo, link_languages, shortname) values ('RPT_TPLEGEND3', 1, 'Статическое зондирование (в отчёте)') matching (mnemo, link_languages);
 update or insert into dictionary (mnemo, link_languages, shortname) values ('RPT_TPLEGEND4', 1, 'Динамическое зондирование (в отчёте)') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('RPT_TPLEGEND1', 2, 'Cone penetration test') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('RPT_TPLEGEND2', 2, 'Dynamic probing') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('RPT_TPLEGEND3', 2, 'Cone penetration test (in the report)') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('RPT_TPLEGEND4', 2, 'Dynamic probing (in the report)') matching (mnemo, link_languages);
 update or insert into dictionary (mnemo, link_languages, shortname) values ('RPT_BLDNM', 1, 'Объект') matching (mnemo, link_languages);
 update or insert into dictionary (mnemo, link_languages, shortname) values ('RPT_BLDLENGTH', 1, 'Длина, м') matching (mnemo, link_languages);
 update or insert into dictionary (mnemo, link_languages, shortname) values ('RPT_BLDWIDTH', 1, 'Ширина, м') matching (mnemo, link_languages);

@@ -98,6 +98,18 @@ update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL
 update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_SEMICOLON', 1, 'Точка с запятой') matching (mnemo, link_languages);
 update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_COMMA', 1, 'Запятая') matching (mnemo, link_languages);
 
+/* Labels of the slider boxes of Stat_Form (ru, en): for the density and the cumulative
+   function the deviation from the mean in sigmas and the value it gives; for the failure
+   charts the threshold value and the probability of failure. */
+update or insert into dictionary (mnemo, link_languages, shortname) values ('STAT_SLDERSIGMA', 1, 'Отклонение от среднего, σ') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('STAT_SLDERSIGMA', 2, 'Deviation from the mean, σ') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('STAT_SLIDERSIGMAVAL', 1, 'Значение') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('STAT_SLIDERSIGMAVAL', 2, 'Value') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('STAT_SELECTVAL', 1, 'Пороговое значение') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('STAT_SELECTVAL', 2, 'Threshold value') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_PROBDESTR0', 1, 'Вероятность отказа') matching (mnemo, link_languages);
+update or insert into dictionary (mnemo, link_languages, shortname) values ('LBL_PROBDESTR0', 2, 'Probability of failure') matching (mnemo, link_languages);
+
 commit;
 
 /* STAT_FTABLE: critical values f0 of the F distribution, P(F(nu, mu) > f0) = alpha, nu the
