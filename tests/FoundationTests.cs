@@ -124,8 +124,7 @@ namespace dorvatra.tests
                 bool clay = d <= clayTo;
                 int layer = App.db.GetId("layers");
                 TestDb.Exec("insert into layers (id, link_tests, depth, link_soiltypes, num) values (@p1, @p2, @p3, @p4, @p5)", new object[] { layer, test, (double)d, clay ? 3 : 6, d });
-                foreach (KeyValuePair<string, double> p in new Dictionary<string, double> { { "qc", clay ? 1.5 : 10 }, { "fs", clay ? 40 : 80 }, { "Gamma", Gamma }, { "SigmaV2", Gamma * d } })
-                    TestDb.Exec("insert into testparams (id, link_layers, link_paramtypes, val) values (@p1, @p2, @p3, @p4)", new object[] { App.db.GetId("testparams"), layer, App.ParamTypes[p.Key], p.Value });
+                AddParams(layer, new Dictionary<string, double> { { "qc", clay ? 1.5 : 10 }, { "fs", clay ? 40 : 80 }, { "Gamma", Gamma }, { "SigmaV2", Gamma * d } });
             }
             tp.Select(tp.id);
             foreach (int cm in new[] { 9101, 9103, 9105, 9107, 9108 })
@@ -133,6 +132,15 @@ namespace dorvatra.tests
             foreach (int cm in new[] { 9102, 9104, 9106 })
                 Assert.True(tp.DefineTPCMid(cm, 2));
             return tp.id;
+        }
+
+        /// <summary>
+        /// The layer's values of the named parameters, as the import stores them.
+        /// </summary>
+        private static void AddParams(object layer, Dictionary<string, double> prm)
+        {
+            foreach (KeyValuePair<string, double> p in prm)
+                TestDb.Exec("insert into testparams (id, link_layers, link_paramtypes, val) values (@p1, @p2, @p3, @p4)", new object[] { App.db.GetId("testparams"), layer, App.ParamTypes[p.Key], p.Value });
         }
 
         // ---------------------------------------------------------------- J13 settlements
@@ -334,8 +342,7 @@ namespace dorvatra.tests
             int tpId = NewTestPlace(bld, "Т-1", 6, 3, 3, 20);
             // qt and sigma_v of the clay, as the CPT import stores them (no pore pressure).
             foreach (DataRow dr in App.db.OpenSQLP("select l.id, l.depth from layers l join tests t on t.id = l.link_tests where t.link_testplaces = @p1 and l.depth <= 3", new object[] { tpId }).Data.Rows)
-                foreach (KeyValuePair<string, double> p in new Dictionary<string, double> { { "qt", 1500 }, { "SigmaV", Gamma * Dbl(dr["depth"]) } })
-                    TestDb.Exec("insert into testparams (id, link_layers, link_paramtypes, val) values (@p1, @p2, @p3, @p4)", new object[] { App.db.GetId("testparams"), dr["id"], App.ParamTypes[p.Key], p.Value });
+                AddParams(dr["id"], new Dictionary<string, double> { { "qt", 1500 }, { "SigmaV", Gamma * Dbl(dr["depth"]) } });
             ReadBuilding(bld);
             Pile pile = FormPile(0, 2, 1);
             pile.EuropeanMethod(tpId);
