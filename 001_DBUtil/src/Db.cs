@@ -815,9 +815,8 @@ namespace DBUtil
         {
             string s_Query = "select * from " + s_Table;
             string wherestr = "";
-            // The id filter is added only when s_Where is also non-empty, so an id on its own does
-            // not restrict the rows.
-            if (s_Where.Length > 0 && id_ > 0)
+            // The id filter is added whenever id_ is positive, with or without s_Where.
+            if (id_ > 0)
             {
                 if (wherestr.Length > 0)
                 {
@@ -954,9 +953,8 @@ namespace DBUtil
         public bool IsConstraintExists(String pConstraintName, string pDeleteRule = "")
         {
             // An empty pDeleteRule matches any delete rule. Because ExecSQLP-style binding sends
-            // "" as null and a cast of null compared with '' is never true, this branch does not
-            // fire, and only a non-empty rule can match.
-            return (GetOneIdP("select case when count(1) > 0 then 1 else 0 end from RDB$REF_CONSTRAINTS where RDB$CONSTRAINT_NAME = @p1 and (RDB$DELETE_RULE = @p2 or cast(@p2 as varchar(255)) = '')",
+            // "" as null, the any-rule branch tests the parameter for null.
+            return (GetOneIdP("select case when count(1) > 0 then 1 else 0 end from RDB$REF_CONSTRAINTS where RDB$CONSTRAINT_NAME = @p1 and (RDB$DELETE_RULE = @p2 or cast(@p2 as varchar(255)) is null)",
                 new Object[] { pConstraintName, pDeleteRule }).ToString() == "1") ? true : false;
         }
     }
