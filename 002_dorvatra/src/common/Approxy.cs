@@ -122,12 +122,9 @@ namespace dorvatra.common
                                 {
                                     foreach (ApproxyEntry pt in dataPoints)
                                     {
-                                        if (pt.x != dataPoints[i].x &&
-                                            pt.x != dataPoints[j].x &&
-                                            pt.x != dataPoints[k].x &&
-                                            pt.y != dataPoints[i].y &&
-                                            pt.y != dataPoints[j].y &&
-                                            pt.y != dataPoints[k].y)
+                                        if (!(pt.x == dataPoints[i].x && pt.y == dataPoints[i].y) &&
+                                            !(pt.x == dataPoints[j].x && pt.y == dataPoints[j].y) &&
+                                            !(pt.x == dataPoints[k].x && pt.y == dataPoints[k].y))
                                             if (tr.isPointInside(new System.Windows.Point(pt.x, pt.y)))
                                             {
                                                 trOk = false;
