@@ -161,7 +161,7 @@ namespace dorvatra.common
             }
             if (this.Code == 3)
             {
-                res = this.C0 + this.C * (1.0 - Math.Sin(h / this.a / 180.0 * System.Math.PI) / (h / this.a / 180.0 * System.Math.PI));
+                res = h == 0 ? this.C0 : this.C0 + this.C * (1.0 - Math.Sin(h / this.a / 180.0 * System.Math.PI) / (h / this.a / 180.0 * System.Math.PI));
             }
             if (this.Code == 4)
             {
