@@ -63,9 +63,9 @@ namespace dorvatra.common
             {
                 GraphPane npan = ch.CreateChart(color, isLine, ForceScale, yReverse, legend, titleGap, isSimbol); 
 
-                npan.IsFontsScaled = false;
                 if(npan != null)
                 {
+                    npan.IsFontsScaled = false;
                     mPane.Add(npan);
                     plist.Add(npan);
                 }
@@ -93,9 +93,9 @@ namespace dorvatra.common
             {
                 GraphPane npan = ch.CreateChart(color, isLine,
                                                 ForceScale, yReverse, legend, titleGap, isSimbol:false);
-                npan.IsFontsScaled = false;
                 if (npan != null)
                 {
+                    npan.IsFontsScaled = false;
                     mPane.Add(npan);
                     plist.Add(npan);
                 }
@@ -128,20 +128,21 @@ namespace dorvatra.common
             int i = 0;
             GraphPane npan = chart.CreateChart(color, isLine,
                                                ForceScale, yReverse, legend, titleGap, isSimbol:false);
-            npan.XAxis.Title.Text = "Индекс поведения грунта";
-
-            npan.XAxis.Scale.MajorStep = 2;
-            npan.YAxis.Scale.MajorStep = 2;
-            npan.Y2Axis.Scale.MajorStep = 2;
-            npan.IsFontsScaled = false;
             if (npan != null)
             {
+                npan.XAxis.Title.Text = "Индекс поведения грунта";
+
+                npan.XAxis.Scale.MajorStep = 2;
+                npan.YAxis.Scale.MajorStep = 2;
+                npan.Y2Axis.Scale.MajorStep = 2;
+                npan.IsFontsScaled = false;
                 mPane.Add(npan);
                 plist.Add(npan);
             }
             i++;
 
-            npan.Y2Axis.Scale.MajorStep = mPane.Rect.Width/ mPane.Rect.Height;
+            if (npan != null)
+                npan.Y2Axis.Scale.MajorStep = mPane.Rect.Width/ mPane.Rect.Height;
 
             if (legend != null)
             {
