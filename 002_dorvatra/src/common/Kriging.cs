@@ -45,7 +45,7 @@ namespace dorvatra.common
             {
                 double Ic = ModelSettings.GetPointIc(p, isInit);
                 res = ModelSettings.VariogramList.IndexOf(ModelSettings.VariogramList.Where(x => x.minVal <= Ic && x.maxVal >= Ic).FirstOrDefault());
-                // No range contains Ic. The entry whose (maxVal - minVal) / 2 lies nearest to Ic
+                // No range contains Ic. The entry whose (maxVal + minVal) / 2 lies nearest to Ic
                 // is taken instead, and the first one wins ties.
                 if (res == -1)
                 {
@@ -53,9 +53,9 @@ namespace dorvatra.common
                     ApproxyVariogramType vt = null;
                     foreach (var vv in ModelSettings.VariogramList)
                     {
-                        if (Math.Abs((vv.maxVal - vv.minVal) / 2.0 - Ic) < delta)
+                        if (Math.Abs((vv.maxVal + vv.minVal) / 2.0 - Ic) < delta)
                         {
-                            delta = Math.Abs((vv.maxVal - vv.minVal) / 2.0 - Ic);
+                            delta = Math.Abs((vv.maxVal + vv.minVal) / 2.0 - Ic);
                             vt = vv;
                         }
                     }
@@ -74,9 +74,9 @@ namespace dorvatra.common
         public Kriging(List<ApproxyEntry> pdataEntries, ApproxyVariogramType pvt, int pgroupNum, dorvatra.models.GeoModelSettings pSettings)
         {
             groupNum = pgroupNum;
-            // Captured before groupNum is replaced below. A requested count of 0 selects the
-            // overlapping, per-location grouping further down.
-            bool usegr = groupNum == 0;
+            // Captured before groupNum is replaced below. A requested count of 0 without multiple
+            // variograms selects the overlapping, per-location grouping further down.
+            bool usegr = groupNum == 0 && (pSettings == null || !pSettings.MultipleVariograms);
             ModelSettings = pSettings;
 
             if (pdataEntries.Count > 0)
@@ -305,8 +305,8 @@ namespace dorvatra.common
             }
 
             double Step = pStep;
-            // maxH 10 and pStep 3 give np 4. Bins i = 0..2 cover [i*3, (i+1)*3), and i = 3 and 4
-            // both take distances in [7, 10].
+            // maxH 10 and pStep 3 give np 4. Bins i = 0..2 cover [i*3, (i+1)*3), and i = 3
+            // takes distances in [9, 10].
             int np = Convert.ToInt32(Math.Ceiling(maxH / pStep));
             double maxR = maxH;
             double minR = 0;
@@ -342,9 +342,9 @@ namespace dorvatra.common
                                     cont = true;
                                 }
                             }
-                            else
+                            else if (i == np - 1)
                             {
-                                if (s.Distances[k][l][0] >= maxR - Step && s.Distances[k][l][0] <= maxR)
+                                if (s.Distances[k][l][0] >= minR + i * Step && s.Distances[k][l][0] <= maxR)
                                 {
                                     if (s.xrealCol.Count < cur + 1)
                                     {
