@@ -250,8 +250,9 @@ namespace dorvatra.common
 				string stand = GetStandard(GetEquipTypeId(tp.id));
 				if (stand != "")
 				{
-					// Placed at row3. Per the note above, that is the band's right edge.
-					rtb.AddChild(GetText(87.0F, row3, App.Dict.GetValue("RH_STANDARD", "") + " " + stand, RepFonts[1], textwidth));
+					// Placed below the last text of the second column; the band grows by one row.
+					rtb.Height = 125.0F;
+					rtb.AddChild(GetText(106.0F, row2, App.Dict.GetValue("RH_STANDARD", "") + " " + stand, RepFonts[1], textwidth));
 				}
 			}
 			return rtb;
