@@ -61,6 +61,13 @@ namespace dorvatra.common
                 // With the origin at the top-left and scale ahead of translate, the translation is
                 // in screen units. The wheel and Reset maths depend on this.
                 child.RenderTransformOrigin = new Point(0.0, 0.0);
+                this.MouseWheel -= child_MouseWheel;
+                this.MouseRightButtonDown -= child_MouseRightButtonDown;
+                this.MouseRightButtonUp -= child_MouseRightButtonUp;
+                this.MouseLeftButtonDown -= child_MouseLeftButtonDown;
+                this.MouseLeftButtonUp -= child_MouseLeftButtonUp;
+                this.MouseMove -= child_MouseMove;
+                this.ContextMenuOpening -= child_ContextMenuOpening;
                 this.MouseWheel += child_MouseWheel;
                 this.MouseRightButtonDown += child_MouseRightButtonDown;
                 this.MouseRightButtonUp += child_MouseRightButtonUp;
