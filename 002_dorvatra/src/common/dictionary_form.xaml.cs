@@ -131,7 +131,7 @@ namespace dorvatra.common
             {
                 for (int i = 0; i < myFieldInfo.Length; i++)
                 {
-                    if (myFieldInfo[i].Name.ToLower().Equals(c.Key))
+                    if (myFieldInfo[i].Name.Equals(c.Key))
                     {
                         var txtBox_ = (TextBox)c.Value;
                         var myValue = myFieldInfo[i].FieldType.ToString();
@@ -156,7 +156,15 @@ namespace dorvatra.common
 
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
-            getData();
+            try
+            {
+                getData();
+            }
+            catch (FormatException)
+            {
+                MessageBox.Show("An integer field contains a value that is not a valid number.", this.Title);
+                return;
+            }
 
             // An id of zero or below means the form was opened for a new record.
             if (this.id > 0)
