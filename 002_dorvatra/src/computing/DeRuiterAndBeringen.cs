@@ -65,7 +65,7 @@ namespace dorvatra.computing
                     fSoFar += newTau * layer.thickness;
                     pile.Flist.Add(fSoFar * sectionPerimeter);
 
-                    double referenceCone = Schmertmann.QcTip(i, pile.diametr, layers);
+                    double referenceCone = Schmertmann.QcTip(i, pile.section == 0 ? Math.Min(pile.width, pile.height) : pile.diametr, layers);
                     pile.Rlist.Add(referenceCone * sectionArea);
                 }
                 var r = pile.Rlist.Last();
