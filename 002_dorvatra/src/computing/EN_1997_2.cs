@@ -43,11 +43,11 @@ namespace dorvatra.computing
             private double RangeWhereEverythingIsGreaterThanThreshold(int index, double threshold)
             {
                 int iFrom = index;
-                // Both scans stop at the first element below the threshold; iTo can reach
-                // ProbingData.Length, which would be out of range on the next line.
-                for (; iFrom >= 0 && ProbingData[iFrom].ConeResistance_kPa < threshold; iFrom--) { }
+                // Both scans stop before the first element below the threshold, so iFrom and iTo
+                // stay within ProbingData.
+                for (; iFrom > 0 && ProbingData[iFrom - 1].ConeResistance_kPa >= threshold; iFrom--) { }
                 int iTo = index;
-                for (; iTo < ProbingData.Length && ProbingData[iTo].ConeResistance_kPa < threshold; iTo++) { }
+                for (; iTo < ProbingData.Length - 1 && ProbingData[iTo + 1].ConeResistance_kPa >= threshold; iTo++) { }
                 return ProbingData[iTo].Depth_m - ProbingData[iFrom].Depth_m + ProbingData[iFrom].Thickness_m;
             }
         }
@@ -130,9 +130,9 @@ namespace dorvatra.computing
             int critDepthLayerIndex;
             double threshold;
             double qs1 = Qs_1(layerIndex, ref input, out critDepthLayerIndex, out threshold);
-            // qc,II: integral upward from the critical depth to the pile tip, each value capped by
+            // qc,II: mean upward from the critical depth to the pile tip, each value capped by
             // the running minimum.
-            double qs2 = ComputeDefiniteIntegralOfConeResistance_TakeMinEachTime_Upwards(layerIndex, critDepthLayerIndex, input.ProbingData[critDepthLayerIndex].ConeResistance_kPa, ref input);
+            double qs2 = ComputeDefiniteIntegralOfConeResistance_TakeMinEachTime_Upwards(layerIndex, critDepthLayerIndex, input.ProbingData[critDepthLayerIndex].ConeResistance_kPa, ref input) / (input.ProbingData[critDepthLayerIndex].Depth_m - curr.Depth_m);
             //Формально нижняя строчка не нужна, т.к. в самой ф-ии ниже проверка уже есть,
             //но для совместимости со старыми прогонами оставлено min(qc, 15 * 1000)
             qs2 = Math.Min(15000, qs2);
@@ -278,8 +278,8 @@ namespace dorvatra.computing
             for (int k = i; k <= j; k++)
             {
                 double definiteIntegral = ComputeDefiniteIntegralOfConeResistance(layerIndex, k, ref input);
-                // Divides by distance from 0.7 D, not from the tip, as shown here.
-                double div = input.ProbingData[k].Depth_m - thresholdPosition1;
+                // Divides by distance from the tip, giving the mean over tip..depth.
+                double div = input.ProbingData[k].Depth_m - from;
                 double curr = definiteIntegral / div;
                 if (curr < result)
                 {
