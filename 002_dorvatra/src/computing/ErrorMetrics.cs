@@ -107,9 +107,9 @@ namespace dorvatra.computing
             double result = 0.0;
             foreach (var pair in pairs)
             {
-                // Divides by (Expected + Got) and halves, so pairs summing to zero give an
-                // infinite or NaN term.
-                result += Math.Abs(pair.Expected - pair.Got) / (pair.Expected + pair.Got) * 0.5;
+                // Divides by half the summed absolute values, so pairs that are both zero give
+                // a NaN term.
+                result += Math.Abs(pair.Expected - pair.Got) / ((Math.Abs(pair.Expected) + Math.Abs(pair.Got)) * 0.5);
             }
             return result / pairs.Count;
         }
