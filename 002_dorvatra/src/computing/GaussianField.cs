@@ -1119,7 +1119,7 @@ namespace dorvatra.computing
                                 // which is NaN, and is then generated unconditioned.
                                 var currentZ = residualsMinZ + v * cellZIndex;
                                 var averageResidual = ComputeAverageResidualOnTestPlace(k, residualsCloud, depths, currentZ, currentZ + v);
-                                buffer.Add(averageResidual);
+                                buffer.Add(averageResidual / sDevResiduals);
                             }
                             added = true;
                             break;
