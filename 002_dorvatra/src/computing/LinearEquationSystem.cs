@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace dorvatra.computing
@@ -11,6 +12,7 @@ namespace dorvatra.computing
         public int VarsCount { get; private set; }
         public int EquationsCount { get; private set; }
         readonly List<double[]> augmentedMatrix;
+        const double RelativeTolerance = 1e-10;
 
         public LinearEquationSystem(int varsCount)
         {
@@ -49,10 +51,13 @@ namespace dorvatra.computing
                 }
                 for (int i = myRowIndex; i <= VarsCount; i++)
                 {
-                    newRow[i] -= row[i] * multiplier;
+                    var before = newRow[i];
+                    var subtrahend = row[i] * multiplier;
+                    newRow[i] -= subtrahend;
                     // NaN from infinite or 0/0 arithmetic is reset to 0 so it does not spread into
-                    // the stored row.
-                    if (double.IsNaN(newRow[i]))
+                    // the stored row. Rounding residue that is negligible next to the operands is reset too.
+                    if (double.IsNaN(newRow[i]) || (!double.IsInfinity(newRow[i]) &&
+                        Math.Abs(newRow[i]) <= RelativeTolerance * Math.Max(Math.Abs(before), Math.Abs(subtrahend))))
                     {
                         newRow[i] = 0;
                     }
