@@ -758,9 +758,9 @@ namespace dorvatra.computing
             double bForY;
             ComputeLinearApproximation_Temp(ys, fs, out ya, out bForY);
 
-            // Each slope comes from its own one-variable fit, so the two intercepts are simply
-            // added.
-            b = bForX + bForY;
+            // Each slope comes from its own one-variable fit; both intercepts contain the mean
+            // level, so it is subtracted once after adding them.
+            b = bForX + bForY - Average(fs);
         }
 
         public static double Snx2D(double lagX, double lagY, double sofX, double sofY)
