@@ -482,6 +482,7 @@ namespace dorvatra.forms
                     }
                     // Получить данные в зависимости от выбранного типа грунта
                     List<ApproxyEntry> points = FilterDataBySoilType();
+                    if (points.Count == 0) return;
                     // заполнение массивов      
                     double[] arg_x = new double[points.Count]; // выборка, по которой строится гистограмма
                     int i_x = 0;
@@ -586,6 +587,7 @@ namespace dorvatra.forms
                         }
                         cntTotal++;
                     }
+                    if (observed.Count == 0) return;
                     double srCalc = observed.Average();
                     double summCalc = 0;
                     int cntNotZeroSrSrc = 0;
