@@ -23,7 +23,7 @@ namespace dorvatra.forms
             {
                 this.bld = App.prj.GetBuilding(pObjectId);
                 FillDG();
-                upd_isogram(2);
+                this.Loaded += (s, e) => upd_isogram(2);
             }
         }
 
@@ -59,8 +59,8 @@ namespace dorvatra.forms
             if (this.bld != null)
             {
                 // This sets the window DataContext, which ColorsDG inherits through
-                // ItemsSource="{Binding}"; ChooseColor and Reset set the grid's own DataContext
-                // instead.
+                // ItemsSource="{Binding}"; ChooseColor and Reset refresh this same window
+                // DataContext.
                 this.DataContext = bld.BedCoefColors;
             }
         }
@@ -103,8 +103,8 @@ namespace dorvatra.forms
                 Color clr = Color.FromArgb(cd.Color.A, cd.Color.R, cd.Color.G, cd.Color.B);
                 int coef_base_id = Int32.Parse(((Button)sender).Tag.ToString());
                 bld.SetBedCoefColor(coef_base_id, clr);
-                this.ColorsDG.DataContext = null;
-                this.ColorsDG.DataContext = bld.BedCoefColors;
+                this.DataContext = null;
+                this.DataContext = bld.BedCoefColors;
             }
         }
 
@@ -172,8 +172,8 @@ namespace dorvatra.forms
             if (bld!=null) 
             {
                 bld.ResetBedCoefColors();
-                this.ColorsDG.DataContext = null;
-                this.ColorsDG.DataContext = bld.BedCoefColors;
+                this.DataContext = null;
+                this.DataContext = bld.BedCoefColors;
                 upd_isogram(Int32.Parse(ShepardCB.SelectedValue.ToString()));
             }
 
