@@ -322,6 +322,7 @@ namespace dorvatra.forms
                 tb_length.Text = "";
                 tb_height.Text = "";
                 cmb_buildingstypes.SelectedIndex = 0;
+                cmb_foundationtypes.SelectedIndex = 0;
                 tb_embedment.Text = "";
                 tb_avgload.Text = "";
                 tb_uncertainty.Text = "";
