@@ -39,6 +39,7 @@ namespace dorvatra.forms
             // InfoGroup and InfoItem are set by the caller before this runs. The description line
             // is added only when InfoDescr is not empty.
             string str = InfoGroup + "\n" + App.Dict.GetValue("LBL_CALCMETH", "", false) + ": " + InfoItem;
+            this.InfoDescr = "";
             if (id != "")
             {
                 // The description is the localized full name of the method's mnemo in the current
