@@ -108,7 +108,7 @@ namespace dorvatra.forms
             TrvCorrelations.Items.Clear();
             // Without equipment the tree stays empty. Tags have the form "ct:<id>;", with nothing
             // after the semicolon.
-            if (tst.link_equipment != null)
+            if (tst != null && tst.link_equipment != null)
             {
                 var eqTypeID = Equipment.Select(tst.link_equipment.ToString()).equiptype;
 
@@ -264,7 +264,7 @@ namespace dorvatra.forms
 
                 }
 
-                switch (tst.link_testtypes)
+                switch (tst?.link_testtypes)
                 {
                     case 1:
                         mnuTPmethodsCohession.Visibility = System.Windows.Visibility.Visible;
