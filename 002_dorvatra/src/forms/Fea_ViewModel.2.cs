@@ -92,7 +92,7 @@ namespace dorvatra.forms
             System.Windows.Point cp = GetCanvPoint(e_x, e_y, true);
             String ss = "";
             
-            if (_Visualization.FeaType == FeaType.FracturesGrid)    //для сетки трещин
+            if (_Visualization.FeaType == FeaType.FracturesGrid && _Visualization.FeaDataList != null && _Visualization.FeaDataList.Count >= CurrFeaIndex + 1 && CurrFeaIndex > -1)    //для сетки трещин
             {
                 FeaData fd = _Visualization.FeaDataList[CurrFeaIndex];
                 // The start value is larger than any distance expected on the canvas, so the first
@@ -254,7 +254,7 @@ namespace dorvatra.forms
                         // sees on screen.
                         if (!cboldpos)
                         {
-                            if ((ni.newX != 0 && ni.newY != 0))
+                            if ((ni.newX != 0 || ni.newZ != 0))
                                 l = GeoUtils.PointToPointDist(cp, new Point(ni.newX, ni.newZ));
 
                         }
@@ -263,7 +263,7 @@ namespace dorvatra.forms
                     // The marker snaps to the same position the search measured against: the
                     // displaced node position when new coordinates are shown and set, the original
                     // position otherwise.
-                    if (!cboldpos && (foundNi.newX != 0 && foundNi.newY != 0))
+                    if (!cboldpos && (foundNi.newX != 0 || foundNi.newZ != 0))
                     {
                         cp.X = foundNi.newX; cp.Y = foundNi.newZ;
                     }
@@ -325,7 +325,7 @@ namespace dorvatra.forms
                                 {
                                     // Averaged values get a localized prefix so they can be told
                                     // apart from the node's own source values.
-                                    ApproxyInfo api = _Visualization.ApproxyList.FirstOrDefault(xx => xx.CharMnemo == vi.Mnemo.Remove(0, 3));
+                                    ApproxyInfo api = _Visualization.ApproxyList.FirstOrDefault(xx => vi.Mnemo.Length > 3 && xx.CharMnemo == vi.Mnemo.Remove(0, 3));
                                     if (api != null)
                                     {
                                         if (api.SrcDataType != null && api.SrcDataType is Chartype)
