@@ -376,14 +376,14 @@ public void VExportData(string pFileName)
 public void VExportData2D(string pFileName)
 {
     
-    // In the 2D export this file is not deleted first, so because of append mode a second export
-    // to the same name adds rows to the old file.
+    // In the 2D export this file is opened without append mode, so a second export to the same
+    // name replaces the old file.
     _Visualization.PrepareModelForExp2D(false);
     
     string fn = System.IO.Path.GetDirectoryName(pFileName) + "\\" +
         System.IO.Path.GetFileNameWithoutExtension(pFileName) + "_nodes.csv";
     System.IO.StreamWriter f = 
-        new System.IO.StreamWriter(fn, true, System.Text.Encoding.GetEncoding(1251));
+        new System.IO.StreamWriter(fn, false, System.Text.Encoding.GetEncoding(1251));
     string s = "";
     foreach (ApproxyInfo appinf in _Visualization.ApproxyList)
     {
@@ -480,7 +480,7 @@ public void ExportData2D(string pFileName)
     string fn = System.IO.Path.GetDirectoryName(pFileName) + "\\" +
         System.IO.Path.GetFileNameWithoutExtension(pFileName) + "_nodes.csv";
     System.IO.StreamWriter f =
-        new System.IO.StreamWriter(fn, true, System.Text.Encoding.GetEncoding(1251));
+        new System.IO.StreamWriter(fn, false, System.Text.Encoding.GetEncoding(1251));
     string s = "";
     foreach (ApproxyInfo appinf in _Visualization.ApproxyList)
     {
