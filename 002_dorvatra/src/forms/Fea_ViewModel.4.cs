@@ -34,7 +34,7 @@ namespace dorvatra.forms
             _Visualization.PrepareModelForExpIFC();
             // For example, "out\run.dat" becomes "out\run_IFC4.ifc".
             string filename_IFC = System.IO.Path.GetDirectoryName(pFileName) + "\\" + System.IO.Path.GetFileNameWithoutExtension(pFileName) + "_IFC4" + ".ifc";
-            StreamWriter writer = new StreamWriter(filename_IFC, true, System.Text.Encoding.GetEncoding(1251));
+            StreamWriter writer = new StreamWriter(filename_IFC, false, System.Text.Encoding.GetEncoding(1251));
             // STEP reals need a dot as the decimal separator. Every double below is turned into
             // text with the current culture, so this must be set before any number is written. The
             // setting stays on the calling thread after the method returns.
@@ -45,17 +45,17 @@ namespace dorvatra.forms
             writer.WriteLine("HEADER;");
             writer.WriteLine("FILE_DESCRIPTION(('IFC4'), '2;1');");
 
-            writer.WriteLine("FILE_NAME('" + filename_IFC + "', " + DateTime.Now + ", (''), ('', ''),'','Jalrovan Field','');");
+            writer.WriteLine("FILE_NAME('" + filename_IFC + "', '" + DateTime.Now.ToString("yyyy-MM-dd'T'HH:mm:ss") + "', (''), ('', ''),'','Jalrovan Field','');");
             writer.WriteLine("FILE_SCHEMA(('IFC2X4'));");
             writer.WriteLine("ENDSEC;");
 
 
             writer.WriteLine("DATA;");
             writer.WriteLine("#1= IFCPROJECT('" + System.Guid.NewGuid() + "',#6,'" + App.prj.nm + "',$,$,$,$,(#15),#10);");
-            writer.WriteLine("#2= IFCPERSON($,$,$,(),(),(),$,$)");
-            writer.WriteLine("#3= IFCORGANIZATION($,'Jalrovan LLC',$,$,$)");
-            writer.WriteLine("#4= IFCPERSONANDORGANIZATION(#2,#3,$)");
-            writer.WriteLine("#5= IFCAPPLICATION(#3,'1.0','Jalrovan LLC','')");
+            writer.WriteLine("#2= IFCPERSON($,$,$,(),(),(),$,$);");
+            writer.WriteLine("#3= IFCORGANIZATION($,'Jalrovan LLC',$,$,$);");
+            writer.WriteLine("#4= IFCPERSONANDORGANIZATION(#2,#3,$);");
+            writer.WriteLine("#5= IFCAPPLICATION(#3,'1.0','Jalrovan LLC','');");
             writer.WriteLine("#6= IFCOWNERHISTORY(#4,#5,$,.ADDED.,$,$,$,$);");
             writer.WriteLine("#7= IFCDIMENSIONALEXPONENTS(0,0,0,0,0,0,0);");
             writer.WriteLine("#8= IFCSIUNIT(*,.LENGTHUNIT.,$,.METRE.);");
@@ -77,7 +77,7 @@ namespace dorvatra.forms
 
             if (cbnum == 0) {
 
-                for (int i = 0; i < _Visualization.ElementList.Count; i++) {
+                for (int i = 0; i < _Visualization.ElementList.Count - 1; i++) {
                     // The proxy is the last entity of a box. Box i starts at 20 + 54*i, so its
                     // proxy is at 19 + 54*(i+1), e.g. #73 for the first element and #127 for the
                     // second.
@@ -338,9 +338,9 @@ namespace dorvatra.forms
                 int k1 = 0;
                 foreach (var item in TPCylSet) {
                     for(int j=0; j<item.CylinderSet.Count;j++) { 
-                        // This uses the same id formula as the element branch, counting every
-                        // cylinder of every set in order.
-                        writer.Write("#" + (19 + (k1 + 1) * 54) + ",");
+                        // Each pass writes the proxy id of the previous cylinder, counting every
+                        // cylinder of every set in order. The closing write adds the last one.
+                        if (k1 > 0) writer.Write("#" + (19 + k1 * 54) + ",");
                         k1++;
                     }
                 }
@@ -348,7 +348,7 @@ namespace dorvatra.forms
                 writer.Write("#" + (19 + 54 * k1) + "),#17);\n");
 
                 foreach (var item in TPCylSet) {
-                    for (int j = 0; j < item.CylinderSet.Count-1; j++) {
+                    for (int j = 0; j < item.CylinderSet.Count; j++) {
 
                         // Each channel is divided by 255 and rounded to four places, e.g. 128
                         // gives 0.502.
