@@ -123,14 +123,14 @@ namespace dorvatra.forms
                 contourElement.Points.Add(GetCanvPoint(Data.NodeList[CurrNum + 7].X, Data.NodeList[CurrNum + 7].Z, false));
                 
                 // Cell colour is the mean magnitude of its eight nodes, divided by 8 below.
-                val += Math.Abs(Data.NodeList[CurrNum].values.FirstOrDefault<ValueInfo>(x => x.Mnemo == _Visualization.GraphValInfo.Code).Value);
-                val += Math.Abs(Data.NodeList[CurrNum + 1].values.FirstOrDefault<ValueInfo>(x => x.Mnemo == _Visualization.GraphValInfo.Code).Value);
-                val += Math.Abs(Data.NodeList[CurrNum + 2].values.FirstOrDefault<ValueInfo>(x => x.Mnemo == _Visualization.GraphValInfo.Code).Value);
-                val += Math.Abs(Data.NodeList[CurrNum + 3].values.FirstOrDefault<ValueInfo>(x => x.Mnemo == _Visualization.GraphValInfo.Code).Value);
-                val += Math.Abs(Data.NodeList[CurrNum + 4].values.FirstOrDefault<ValueInfo>(x => x.Mnemo == _Visualization.GraphValInfo.Code).Value);
-                val += Math.Abs(Data.NodeList[CurrNum + 5].values.FirstOrDefault<ValueInfo>(x => x.Mnemo == _Visualization.GraphValInfo.Code).Value);
-                val += Math.Abs(Data.NodeList[CurrNum + 6].values.FirstOrDefault<ValueInfo>(x => x.Mnemo == _Visualization.GraphValInfo.Code).Value);
-                val += Math.Abs(Data.NodeList[CurrNum + 7].values.FirstOrDefault<ValueInfo>(x => x.Mnemo == _Visualization.GraphValInfo.Code).Value);
+                val += Math.Abs(Data.NodeList[CurrNum].values?.FirstOrDefault<ValueInfo>(x => x.Mnemo == _Visualization.GraphValInfo.Code)?.Value ?? 0);
+                val += Math.Abs(Data.NodeList[CurrNum + 1].values?.FirstOrDefault<ValueInfo>(x => x.Mnemo == _Visualization.GraphValInfo.Code)?.Value ?? 0);
+                val += Math.Abs(Data.NodeList[CurrNum + 2].values?.FirstOrDefault<ValueInfo>(x => x.Mnemo == _Visualization.GraphValInfo.Code)?.Value ?? 0);
+                val += Math.Abs(Data.NodeList[CurrNum + 3].values?.FirstOrDefault<ValueInfo>(x => x.Mnemo == _Visualization.GraphValInfo.Code)?.Value ?? 0);
+                val += Math.Abs(Data.NodeList[CurrNum + 4].values?.FirstOrDefault<ValueInfo>(x => x.Mnemo == _Visualization.GraphValInfo.Code)?.Value ?? 0);
+                val += Math.Abs(Data.NodeList[CurrNum + 5].values?.FirstOrDefault<ValueInfo>(x => x.Mnemo == _Visualization.GraphValInfo.Code)?.Value ?? 0);
+                val += Math.Abs(Data.NodeList[CurrNum + 6].values?.FirstOrDefault<ValueInfo>(x => x.Mnemo == _Visualization.GraphValInfo.Code)?.Value ?? 0);
+                val += Math.Abs(Data.NodeList[CurrNum + 7].values?.FirstOrDefault<ValueInfo>(x => x.Mnemo == _Visualization.GraphValInfo.Code)?.Value ?? 0);
 
                 // Colour is placed within the range found in the first loop, so that loop must run
                 // before any cell is drawn.
@@ -217,11 +217,13 @@ namespace dorvatra.forms
                     // Offsets by half the 6-unit size so the dot is centred on the node.
                     el.SetValue(Canvas.TopProperty, pt.Y - 3);
                     el.SetValue(Canvas.LeftProperty, pt.X-3);
+                    el.SetValue(Panel.ZIndexProperty, 1);
                     _VPCanvas.Children.Add(el);
                     var txt = new TextBlock();
                     txt.Text =  $"{node.num}";
                     txt.SetValue(Canvas.TopProperty, pt.Y - 8);
                     txt.SetValue(Canvas.LeftProperty, pt.X - 3);
+                    txt.SetValue(Panel.ZIndexProperty, 1);
                     txt.FontSize = 4;
                     _VPCanvas.Children.Add(txt);
                 }
