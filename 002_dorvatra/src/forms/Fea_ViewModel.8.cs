@@ -66,11 +66,11 @@ namespace dorvatra.forms
         {
             get
             {             
-                // This is the look direction with its Z component negated, so it mirrors the view
-                // vector vertically.
-                Vector3D v1 = new Vector3D(((double)_Visualization.Width) / 2 - camPos.X,
-                    ((double)_Visualization.Length) / 2 - camPos.Y,
-                    -(((double)_Visualization.Depth) / 2 - camPos.Z));
+                // This is perpendicular to the view vector and tilts with the camera, pointing
+                // toward +Z.
+                Vector3D v1 = new Vector3D(-Math.Sin(_CamYAngle) * Math.Cos(_CamXAngle),
+                    -Math.Sin(_CamYAngle) * Math.Sin(_CamXAngle),
+                    Math.Cos(_CamYAngle));
                 v1.Normalize();
                 
                 return v1;
