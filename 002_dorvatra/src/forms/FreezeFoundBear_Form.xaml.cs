@@ -128,6 +128,7 @@ namespace dorvatra.forms
                     ObjectId = int.Parse(tag[1]);
                     TPId = 0;
                     List<DataTable> listdt = new List<DataTable>();
+                    string errAll = "";
                     DBUtil.ResultData dtPlaces = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1", new object[] { ObjectId.ToString() });
                     foreach (DataRow testplace in dtPlaces.Data.Rows)
                     {
@@ -136,9 +137,11 @@ namespace dorvatra.forms
                             "DRILL")
                         {
                             Preparegrd(Convert.ToInt32(testplace["id"]));
+                            errAll += (errAll != "" && err != "" ? "; " : "") + err;
                             listdt.Add(dt);
                         }
                     }
+                    err = errAll;
                     dt = SumTables(listdt);
                     AveTables(dt);
                     listflag();
@@ -148,6 +151,7 @@ namespace dorvatra.forms
                 {
                     TPId = 0;
                     List<DataTable> listdt = new List<DataTable>();
+                    string errAll = "";
                     DBUtil.ResultData dtBld = App.db.OpenSQLP("select id from buildings where LINK_PROJECTS = @p1", new object[] { prj.id.ToString() });
                     foreach (DataRow rowBuilding in dtBld.Data.Rows)
                     {
@@ -159,10 +163,12 @@ namespace dorvatra.forms
                             "DRILL")
                             {
                                 Preparegrd(Convert.ToInt32(testplace["id"]));
+                                errAll += (errAll != "" && err != "" ? "; " : "") + err;
                                 listdt.Add(dt);
                             }
                         }
                     }
+                    err = errAll;
                     dt = SumTables(listdt);
                     AveTables(dt);
                     listflag();
@@ -435,7 +441,7 @@ namespace dorvatra.forms
                 }
                 dv.Table.Columns.Add(dc);
             }
-            for (int ia = 0; ia < tst.layers.Count; ia++)
+            for (int ia = 0; tst != null && ia < tst.layers.Count; ia++)
             {
                 Dictionary<string, double> cols = tst.layers[ia].PrepareData();
                 Layer lr = tst.layers[ia];
@@ -483,6 +489,7 @@ namespace dorvatra.forms
             else if ((this.TPId == 0) && (this.ObjectId != 0))
             {
                 List<DataTable> listdt = new List<DataTable>();
+                string errAll = "";
                 DBUtil.ResultData dtPlaces = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1", new object[] { this.ObjectId.ToString() });
                 foreach (DataRow testplace in dtPlaces.Data.Rows)
                 {
@@ -490,9 +497,11 @@ namespace dorvatra.forms
                     if (testplace["eqtypecode"].ToString() == "DRILL")
                     {
                         Preparegrd(Convert.ToInt32(testplace["id"]));
+                        errAll += (errAll != "" && err != "" ? "; " : "") + err;
                         listdt.Add(dt);
                     }
                 }
+                err = errAll;
                 this.dt = ssd.SumTables(listdt);
                 this.AveTables(this.dt);
                 listflag();
@@ -501,6 +510,7 @@ namespace dorvatra.forms
             else
             {
                 List<DataTable> listdt = new List<DataTable>();
+                string errAll = "";
                 DBUtil.ResultData dtBld =
                 App.db.OpenSQLP("select id from buildings where LINK_PROJECTS = @p1",
                 new object[] { prj.id.ToString() });
@@ -513,11 +523,13 @@ namespace dorvatra.forms
                         if (testplace["eqtypecode"].ToString() == "DRILL")
                         {
                             Preparegrd(Convert.ToInt32(testplace["id"]));
+                            errAll += (errAll != "" && err != "" ? "; " : "") + err;
                             listdt.Add(this.dt);
                         }
 
                     }
                 }
+                err = errAll;
                 this.dt = ssd.SumTables(listdt);
                 this.AveTables(this.dt);
                 listflag();
@@ -781,9 +793,9 @@ namespace dorvatra.forms
                 System.Windows.Forms.MessageBox.Show("Нет данных: " + err);
                 return;
             }
+            SplashScreen ss = new SplashScreen("Resources/SplashScreen.png");
             try
             {
-                SplashScreen ss = new SplashScreen("Resources/SplashScreen.png");
                 ss.Show(false);
                 FreezeFoundBear fffb = new FreezeFoundBear(new double[] {
                     DBUtil.Helper.getDbl(tb_width.Text),
@@ -800,8 +812,8 @@ namespace dorvatra.forms
                     DBUtil.Helper.getDbl(tpm.Text),
                     DBUtil.Helper.getDbl(tmm.Text),
                     DBUtil.Helper.getDbl(z0.Text),
-                    DBUtil.Helper.getDbl(wdth.Text),//wdth0
-                    DBUtil.Helper.getDbl(lng.Text)//lng0
+                    DBUtil.Helper.getDbl(wdth0.Text),//wdth0
+                    DBUtil.Helper.getDbl(lng0.Text)//lng0
                    }, dt, cbtpf.SelectedIndex,cbconstructtype.SelectedIndex,
                    cbconstructtyp.SelectedIndex,cbpc.SelectedIndex,cbcform.SelectedIndex,
                    cbconstructt.SelectedIndex,cblvl.SelectedIndex,0,0,cbcalс.SelectedIndex,cbyaf.SelectedIndex);
@@ -813,6 +825,7 @@ namespace dorvatra.forms
                            }
             catch
             {
+                ss.Close(TimeSpan.Zero);
                 System.Windows.Forms.MessageBox.Show("Некоторые поля таблицы 'Входные данные' не заполнены");
             }
             listflag();
@@ -905,12 +918,14 @@ namespace dorvatra.forms
                         {
                             if (tt.IsChecked && tt.IsEnabled)
                             {
+                                int n = 0;
                                 for (int i = 0; i < dt.Rows.Count; i++)
                                 {
                                     try
                                     {
                                         Valy[i] = Convert.ToDouble(dt.Rows[i].ItemArray[c]);
                                         Valx[i] = Convert.ToDouble(dt.Rows[i].ItemArray[0]);
+                                        n = i + 1;
                                     }
                                     catch
                                     {
@@ -919,7 +934,7 @@ namespace dorvatra.forms
                                 }
                                 try
                                 {
-                                    common.Chart.LoadChartLab(chartArea, Valy, Valx, dt.Columns[c].ColumnName,
+                                    common.Chart.LoadChartLab(chartArea, Valy.Take(n).ToArray(), Valx.Take(n).ToArray(), dt.Columns[c].ColumnName,
                                    App.Dict.GetValue("LBL_DEPTH").ToString(), dt.Columns[c].ColumnName,
                                     System.Drawing.Color.Black, false);
                                 }
