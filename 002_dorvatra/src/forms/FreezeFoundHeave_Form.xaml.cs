@@ -202,6 +202,7 @@ namespace dorvatra.forms
                     ObjectId = int.Parse(item.Split(':')[1]);
                     TPId = 0;
                     List<DataTable> tlist = new List<DataTable>();
+                    string errAll = "";
 
                     ResultData drn = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1",
                         new string[] { ObjectId.ToString() },
@@ -214,9 +215,11 @@ namespace dorvatra.forms
                         if (r["eqtypecode"].ToString() == "DRILL")
                         {
                             Preparegrd((int)r["id"]);
+                            errAll += (errAll != "" && err != "" ? "; " : "") + err;
                             tlist.Add(dt);
                         }
                     }
+                    err = errAll;
                     dt = FFB_vm.SumTables(tlist);
                     AveTables(dt);
                     listflag();
@@ -227,6 +230,7 @@ namespace dorvatra.forms
                 {
                     TPId = 0;
                     List<DataTable> tlist = new List<DataTable>();
+                    string errAll = "";
 
                     ResultData drnprj = App.db.OpenSQLP("select id from buildings where LINK_PROJECTS = @p1",
                    new string[] { prj.id.ToString() },
@@ -243,10 +247,12 @@ namespace dorvatra.forms
                             if (r["eqtypecode"].ToString() == "DRILL")
                             {
                                 Preparegrd((int)r["id"]);
+                                errAll += (errAll != "" && err != "" ? "; " : "") + err;
                                 tlist.Add(dt);                                 
                             }
                         }
                     }
+                    err = errAll;
                     dt = FFB_vm.SumTables(tlist);
                     AveTables(dt);
                     listflag();
@@ -351,7 +357,7 @@ namespace dorvatra.forms
             }
 
 
-            for (int i = 0; i < t.layers.Count; i++)
+            for (int i = 0; t != null && i < t.layers.Count; i++)
             {
                 Dictionary<string, double> dd = t.layers[i].PrepareData("", 0);
                 Layer l = t.layers[i];
@@ -416,6 +422,7 @@ namespace dorvatra.forms
             else if (TPId == 0 && ObjectId != 0)
             {
                 List<DataTable> tlist = new List<DataTable>();
+                string errAll = "";
 
                 ResultData drn = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1",
                     new string[] { ObjectId.ToString() },
@@ -426,10 +433,12 @@ namespace dorvatra.forms
                     if (r["eqtypecode"].ToString() == "DRILL")
                     {
                         Preparegrd((int)r["id"]);
+                        errAll += (errAll != "" && err != "" ? "; " : "") + err;
                         tlist.Add(dt);
                     }
                 }
 
+                err = errAll;
                 dt = FFB_vm.SumTables(tlist);
                 AveTables(dt);
                 listflag();
@@ -438,6 +447,7 @@ namespace dorvatra.forms
             else
             {
                 List<DataTable> tlist = new List<DataTable>();
+                string errAll = "";
 
                 ResultData drnprj = App.db.OpenSQLP("select id from buildings where LINK_PROJECTS = @p1",
                new string[] { prj.id.ToString() },
@@ -454,11 +464,13 @@ namespace dorvatra.forms
                         if (r["eqtypecode"].ToString() == "DRILL")
                         {
                             Preparegrd((int)r["id"]);
+                            errAll += (errAll != "" && err != "" ? "; " : "") + err;
                             tlist.Add(dt);
                         }
                     }
                 }
 
+                err = errAll;
                 dt = FFB_vm.SumTables(tlist);
                 AveTables(dt);
                 listflag();
@@ -612,9 +624,9 @@ namespace dorvatra.forms
                 return;
             }
 
+            System.Windows.SplashScreen ss = new System.Windows.SplashScreen("Resources/SplashScreen.png");
             try
             {
-            System.Windows.SplashScreen ss = new System.Windows.SplashScreen("Resources/SplashScreen.png");
             ss.Show(false);
             // Parameter positions are fixed by FreezeFoundHeave. p[3] and p[4] are not read from
             // any field and stay 0.
@@ -649,6 +661,7 @@ namespace dorvatra.forms
             catch
             {
                 // Any failure in parsing or calculation is reported as unfilled input fields.
+                ss.Close(TimeSpan.Zero);
                 System.Windows.Forms.MessageBox.Show("Некоторые поля таблицы 'Входные данные' не заполнены");
             }
             listflag();
@@ -753,12 +766,14 @@ namespace dorvatra.forms
                         {
                             if (i.IsChecked == true)
                             {
+                                int n = 0;
                                 for (int k = 0; k < dt.Rows.Count; k++)
                                 {
                                     try
                                     {
                                         xValue[k] = Convert.ToDouble(dt.Rows[k].ItemArray[s]);
                                         yValue[k] = Convert.ToDouble(dt.Rows[k].ItemArray[0]);
+                                        n = k + 1;
                                     }
                                     catch
                                     {
@@ -767,7 +782,7 @@ namespace dorvatra.forms
                                         break;
                                     }
                                 }
-                                dorvatra.common.Chart.LoadChartLab(chartArea, xValue, yValue, dt.Columns[s].ColumnName, App.Dict.GetValue("LBL_DEPTH", "", false).ToString(), dt.Columns[s].ColumnName, System.Drawing.Color.Black, false);
+                                dorvatra.common.Chart.LoadChartLab(chartArea, xValue.Take(n).ToArray(), yValue.Take(n).ToArray(), dt.Columns[s].ColumnName, App.Dict.GetValue("LBL_DEPTH", "", false).ToString(), dt.Columns[s].ColumnName, System.Drawing.Color.Black, false);
                             }
                             s++;
                         }
