@@ -4,6 +4,7 @@ using dorvatra.models;
 using System.Data;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -174,14 +175,17 @@ namespace dorvatra.forms
                     // Each Preparegrd call replaces dt, so the table is added to dt1 before the
                     // next iteration overwrites it.
                     ResultData rs1 = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1", new string[] { ObjectId.ToString() });
+                    string errAll = "";
                     foreach (DataRow row1 in rs1.Data.Rows)
                     {
                         if (row1["eqtypecode"].ToString() == "DRILL")
                         {
                             Preparegrd((int)row1["id"]);
+                            errAll += (errAll != "" && err != "" ? "; " : "") + err;
                             dt1.Add(dt);
                         }
                     }
+                    err = errAll;
                     #endregion
 
                     // With no DRILL test places, dt1 is empty and the result depends entirely on
@@ -200,6 +204,7 @@ namespace dorvatra.forms
 
                     #region sql с выборкой всех площадок для все зданий
                     ResultData rs = App.db.OpenSQLP("select id from buildings where LINK_PROJECTS = @p1", new string[] { prj.id.ToString() });
+                    string errAll = "";
                     foreach (DataRow row in rs.Data.Rows)
                     {
                         ResultData rs1 = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1", new string[] { row["id"].ToString() });
@@ -208,10 +213,12 @@ namespace dorvatra.forms
                             if (row1["eqtypecode"].ToString() == "DRILL")
                             {
                                 Preparegrd((int)row1["id"]);
+                                errAll += (errAll != "" && err != "" ? "; " : "") + err;
                                 dt1.Add(dt);
                             }
                         }
                     }
+                    err = errAll;
                     #endregion
 
                     dt = rndFdsettl.SumTables(dt1);
@@ -282,7 +289,7 @@ namespace dorvatra.forms
                 else { dc = new DataColumn(colname[y], typeof(double)); dc.ReadOnly = true; }
                 dv.Table.Columns.Add(dc);
             }
-            for (int x = 0; x < prj.layers.Count; x++)//заполнение каждой строки
+            for (int x = 0; x < (prj != null ? prj.layers.Count : 0); x++)//заполнение каждой строки
             {
                 var sJournal = prj.layers[x].PrepareData();//как одна строка журнала
                 var line = prj.layers[x];
@@ -339,14 +346,17 @@ namespace dorvatra.forms
 
                 #region sql с выборкой всех площадок для выбранного здания
                 ResultData rs1 = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1", new string[] { ObjectId.ToString() });
+                string errAll = "";
                 foreach (DataRow row1 in rs1.Data.Rows)
                 {
                     if (row1["eqtypecode"].ToString() == "DRILL")
                     {
                         Preparegrd((int)row1["id"]);
+                        errAll += (errAll != "" && err != "" ? "; " : "") + err;
                         dt1.Add(dt);
                     }
                 }
+                err = errAll;
                 #endregion
 
                 dt = rndFdsettl.SumTables(dt1);
@@ -359,6 +369,7 @@ namespace dorvatra.forms
                 List<DataTable> dt1 = new List<DataTable>();
                 #region sql с выборкой всех площадок для все зданий
                 ResultData rs = App.db.OpenSQLP("select id from buildings where LINK_PROJECTS = @p1", new string[] { prj.id.ToString() });
+                string errAll = "";
                 foreach (DataRow row in rs.Data.Rows)
                 {
                     ResultData rs1 = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1", new string[] { row["id"].ToString() });
@@ -367,10 +378,12 @@ namespace dorvatra.forms
                         if (row1["eqtypecode"].ToString() == "DRILL")
                         {
                             Preparegrd((int)row1["id"]);
+                            errAll += (errAll != "" && err != "" ? "; " : "") + err;
                             dt1.Add(dt);
                         }
                     }
                 }
+                err = errAll;
                 #endregion
 
                 dt = rndFdsettl.SumTables(dt1);
@@ -548,9 +561,10 @@ namespace dorvatra.forms
                 System.Windows.Forms.MessageBox.Show("Нет лабораторных данных: "+ err);
                 return;
             }
+            SplashScreen splash = null;
             try
             {
-                SplashScreen splash = new SplashScreen("Resources/SplashScreen.png");
+                splash = new SplashScreen("Resources/SplashScreen.png");
                 splash.Show(false);
                 // gm has 12 slots but only indexes 0..10 are filled, so gm[11] stays 0. The index
                 // order is the contract with FreezeFoundSettl: z, p, width, length, dth, ld, dr,
@@ -590,8 +604,9 @@ namespace dorvatra.forms
             }
             catch
             {
-                // Any exception during calculation ends up here, and the splash screen is not
-                // closed on this path.
+                // Any exception during calculation ends up here, and the splash screen is
+                // closed on this path too.
+                if (splash != null) { splash.Close(new TimeSpan(0, 0, 0)); }
                 System.Windows.Forms.MessageBox.Show("Некоторые поля таблицы 'Входные данные' не заполнены");
             }
             listflag();
@@ -688,21 +703,21 @@ namespace dorvatra.forms
                         {
                             if (item.IsChecked && item.IsEnabled)
                             {
+                                int n = 0;
                                 for (int i = 0; i < dt.Rows.Count; i++)
                                 {
                                     try
                                     {
-                                        // If a cell does not convert to a number, the loop stops.
-                                        // Entries from that row onward keep whatever the previous
-                                        // series left there, or zeros for the first series, so a
-                                        // partial column can plot stale points.
+                                        // If a cell does not convert to a number, the loop stops
+                                        // and the curve ends at the last numeric row.
                                         zs[i] = Convert.ToDouble(dt.Rows[i].ItemArray[d]);
                                         hs[i] = Convert.ToDouble(dt.Rows[i].ItemArray[0]);
+                                        n = i + 1;
 
                                     }
                                     catch { break; }
                                 }
-                                try { Chart.LoadChartLab(chartArea, zs, hs, dt.Columns[d].ColumnName, App.Dict.GetValue("LBL_DEPTH").ToString(), dt.Columns[d].ColumnName, System.Drawing.Color.Black); }
+                                try { Chart.LoadChartLab(chartArea, zs.Take(n).ToArray(), hs.Take(n).ToArray(), dt.Columns[d].ColumnName, App.Dict.GetValue("LBL_DEPTH").ToString(), dt.Columns[d].ColumnName, System.Drawing.Color.Black); }
                                 catch { }
                             }
                             d++;
