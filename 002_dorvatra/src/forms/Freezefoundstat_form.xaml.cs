@@ -194,7 +194,7 @@ namespace dorvatra.forms {
                 dc.ReadOnly = true;
                 dv.Table.Columns.Add(dc);
             }
-            for (int i = 0; i < tst.layers.Count; i++)
+            for (int i = 0; tst != null && i < tst.layers.Count; i++)
             {
                 tst.layers[i].PrepareData("", 0);
                 Layer l = tst.layers[i];
@@ -305,9 +305,10 @@ namespace dorvatra.forms {
                 System.Windows.Forms.MessageBox.Show("Некорректные данные, измените поля: "+App.Dict.GetValue("MFC_QCV", "", false).ToString()+";"+ Environment.NewLine +App.Dict.GetValue("MFC_PILE_WDT", "", false).ToString()+" или "+App.Dict.GetValue("MFC_DEEP_ZF", "", false).ToString());
                 return;
             }
+            SplashScreen splash = null;
             try
             {
-                SplashScreen splash = new
+                splash = new
                      System.Windows.SplashScreen("Resources/SplashScreen.png");
                 splash.Show(false);
                 // Argument order must match what FreezeFoundStat expects: z, n, wdth, ldwdth, yt,
@@ -324,6 +325,7 @@ namespace dorvatra.forms {
             }
             catch
             {
+                if (splash != null) splash.Close(TimeSpan.Zero);
                 System.Windows.Forms.MessageBox.Show("Некоторые поля таблицы 'Входные данные' не заполнены");
             }
         }
