@@ -77,7 +77,8 @@ namespace dorvatra.forms {
             triangleMesh.TriangleIndices.Add(0);
             triangleMesh.TriangleIndices.Add(1);
             triangleMesh.TriangleIndices.Add(2);
-            Vector3D normal = new Vector3D(0, 0, 1);
+            Vector3D normal = Vector3D.CrossProduct(p1 - p0, p2 - p0);
+            normal.Normalize();
             triangleMesh.Normals.Add(normal);
             triangleMesh.Normals.Add(normal);
             triangleMesh.Normals.Add(normal);
