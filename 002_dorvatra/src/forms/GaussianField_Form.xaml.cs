@@ -101,6 +101,7 @@ namespace dorvatra.forms
             // and rescales from PivotValues.
             InitOutputs();
             CompositionTarget.Rendering += BeforeRender;
+            Closed += (o, e) => CompositionTarget.Rendering -= BeforeRender;
             FillPropertyComboBox();
             WindowState = WindowState.Maximized;
             RenderPlan();
