@@ -499,6 +499,11 @@ namespace dorvatra.forms
             {
                 SelectedSettings = Settings[0]; 
             }
+            else
+            {
+                _SelectedSettings = null;
+                SelectedSettings = null;
+            }
             _GeoModel.InitBounds();
         }
 
