@@ -296,7 +296,13 @@ namespace dorvatra.forms
                         }
                     }
                 }
-                // If no site has a test deeper than 0, id stays -1 and this index is out of range.
+                // If no site has a test deeper than 0, id stays -1 and the grid is left empty.
+                if (id == -1)
+                {
+                    dt = dv.ToTable();
+                    Helper.LoadDataGrid(DataDG, dt.DefaultView, colname, true);
+                    return;
+                }
                 Models.Test test = App.prj.GetTestByTestplace(vis.Settings.TestPlaces[id].id);
                 var cz = vis.Settings.TestPlaces[0].z;
                 for (int i = 0; i < test.layers.Count; i++)
@@ -312,7 +318,7 @@ namespace dorvatra.forms
                         Models.Test test0 = App.prj.GetTestByTestplace(vis.Settings.TestPlaces[j].id);
                         // Each site's value is read at the reference depth. Sites with no layer
                         // there show 0.
-                        Models.Layer layer = test0.GetLayerByDepth(ly.depth, true);
+                        Models.Layer layer = test0 != null ? test0.GetLayerByDepth(ly.depth, true) : null;
                         if (layer != null)
                         {
                             var g = vis.ApproxyList[cbxtypelist.SelectedIndex].SrcDataType;
@@ -346,6 +352,7 @@ namespace dorvatra.forms
             else
             {
                 Models.Test test = App.prj.GetTestByTestplace(tpId);
+                TestPlace tpl = App.prj.GetTestPlace(tpId);
 
                 dv.Table = new DataTable("Data");
                 // One column for depth plus one per parameter, in the same order as ApproxyList.
@@ -378,7 +385,7 @@ namespace dorvatra.forms
                         }
                         else if (type != null && type is Chartype)
                         {
-                            int cm = tp.GetTPCMid(App.soiltypes.GetSoilTypeClass(ly.soiltype), ((Chartype)type).id);
+                            int cm = tpl.GetTPCMid(App.soiltypes.GetSoilTypeClass(ly.soiltype), ((Chartype)type).id);
                             val = ly.GetCharValByCM(cm, ((Chartype)type).id);
                             if (((Chartype)type).paramNM != "")
                             {
