@@ -31,6 +31,7 @@ namespace dorvatra.forms
             dispatcherTimer.Tick += new EventHandler(dispatcherTimer_Tick);
             dispatcherTimer.Interval = new TimeSpan(0, 0, 0, 0, 10);
             dispatcherTimer.Start();
+            this.Closed += (s, args) => dispatcherTimer.Stop();
         }
 
         private void dispatcherTimer_Tick(object sender, EventArgs e)
