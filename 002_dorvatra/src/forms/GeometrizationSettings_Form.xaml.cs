@@ -182,11 +182,9 @@ namespace dorvatra.forms
             MaxCount.Text = GeomCalc.MaxCount.ToString();
             RightBorder.Text = GeomCalc.x_max.ToString();
             LeftBorder.Text = GeomCalc.x_min.ToString();
-            // The top border is shown with Margin added, but BTN_OK_Click stores the box value
-            // straight into y_max, so pressing OK without edits raises y_max by Margin each time.
-            // Example: y_max 10 and Margin 2 show 12; after OK, y_max is 12 and the next opening
-            // shows 14.
-            TopBorder.Text = (GeomCalc.y_max + GeomCalc.Margin).ToString();
+            // The top border is shown as stored, because BTN_OK_Click stores the box value
+            // straight into y_max.
+            TopBorder.Text = GeomCalc.y_max.ToString();
             BottomBorder.Text = GeomCalc.y_min.ToString();
             MinVal.Text = GeomCalc.MinVal.ToString();
             MaxVal.Text = GeomCalc.MaxVal.ToString();
@@ -277,6 +275,7 @@ namespace dorvatra.forms
             // The colour button lives in a row, so SelectedItem is the row being clicked only once
             // that row is selected.
             Gradient grd = ColorsDG.SelectedItem as Gradient;
+            if (grd != null)
             {
                 if (ColorDlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
@@ -315,9 +314,10 @@ namespace dorvatra.forms
                     {
                         GeomCalc.SetValues(GeomCalc.vis.cubes.ToList(), 1, GeomCalc.sigma);
                         // Rows whose col2 equals zero are dropped from the soil table;
-                        // CopyToDataTable throws if no row is left.
-                        GeomCalc.SoilData = GeomCalc.SoilData.AsEnumerable()
-                            .Where(r => r.Field<double>("col2") != 0).CopyToDataTable();
+                        // an empty table with the same columns is kept if no row is left.
+                        var rows = GeomCalc.SoilData.AsEnumerable()
+                            .Where(r => r.Field<double>("col2") != 0);
+                        GeomCalc.SoilData = rows.Any() ? rows.CopyToDataTable() : GeomCalc.SoilData.Clone();
                         Helper.LoadDataGrid(SoilDG, GeomCalc.SoilData.DefaultView, tabl.ToArray(), true);
                     }
                 }
@@ -464,8 +464,9 @@ namespace dorvatra.forms
             // statistics table.
             GeomCalc.sigma = ((Slider)sender).Value;
             GeomCalc.SetValues(GeomCalc.vis.cubes.ToList(), GeomCalc.sigma);
-            GeomCalc.SoilData = GeomCalc.SoilData.AsEnumerable()
-                .Where(r => r.Field<double>("col2") != 0).CopyToDataTable();
+            var rows = GeomCalc.SoilData.AsEnumerable()
+                .Where(r => r.Field<double>("col2") != 0);
+            GeomCalc.SoilData = rows.Any() ? rows.CopyToDataTable() : GeomCalc.SoilData.Clone();
             Helper.LoadDataGrid(SoilDG, GeomCalc.SoilData.DefaultView, tabl.ToArray(), true);
             
         }
