@@ -70,6 +70,7 @@ namespace dorvatra.forms
             App.Dict.GetValue("SLP_DETERM", "", false).ToString()
         };
         int last_id = -1;
+        List<int> listIdx = new List<int>();
         string[] cols = {
                 "LBL_NAME",
                 "LBL_QUANTITY",
@@ -112,11 +113,12 @@ namespace dorvatra.forms
         /// Builds listCalc with one entry per non-empty variant. Slot 0 is always labelled
         /// "Заданный", and only the first "Оригинал" entry is added. Because empty and duplicate
         /// "Оригинал" variants are skipped, list positions can drift away from CollectGeomSett
-        /// indices, which other handlers use interchangeably.
+        /// indices; listIdx maps each list position to its CollectGeomSett index.
         /// </summary>
         private void Fill()
         {
             DataSlopes.IsSelected = true;
+            listIdx.Clear();
             int k = 0;
             for (int j = 0; j < GeomCalc.CollectGeomSett.Count; j++)
             {
@@ -133,12 +135,14 @@ namespace dorvatra.forms
                                 if (k == 0)
                                 {
                                     listCalc.Items.Add(str);
+                                    listIdx.Add(j);
                                 }
                                 k++;
                             }
                             else
                             {
                                 listCalc.Items.Add(str);
+                                listIdx.Add(j);
                             }
                         }
 
@@ -146,6 +150,7 @@ namespace dorvatra.forms
                     else
                     {
                         listCalc.Items.Add("Заданный");
+                        listIdx.Add(j);
                     }
                 }
             }
@@ -196,7 +201,7 @@ namespace dorvatra.forms
                 {
                     if (StatDesc.Rows.Count > 0)
                     {
-                        ObservableCollection<GeomSection> coll = GeomCalc.CollectGeomSett[listCalc.SelectedIndex];
+                        ObservableCollection<GeomSection> coll = GeomCalc.CollectGeomSett[listIdx[listCalc.SelectedIndex]];
 
                         double[] arr1 = coll.Select(item => item.Kf).ToArray();
                         double[] arr2;
@@ -284,7 +289,8 @@ namespace dorvatra.forms
             if (last_id != -1)
             {
                 GeomSection gs0 = GeomCalc.GeomSett.Where(x => x.id == last_id).FirstOrDefault();
-                gs0.SliceList = new ObservableCollection<GeomSlice>();
+                if (gs0 != null)
+                    gs0.SliceList = new ObservableCollection<GeomSlice>();
             }
             gs1 = new GeomSection();
             Section = GeomSet;
@@ -306,8 +312,10 @@ namespace dorvatra.forms
             }
             if (sender == sort)
             {
-                max = Convert.ToDouble(Max.Text);
-                min = Convert.ToDouble(Min.Text);
+                if (double.TryParse(Max.Text.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double mx))
+                    max = mx;
+                if (double.TryParse(Min.Text.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double mn))
+                    min = mn;
                 SlopesDG.ItemsSource = GeomCalc.GeomSett.Where(itm => itm.Kf >= min && itm.Kf <= max);
             }
 
@@ -510,7 +518,7 @@ namespace dorvatra.forms
                 {
                     if (listCalc.SelectedIndex > 1)
                     {
-                        GeomCalc.GeomSett = GeomCalc.Filter(GeomCalc.CollectGeomSett[listCalc.SelectedIndex], -1, GeomCalc.MinVal, GeomCalc.MaxVal, GeomCalc.MinEveryPoint);
+                        GeomCalc.GeomSett = GeomCalc.Filter(GeomCalc.CollectGeomSett[listIdx[listCalc.SelectedIndex]], -1, GeomCalc.MinVal, GeomCalc.MaxVal, GeomCalc.MinEveryPoint);
                         SlopesDG.ItemsSource = GeomCalc.GeomSett;
                     }
                     else
@@ -678,8 +686,8 @@ namespace dorvatra.forms
         }
         /// <summary>
         /// "Итерации" swaps the grid to the selected surface's ReducedList and sets step 1.
-        /// "Исходные" restores the selected variant and step 0, using listCalc.SelectedIndex
-        /// directly as the CollectGeomSett index.
+        /// "Исходные" restores the selected variant and step 0, mapping listCalc.SelectedIndex
+        /// through listIdx to the CollectGeomSett index.
         /// </summary>
         private void RibbonButton_Click(object sender, RoutedEventArgs e)
         {
@@ -706,7 +714,7 @@ namespace dorvatra.forms
             }
             if (sender == datastand)
             {
-                GeomCalc.GeomSett = GeomCalc.CollectGeomSett[listCalc.SelectedIndex];
+                GeomCalc.GeomSett = GeomCalc.CollectGeomSett[listIdx[listCalc.SelectedIndex]];
                 SlopesDG.ItemsSource = GeomCalc.GeomSett;
                 step = 0;
                 if (header.Count > 0)
@@ -728,7 +736,7 @@ namespace dorvatra.forms
             // The surfaces are filtered from the currently selected variant before the task
             // starts, so the background run works on that snapshot even if the user changes
             // listCalc later.
-            GeomCalc.GeomSett = GeomCalc.Filter(GeomCalc.CollectGeomSett[listCalc.SelectedIndex], -1, GeomCalc.MinVal, GeomCalc.MaxVal, GeomCalc.MinEveryPoint);
+            GeomCalc.GeomSett = GeomCalc.Filter(GeomCalc.CollectGeomSett[listIdx[listCalc.SelectedIndex]], -1, GeomCalc.MinVal, GeomCalc.MaxVal, GeomCalc.MinEveryPoint);
             // The token is passed both to Task.Run and into CalcReduced. If it is cancelled before
             // the task starts, awaiting P throws OperationCanceledException, and the steps below
             // are then skipped. The out parameter is written by the lambda, so str is read only
