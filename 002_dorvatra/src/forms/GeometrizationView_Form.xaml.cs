@@ -2254,11 +2254,10 @@ namespace dorvatra.forms
               }
             }
 
-            for (int i = 0; i < grd.Count; i++)
+            for (int i = 0; i < grd.Count && i < list1.Count; i++)
             {
               // Each section gets a band Kf ± delt/2, so neighbouring bands do not overlap.
-              // Colours come from list1 by rank, so at most 7 sections can be coloured before
-              // list1[i] runs out of range.
+              // Colours come from list1 by rank, so at most 7 sections are coloured.
               gr.Add(new Gradient(grd[i].Kf - delt / 2, grd[i].Kf + delt / 2, list1[i].Color, list1[i].StrokeThikness, list1[i].DashArray, list1[i].Msg));
             }
           
@@ -2331,9 +2330,8 @@ namespace dorvatra.forms
           double kk_min = 999;
           var point = GeomCalc.GeomSett[0].Center;
 
-          // The last section is left out of both the extent and the grouping. MaxX/MaxY and the
-          // emitted groups therefore cover only the first Count − 1 entries.
-          for (int i = 0; i < GeomCalc.GeomSett.Count - 1; i++)
+          // Every section contributes to the extent and the grouping.
+          for (int i = 0; i < GeomCalc.GeomSett.Count; i++)
           {
             var dd = GeomCalc.GeomSett[i].Center;
 
@@ -2358,7 +2356,8 @@ namespace dorvatra.forms
             }
 
             // Consecutive sections with the same centre are folded into one. kk_min tracks the
-            // lowest Kf among them, and a group is emitted only when the centre changes.
+            // lowest Kf among them, and a group is emitted when the centre changes and once more
+            // for the final run.
             if (GeomCalc.GeomSett[i].Center.SectionPoint.X == point.SectionPoint.X && GeomCalc.GeomSett[i].Center.SectionPoint.Y == point.SectionPoint.Y)
             {
 
@@ -2379,8 +2378,13 @@ namespace dorvatra.forms
             geo.Center = GeomCalc.GeomSett[i - 1].Center;
             gs.Add(geo);
             point = GeomCalc.GeomSett[i].Center;
-            kk_min = 999;
+            kk_min = GeomCalc.GeomSett[i].Kf;
           }
+
+          var last = new GeomSection();
+          last.Kf = kk_min;
+          last.Center = GeomCalc.GeomSett[GeomCalc.GeomSett.Count - 1].Center;
+          gs.Add(last);
 
           List<System.Windows.Point> points = new List<System.Windows.Point>(GeomCalc.GetConvexHull(GeomCalc.GeomSett.Select(itm => itm.Center.SectionPoint).ToList()));
 
@@ -2401,8 +2405,8 @@ namespace dorvatra.forms
 
             List<ApproxyEntry> eshep = new List<ApproxyEntry>();
 
-            // Again the last grouped entry is not fed to the interpolation.
-            for (int i = 0; i < gs.Count - 1; i++)
+            // Every grouped entry is fed to the interpolation.
+            for (int i = 0; i < gs.Count; i++)
             {
               // Entry coordinates are shifted by MinX/MinY so that they line up with bitmap pixel
               // indices (i, j).
