@@ -62,8 +62,10 @@ namespace dorvatra.forms
         public void OnAdd()
         {
             var id = 0;
-            // A new mark starts with id 0 under the first building. First() throws when the
+            // A new mark starts with id 0 under the first building, so nothing is added when the
             // project has no buildings.
+            if (!App.prj.Buildings.Any())
+                return;
             SelectedHM = new BuildingRelief(id, 0, 0, 0, "", App.prj.Buildings.First().id);
 
             var vm = new AddHeightMark_ViewModel(SelectedHM, false);
