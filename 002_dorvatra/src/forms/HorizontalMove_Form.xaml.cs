@@ -167,11 +167,11 @@ namespace dorvatra.forms
 			 {
 				Ls = LTB.Text;
 				Hs = HTB.Text;
-				if (CBFS.IsChecked == true && TB1.Text != "") kH_max = Convert.ToDouble(TB1.Text);
-				if (CBNC.IsChecked == true && TB2.Text != "") FC = Convert.ToDouble(TB2.Text);
+				if (CBFS.IsChecked == true && TB1.Text != "") kH_max = Helper.getDbl(TB1.Text);
+				if (CBNC.IsChecked == true && TB2.Text != "") FC = Helper.getDbl(TB2.Text);
 				// When 2H is checked, FC becomes twice the slope height and replaces any value
 				// taken from TB2. For example, a height of 25 gives 50.
-				if (CB2H.IsChecked == true) FC = Convert.ToDouble(HTB.Text) * 2;
+				if (CB2H.IsChecked == true) FC = Helper.getDbl(HTB.Text) * 2;
 				// The steep slope uses length L and height H. The result is shown to 2 decimals
 				// and the settlement to 1.
 				HorMoveTB.Text = Math.Round(HM.CalcHorizontalMove(L, H, MethCB.SelectedIndex, g, M, R, FC, kH_max),2).ToString();
@@ -181,8 +181,8 @@ namespace dorvatra.forms
 			else if (SlopeCB.SelectedIndex == 1)
 			{
 				Ss = STB.Text;
-				if (CBFS.IsChecked == true && TB1.Text != "") kH_max = Convert.ToDouble(TB1.Text);
-				if (CBNC.IsChecked == true && TB2.Text != "") FC = Convert.ToDouble(TB2.Text);
+				if (CBFS.IsChecked == true && TB1.Text != "") kH_max = Helper.getDbl(TB1.Text);
+				if (CBNC.IsChecked == true && TB2.Text != "") FC = Helper.getDbl(TB2.Text);
 				// The gentle slope uses only the gradient S in place of L and H.
 				HorMoveTB.Text = Math.Round(HM.CalcHorizontalMove(S, MethCB.SelectedIndex, g, M, R, FC, kH_max),2).ToString();
 				LiqSTB.Text = Math.Round(LiqufactionSettlement.CalcSettlement(MethCB2.SelectedIndex, TPId), 1).ToString();
