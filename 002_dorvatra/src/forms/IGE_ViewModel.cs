@@ -135,9 +135,10 @@ namespace dorvatra.forms
             foreach (DataRow igeSt in chars.Data.Rows)
             {
                 // Every type is reset to 0 and set back to 1 only if it is in the first element's
-                // list. An empty IgeList throws here, after the first reset.
+                // list. An empty IgeList throws here, before any reset.
+                var firstCharList = IgeList[0].IgeCharList;
                 App.db.ExecSQLP("UPDATE IGE_CHARTYPES SET ISDEFAULT = '0' WHERE(NUM = '" + igeSt["Num"].ToString() + "');");
-                foreach (IgeChar ch in IgeList[0].IgeCharList)
+                foreach (IgeChar ch in firstCharList)
                 {
                     if (ch.Col_num == igeSt["Num"].ToString())
                     {
