@@ -19,6 +19,11 @@ namespace dorvatra.forms
         /// id текущего устройства
         /// </summary>
         private string id = "0";
+        /// <summary>
+        /// запись, загруженная последней, и её id
+        /// </summary>
+        private Rasterimg loadedImg = null;
+        private int loadedId = 0;
         //--------------------------------------------------------------------------
         /// <summary>
         /// конструктор
@@ -78,10 +83,11 @@ namespace dorvatra.forms
                 // Every field is rebuilt from the text boxes, so whatever is in them now
                 // overwrites all stored values of the record.
                 img.layer = Helper.getInt(tb_layer.Text);
-                img.x = Helper.getDbl(tb_x.Text);
-                img.y = Helper.getDbl(tb_y.Text);
-                img.angle = Helper.getDbl(tb_angle.Text);
-                img.scale = Helper.getDbl(tb_scale.Text);
+                Rasterimg old = (pid == loadedId) ? loadedImg : null;
+                img.x = (old != null && tb_x.Text == Helper.DblToSt(old.x, 2)) ? old.x : Helper.getDbl(tb_x.Text);
+                img.y = (old != null && tb_y.Text == Helper.DblToSt(old.y, 2)) ? old.y : Helper.getDbl(tb_y.Text);
+                img.angle = (old != null && tb_angle.Text == Helper.DblToSt(old.angle, 2)) ? old.angle : Helper.getDbl(tb_angle.Text);
+                img.scale = (old != null && tb_scale.Text == Helper.DblToSt(old.scale, 2)) ? old.scale : Helper.getDbl(tb_scale.Text);
                 img.Save();
             }
         }
@@ -114,10 +120,12 @@ namespace dorvatra.forms
             {
                 Rasterimg img = new Rasterimg();
                 img.Select(pid);
+                loadedImg = img;
+                loadedId = pid;
                 tb_filename.Text = img.filename;
                 tb_layer.Text = img.layer.ToString();
-                // Coordinates, angle and scale are shown with two decimals, so saving without
-                // edits writes back the displayed values.
+                // Coordinates, angle and scale are shown with two decimals; saving without
+                // edits keeps the stored values.
                 tb_x.Text = Helper.DblToSt(img.x, 2);
                 tb_y.Text = Helper.DblToSt(img.y, 2);
                 tb_angle.Text = Helper.DblToSt(img.angle, 2);
