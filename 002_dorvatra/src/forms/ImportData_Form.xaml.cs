@@ -949,9 +949,8 @@ namespace dorvatra.forms
                             }
                             if (str1 != "")
                             {
-                                // Sample data starts at row 2, so the first two data rows are not
-                                // copied.
-                                for (int i1 = 2; i1 < dt.Rows.Count; i1++)
+                                // Every data row is copied into the sample.
+                                for (int i1 = 0; i1 < dt.Rows.Count; i1++)
                                 {
                                     var sd = new SampleData(0, laba.id, Convert.ToDouble(dt.Rows[i1][0]), Convert.ToDouble(dt.Rows[i1][i]), tp.depths);
                                     laba.recs.Add(sd);
@@ -960,7 +959,11 @@ namespace dorvatra.forms
                             }
                             if (laba != null) tp.Samples.Add(laba);//добавляем сэмпл в тп
                         }
-                        catch { }
+                        catch (Exception ex)
+                        {
+                            SYSTEM_Logging.ErrorLog("Не удалось загрузить " + str + " из " + fn + ": " + ex.Message);
+                            MessageBox.Show((App.Dict.GetValue("MSG_IMPERR", "", false)).ToString() + str + ", " + ex.Message);
+                        }
                     }
                 }
                 tp.SaveSamples();
