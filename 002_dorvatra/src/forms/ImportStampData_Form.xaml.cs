@@ -265,6 +265,7 @@ namespace dorvatra.forms
             g.Children.Add(l);
 
             g.Children.Add(tb);
+            units.Add(cbm, tb);
             untsp.Children.Add(g);
         }
 
