@@ -191,13 +191,19 @@ namespace dorvatra.forms
             lbl.VerticalAlignment = VerticalAlignment.Center;
             lbl.HorizontalAlignment = HorizontalAlignment.Left;
             grd.Children.Add(lbl);
+            // A has one unit only, so its combo box holds that unit and is not shown.
+            cb = new ComboBox();
+            cb.Tag = "12";
+            cb.Items.Add(new ComboBoxItem { Tag = "UNT_М" });
+            cb.SelectedIndex = 0;
             tb = new TextBox();
-            tb.Tag = "13";
+            tb.Tag = "12";
             tb.VerticalAlignment = VerticalAlignment.Center;
             tb.HorizontalAlignment = HorizontalAlignment.Right;
             tb.Width = 55;
             tb.PreviewTextInput += new TextCompositionEventHandler(textBox_PreviewTextInput);
             grd.Children.Add(tb);
+            units.Add(cb, tb);
             untsp.Children.Add(grd);
         }
 
@@ -394,6 +400,11 @@ namespace dorvatra.forms
             // The arrival time is the time value of the grid's selected row minus the first row's
             // time, rounded to 3 decimals. With no row selected SelectedIndex is -1, so a row must
             // be picked first (clicking the chart does this).
+            if (ImpDG.SelectedIndex < 0)
+            {
+                MessageBox.Show("Не выбрана строка");
+                return false;
+            }
             vst.time = Math.Round(Helper.getDbl(vst.FinalData.Rows[ImpDG.SelectedIndex].ItemArray[1].ToString()) - Helper.getDbl(vst.FinalData.Rows[0].ItemArray[1].ToString()),3);
             // Vs is the straight-line path over the arrival time, rounded to a whole number: depth
             // 3 m, distance 4 m, time 0.025 s gives sqrt(9 + 16) / 0.025 = 200. A time of zero, as
@@ -447,7 +458,7 @@ namespace dorvatra.forms
             // back before reloading.
             SetupUnits();
              ShowUnits();
-            Refresh();
+            if (!Refresh()) return;
             ZGPaint_Graph();
             wfh.Visibility = Visibility.Visible;
         }
@@ -507,9 +518,9 @@ namespace dorvatra.forms
                     }
                     else if (Convert.ToBoolean(a[i]) == true && hold == false)
                     {
-                        // dt.Rows[i][1] is the "A" column by position in the table built in
+                        // dt.Rows[i][2] is the "t" column by position in the table built in
                         // Refresh.
-                        buffT = Convert.ToDouble(dt.Rows[i][1].ToString());
+                        buffT = Convert.ToDouble(dt.Rows[i][2].ToString());
                         dt.Rows[i].Delete();
                         a.RemoveAt(i);
                         hold = !hold;
@@ -519,7 +530,7 @@ namespace dorvatra.forms
                     {
                         // buffT becomes the length of the cut interval in time: ticks at t = 0.10
                         // and t = 0.30 give 0.20.
-                        buffT = Math.Abs(buffT - Convert.ToDouble(dt.Rows[i][1].ToString()));
+                        buffT = Math.Abs(buffT - Convert.ToDouble(dt.Rows[i][2].ToString()));
                         a.RemoveAt(i);
                         dt.Rows[i].Delete();
                         flag = true;
@@ -529,7 +540,7 @@ namespace dorvatra.forms
                     else if (flag == true)
                     {
                         var b = dt.Rows[i].ItemArray;
-                        b[1] = Convert.ToString(Convert.ToDouble(b[1]) - buffT);
+                        b[2] = Convert.ToString(Convert.ToDouble(b[2]) - buffT);
                         dt.Rows[i].ItemArray = b;
                     }
                 }
