@@ -217,11 +217,10 @@ namespace dorvatra.forms
                 }
                 if (equipment.equiptype == "7")
                 {
-                    // vs adds one more column, so color is at 15 while ic is still read from 10,
-                    // as idx shows.
+                    // vs adds one more column, so color is at 15 and ic moves to 11.
                     iColorFrom = 15;
-                    iColorTo = 9;
-                    idx = 10;
+                    iColorTo = 10;
+                    idx = 11;
 
                     BTN_IMPDIS.Visibility = System.Windows.Visibility.Visible;
                     BTN_IMPVS.Visibility = System.Windows.Visibility.Visible;
@@ -441,8 +440,8 @@ namespace dorvatra.forms
 
         /// <summary>
         /// Chart columns are positions in BaseIntGrid's bound table and must match the select list
-        /// chosen in updateGrids. For example, column 7 is plotted as "Fr", which lines up with rf
-        /// only in the shorter select list. icidx gives the Ic column.
+        /// chosen in updateGrids. For example, the column plotted as "Fr" is picked by equipment
+        /// type so that it lines up with rf. icidx gives the Ic column.
         /// </summary>
         private void LoadReportST(string eqtype, int icidx, List<double> gw = null)
         {
@@ -471,7 +470,7 @@ namespace dorvatra.forms
             Chart.LoadChart(
                 chartArea,
                 BaseIntGrid,
-                7,
+                (eqtype == "1" || eqtype == "12") ? 4 : (eqtype == "7" ? 8 : 7),
                 1,
                 Chart.getXLabel("Fr"),
                 App.Dict.GetValue("LBL_DEPTH", ""),
@@ -487,7 +486,7 @@ namespace dorvatra.forms
                     Chart.LoadChart(
                     chartArea,
                     BaseIntGrid,
-                    6,
+                    eqtype == "7" ? 7 : 6,
                     1,
                     Chart.getXLabel("Bq"),
                     App.Dict.GetValue("LBL_DEPTH", ""),
@@ -776,6 +775,11 @@ namespace dorvatra.forms
         {
             Test tst = App.prj.GetTestByTestplace(TestPlaceId);
             TestPlace tp = App.prj.GetTestPlace(TestPlaceId);
+            if (tp == null)
+            {
+                System.Windows.MessageBox.Show(App.Dict.GetValue("MSG_NO_TESTPLACE", ""));
+                return;
+            }
             // The equipment type is taken from the field tst (the one being displayed), not from
             // the local test loaded for TestPlaceId.
             Equipment equipment = Equipment.Select(this.tst.link_equipment.ToString(), true);
@@ -797,8 +801,8 @@ namespace dorvatra.forms
         {
             
             TestPlace testplace = App.prj.GetTestPlace(TestPlaceId);
-            // TestPlaceId is 0 until a test place is chosen; in that case the message uses
-            // testplace.nm, so it relies on a place with id 0.
+            // TestPlaceId is 0 until a test place is chosen; when no place is found, the
+            // no-test-place message is shown instead.
             if (TestPlaceId != 0)
             {
                 LithologicColumn_ViewModel vmLC = new LithologicColumn_ViewModel(TestPlaceId);
@@ -810,7 +814,10 @@ namespace dorvatra.forms
             }
             else
             {
-                System.Windows.MessageBox.Show(App.Dict.GetValue("MSG_NO_TEST1", "") + " " + testplace.nm + " " + App.Dict.GetValue("MSG_NO_TEST2", ""));
+                if (testplace == null)
+                    System.Windows.MessageBox.Show(App.Dict.GetValue("MSG_NO_TESTPLACE", ""));
+                else
+                    System.Windows.MessageBox.Show(App.Dict.GetValue("MSG_NO_TEST1", "") + " " + testplace.nm + " " + App.Dict.GetValue("MSG_NO_TEST2", ""));
             }
 
         }
@@ -827,7 +834,7 @@ namespace dorvatra.forms
             // take effect.
             Preferences_Form sf = new Preferences_Form(29);
             sf.ShowDialog();
-            this.updateGrids();
+            if (tst != null) this.updateGrids();
         }
 
         private void BTN_XLS_Click(object sender, RoutedEventArgs e)
