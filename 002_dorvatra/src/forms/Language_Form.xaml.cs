@@ -48,15 +48,17 @@ namespace dorvatra.forms
 
         private void btnSet_Click(object sender, RoutedEventArgs e)
         {
-            // Throws if nothing is selected, which happens when no locale row matches App.lng and
+            // Nothing is stored if nothing is selected, which happens when no locale row matches App.lng and
             // the user picks none. The new language is only stored here, so a restart message
             // follows.
+            if (cmbLng.SelectedValue == null) return;
             App.ini.Write("Common", "Language", cmbLng.SelectedValue.ToString());
             MessageBox.Show(App.Dict.GetValue(Define.MSG_REBOOT,"").ToString(), "MessageBox",MessageBoxButton.OK, MessageBoxImage.Exclamation);
         }
 
         private void btnUnload_Click(object sender, RoutedEventArgs e)
         {
+            if (cmbLng.SelectedValue == null) return;
             var saveFileDialog = new Microsoft.Win32.SaveFileDialog();
             saveFileDialog.Filter = "language files (*.csv)|*.csv";
             saveFileDialog.RestoreDirectory = true;
