@@ -213,7 +213,7 @@ namespace dorvatra.forms
         int currentLayerPos = 0;
         /// <summary>
         /// Records the slot just below the hovered layer, so a drop inserts beneath it. The value
-        /// stays until the next DragOver or ClearLayers.
+        /// stays until the next DragOver or ClearLayers; a rebuild caps it at the layer count.
         /// </summary>
         void bordLayer_DragOver(object sender, DragEventArgs e)
         {
@@ -303,6 +303,7 @@ namespace dorvatra.forms
             }
             // The heights above used the old scale; the total changed, so everything is rescaled.
             ResizeLayers();
+            currentLayerPos = Math.Min(currentLayerPos, DataLayer.Children.Count);
             
         }
 
