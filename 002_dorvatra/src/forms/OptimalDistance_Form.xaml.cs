@@ -140,6 +140,7 @@ namespace dorvatra.forms
 			if (tp1 == tp2 || tp1 == null || tp2 == null)
 			{
 				areValidTestPlacesSelected = false;
+				btnOK.IsEnabled = false;
 
 				if (!IsRadioButtonChecked(radioUserDefined))
 				{
@@ -150,6 +151,8 @@ namespace dorvatra.forms
 			}
 
 			areValidTestPlacesSelected = true;
+			double parsedValue;
+			btnOK.IsEnabled = TryParseTextBoxValue(txtDistance, out parsedValue) && TryParseTextBoxValue(txtAngle, out parsedValue);
 
 			if (IsRadioButtonChecked(radioOptimal1D))
 			{
