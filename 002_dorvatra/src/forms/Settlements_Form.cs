@@ -165,8 +165,8 @@ namespace dorvatra.forms
                     "tp.id as idTp, " +
                     "b.nm as nmBld, " +
                     "tp.nm || ' - ' || et.nm as nmTp " +
-                    "from testplaces tp " +
-                    "join buildings b on b.id = tp.link_buildings " +
+                    "from buildings b " +
+                    "left join testplaces tp on tp.link_buildings = b.id " +
                     "left join tests t2 on t2.link_testplaces = tp.id " +
                     "left join equipment eq on t2.link_equipment = eq.id " +
                     "left join equiptypes et on eq.link_equiptypes = et.id " +
@@ -383,11 +383,9 @@ namespace dorvatra.forms
                 bld.width = Helper.getDbl(widthTB.Text);
                 bld.length = Helper.getDbl(lengthTB.Text);
                 bld.avgload = Helper.getDbl(avgloadTB.Text);
-                // The type is stored as index + 1, not as lidFoundationtypes[index]. This only
-                // matches the ids if they are 1..n in list order. The constructor looks the value
-                // up by id, so both sides agree only under that condition. With nothing selected,
-                // the index is -1 and this stores 0.
-                bld.foundationtype = cmb_foundationtypes.SelectedIndex + 1;
+                // The type is stored as lidFoundationtypes[index], the id the constructor looks
+                // up. With nothing selected, the index is -1 and this stores 0.
+                bld.foundationtype = cmb_foundationtypes.SelectedIndex >= 0 ? lidFoundationtypes[cmb_foundationtypes.SelectedIndex] : 0;
                 bld.step = Helper.getDbl(GridSizeTB.Text);
 
                 
