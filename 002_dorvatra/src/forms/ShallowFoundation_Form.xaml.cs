@@ -154,8 +154,9 @@ namespace dorvatra.forms
                     App.prj.GetTestByTestplace(TPId);
                     TestPlace curSkv = App.prj.GetTestPlace(TPId);
 
-                    // These values come from bld as it was before this event; if the test place
-                    // belongs to another building, bld is replaced only in the block further down.
+                    // If the test place belongs to another building, bld is loaded for it before
+                    // these values are computed.
+                    if (bId != ObjectId) bld = App.prj.GetBuilding(ObjectId);
                     WidthTB.Text = Convert.ToString(Math.Round(bld.width, 2));
                     LengthTB.Text = Convert.ToString(Math.Round(bld.length, 2));
                     // Depth is the test place z minus the building embedment, rounded to 2 places.
