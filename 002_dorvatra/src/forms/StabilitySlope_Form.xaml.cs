@@ -384,7 +384,7 @@ namespace dorvatra.forms
             }
 
             Test test = App.prj.GetTestByTestplace(tpId);
-            int n = test.layers.Count;
+            int n = test != null ? test.layers.Count : 0;
             for (j = 0; j < n; j++)
             {
                 test.layers[j].PrepareData("", 0);
@@ -590,7 +590,7 @@ namespace dorvatra.forms
             else
             {
                 new_dt = dt;
-                if (new_dt.Rows.Count > 0)
+                if (new_dt != null && new_dt.Rows.Count > 0)
                 {
                     string columname = new_dt.Columns[1].ColumnName;
                     DataRow[] foundRows = new_dt.Select(columname + " > '" + GetSoilBarrier(listsoiltype.SelectedIndex, 0) + "' AND " + columname + "  <= '" + GetSoilBarrier(listsoiltype.SelectedIndex, 1) + "'");
