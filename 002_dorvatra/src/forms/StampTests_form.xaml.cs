@@ -32,6 +32,7 @@ namespace dorvatra.forms
         private StampTest Stamp;
         double SigmaZG;
         double s1;
+        bool s1Valid;
 
         //конструктор
         public StampTests_Form(int pTestPlaceId)
@@ -72,7 +73,7 @@ namespace dorvatra.forms
         {
             // Works out the deformation modulus only when soil layers exist and readings are
             // loaded. It relies on SigmaZG and s1 having been set by update_graph2 beforehand.
-            if (Lithologic.Count > 0 && Stamp.testData != null)
+            if (Lithologic.Count > 0 && Stamp.testData != null && s1Valid && (Stamp.p2 != 0 || Stamp.s2 != 0))
             {
                 Equipment E = Equipment.Select(tp.Tests[0].link_equipment.Value.ToString(), true);
                 double b = Convert.ToDouble(E.GetParamVal("StampSquare"));
@@ -116,7 +117,7 @@ namespace dorvatra.forms
         //заполнение данных
         public void LoadData(int num)
         {
-            if (ldt != null && ldt.Count > 0 && ldt[0].testData.Data != null)
+            if (ldt != null && num < ldt.Count && ldt[num].testData.Data != null)
             {
                 grid_data.ItemsSource = null;
                 var r = ldt[num];
@@ -202,6 +203,7 @@ namespace dorvatra.forms
         //обновление графика
         private void update_graph2()
         {
+            s1Valid = false;
             if (cmbdistestnum.SelectedIndex >= 0 && cmbdistestnum.SelectedIndex < ldt.Count && ldt[cmbdistestnum.SelectedIndex].testData.Data != null)
             {
                 // The arrays hold one more entry than there are rows, because the curve starts at
@@ -285,6 +287,7 @@ namespace dorvatra.forms
                         // s1 is the settlement read off the curve at stress SigmaZG. It is the
                         // start point of the modulus interval.
                         s1 = GeoUtils.GetLinear(Res, SigmaZG);
+                        s1Valid = true;
                         sec.Add(new Point(SigmaZG, s1));
                     }
                 }
@@ -476,7 +479,7 @@ namespace dorvatra.forms
                 stid = App.db.GetId("STAMPTESTS");
                 tmp = new StampTest(tp.id);
                 tmp.id = stid;
-                tmp.link_tests = test.id;
+                tmp.link_tests = tp.Tests[0].id;
                 tmp.testnum = StampTestNum;
                 tmp.depth = Helper.getDbl(txtdepth.Text);
                 tmp.E = Helper.getDbl(txte.Text);
@@ -502,6 +505,10 @@ namespace dorvatra.forms
         {
             // The layer is removed from the database first and then from the bound collection,
             // both by the grid's selected index.
+            if (LitDG.SelectedIndex < 0 || LitDG.SelectedIndex >= Lithologic.Count)
+            {
+                return;
+            }
             App.db.ExecSQLP("delete from stamp_lithologic where id = @p1", new object[] { Lithologic[LitDG.SelectedIndex].id });
             Lithologic.RemoveAt(LitDG.SelectedIndex);
             update_graph();
