@@ -39,7 +39,7 @@ namespace dorvatra.forms
 					vp = sm.varCrit.varsPredict[0];
 			}
 
-			PrepareData();
+			if (vp != null) PrepareData();
 		}
 
 		private void PrepareData()
