@@ -503,8 +503,8 @@ namespace dorvatra.forms
 
                 double s = Math.Sqrt(sum / (tmp.Count - 1));
 
-                // The threshold here is fixed at 1, not taken from the slider.
-                double zz = (a - 1) / s;
+                // The threshold here is taken from the slider, as in Charts.
+                double zz = (a - DBUtil.Helper.getDbl(this.slider_count.Text)) / s;
                 double F = NORMSDIST(zz);
 
                 y.Add(F);
@@ -544,8 +544,10 @@ namespace dorvatra.forms
         /// <returns></returns>
         private static double NORMSDIST(double Zscore)
         {
-            double u1 = -(Zscore * Zscore) / 2;
-            double pdf = (1 / Math.Sqrt(2 * Math.PI)) * Math.Exp(u1);
+            double x = Math.Abs(Zscore) / Math.Sqrt(2.0);
+            double t = 1.0 / (1.0 + 0.3275911 * x);
+            double u1 = -(x * x);
+            double pdf = 0.5 * (((((1.061405429 * t - 1.453152027) * t) + 1.421413741) * t - 0.284496736) * t + 0.254829592) * t * Math.Exp(u1);
 
             if (Zscore < 0)
                 return 1 - pdf;
