@@ -215,7 +215,9 @@ namespace dorvatra.forms {
         private void BTN_PROCESS_Click(object sender, RoutedEventArgs e) {
             this.corrCoefDG.DataContext = null;
             this.corrCoefDG.DataContext = statPrj;
-            statPrj.GetModelGroup(this.statPrj.varsCrit[0]);
+            if (this.statPrj.varsCrit.Count > 0) {
+                statPrj.GetModelGroup(this.statPrj.varsCrit[0]);
+            }
 
         }
         /// <summary>
@@ -259,6 +261,9 @@ namespace dorvatra.forms {
                 // The predictor needs a criterion for the layer matrix column of the criterion;
                 // with no criterion selected, no predictor is created and the selected predictor
                 // is cleared.
+                if (statPrj.selVarCrit.col == null) {
+                    return;
+                }
                 StatVarPredict statVarPr = new StatVarPredict(0, null, statPrj.fcolumns, statPrj.selVarCrit, statPrj.GetMIGECol(statPrj.selVarCrit.col.MatrixColNum), statPrj.IGEs, statPrj.tcrit);
                 statPrj.selVarCrit.varsPredict.Add(statVarPr);
                 this.corrCoefDG.DataContext = null;
