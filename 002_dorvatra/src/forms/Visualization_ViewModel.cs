@@ -216,6 +216,7 @@ namespace dorvatra.forms
             // The extension of the chosen name is dropped: "model.dat" becomes "model_IFC4.ifc" in
             // the same folder.
             string nm = System.IO.Path.GetDirectoryName(pFileName) + "\\" + System.IO.Path.GetFileNameWithoutExtension(pFileName) + "_IFC4.ifc";
+            File.Delete(nm);
             StreamWriter sw = new StreamWriter(nm, true, System.Text.Encoding.GetEncoding(1251));
 
             // Sets en-US so doubles print with '.' as the decimal mark, since in the STEP file ','
@@ -225,16 +226,16 @@ namespace dorvatra.forms
             sw.WriteLine("ISO-10303-21;");
             sw.WriteLine("HEADER;");
             sw.WriteLine("FILE_DESCRIPTION(('IFC4'), '2;1');");
-            sw.WriteLine("FILE_NAME('" + nm + "', " + DateTime.Now + ", (''), ('', ''),'','Jalrovan Field','');");
+            sw.WriteLine("FILE_NAME('" + nm + "', '" + DateTime.Now.ToString("yyyy-MM-dd'T'HH:mm:ss") + "', (''), ('', ''),'','Jalrovan Field','');");
             sw.WriteLine("FILE_SCHEMA(('IFC2X4'));");
             sw.WriteLine("ENDSEC;");
             sw.WriteLine("DATA;");
 
             sw.WriteLine("#1= IFCPROJECT('" + Guid.NewGuid() + "',#6,'" + App.prj.nm + "',$,$,$,$,(#15),#10);");
-            sw.WriteLine("#2= IFCPERSON($,$,$,(),(),(),$,$)");
-            sw.WriteLine("#3= IFCORGANIZATION($,'Jalrovan LLC',$,$,$)");
-            sw.WriteLine("#4= IFCPERSONANDORGANIZATION(#2,#3,$)");
-            sw.WriteLine("#5= IFCAPPLICATION(#3,'1.0','Jalrovan LLC','')");
+            sw.WriteLine("#2= IFCPERSON($,$,$,(),(),(),$,$);");
+            sw.WriteLine("#3= IFCORGANIZATION($,'Jalrovan LLC',$,$,$);");
+            sw.WriteLine("#4= IFCPERSONANDORGANIZATION(#2,#3,$);");
+            sw.WriteLine("#5= IFCAPPLICATION(#3,'1.0','Jalrovan LLC','');");
             sw.WriteLine("#6= IFCOWNERHISTORY(#4,#5,$,.ADDED.,$,$,$,$);");
             sw.WriteLine("#7= IFCDIMENSIONALEXPONENTS(0,0,0,0,0,0,0);");
             sw.WriteLine("#8= IFCSIUNIT(*,.LENGTHUNIT.,$,.METRE.);");
@@ -253,7 +254,7 @@ namespace dorvatra.forms
             sw.Write("#19= IFCRELCONTAINEDINSPATIALSTRUCTURE('0c9GHX8eH6BhZLblAGi2rD',#6,$,$,(");
             if (cbnum == 0)
             {
-                for (int i = 0; i < _Visualization.ElementList.Count; i++)
+                for (int i = 0; i < _Visualization.ElementList.Count - 1; i++)
                     sw.Write("#" + (19 + (i + 1) * 54) + ",");
                 sw.Write("#" + (19 + 54 * _Visualization.ElementList.Count) + "),#17);\n");
 
@@ -416,9 +417,9 @@ namespace dorvatra.forms
                 {
                     for (int i = 0; i < f.CylinderSet.Count; i++)
                     {
-                        // j counts cylinders across all sets, so cylinder j's proxy is 19 + 54*(j
-                        // + 1), as in the element branch.
-                        sw.Write("#" + (19 + (j + 1) * 54) + ",");
+                        // j counts cylinders across all sets. Each pass writes the proxy of the
+                        // previous cylinder, 19 + 54*j; the closing write adds the last one.
+                        if (j > 0) sw.Write("#" + (19 + j * 54) + ",");
                         j = j + 1;
                     }
                 }
@@ -427,7 +428,7 @@ namespace dorvatra.forms
                 {
                     // Each cylinder writes the same 54-entity layout as an element above. Its
                     // corners are computed from its end point instead of from node numbers.
-                    for (int i = 0; i < f.CylinderSet.Count - 1; i++)
+                    for (int i = 0; i < f.CylinderSet.Count; i++)
                     {
                         // Colour bytes 0..255 become 0..1 rounded to four places, e.g. 128 gives
                         // 0.502.
@@ -617,6 +618,7 @@ namespace dorvatra.forms
         {
             _Visualization.PrepareModelForExp2D(false);
             string nm = System.IO.Path.GetDirectoryName(pFileName) + "\\" + System.IO.Path.GetFileNameWithoutExtension(pFileName) + "_elements.csv";
+            File.Delete(nm);
 
             StreamWriter sw = new StreamWriter(nm, true, System.Text.Encoding.GetEncoding(1251));
 
@@ -721,8 +723,8 @@ namespace dorvatra.forms
 
             get
             {
-                // This is the direction to the centre with its Z part negated.
-                Vector3D upDir = new Vector3D(_Visualization.Width / 2.0 - camPos.X, _Visualization.Length / 2.0 - camPos.Y, -(_Visualization.Depth / 2.0 - camPos.Z));
+                // Perpendicular to the view vector, tilting with the camera, toward +Z.
+                Vector3D upDir = new Vector3D(-Math.Sin(_CamYAngle) * Math.Cos(_CamXAngle), -Math.Sin(_CamYAngle) * Math.Sin(_CamXAngle), Math.Cos(_CamYAngle));
                 upDir.Normalize();
                 return upDir;
             }
