@@ -157,7 +157,7 @@ namespace dorvatra.forms
             }
             set
             {
-                this.IsClFeaVis = value;
+                OnPropertyChanged("IsClFeaVis");
             }
         }
 
@@ -176,7 +176,7 @@ namespace dorvatra.forms
             }
             set
             {
-                this.IsNotClFeaVis = value;
+                OnPropertyChanged("IsNotClFeaVis");
             }
         }
 
@@ -264,7 +264,7 @@ namespace dorvatra.forms
 
                 // A thermal model (or none) has a single input, the initial temperature. Other
                 // models list one input per approximation that has a source data type.
-                if (lType.FType == FeaType.NULL || lType.FType == FeaType.ClmFeaTherm3D)
+                if (_Visualization.FeaType == FeaType.NULL || _Visualization.FeaType == FeaType.ClmFeaTherm || _Visualization.FeaType == FeaType.ClmFeaTherm3D)
                 {
                     lValue = new GraphValueInfo("Температура начальная", "inptemp", "°C");
                     lDict.Add(lValue);
@@ -306,6 +306,7 @@ namespace dorvatra.forms
                 ObservableCollection<GraphValueInfo> lDict = new ObservableCollection<GraphValueInfo>();
 
                 FeaTypeInfo lType = FeaTypes.FirstOrDefault(x => x.FType == _Visualization.FeaType);
+                if (lType != null)
                 foreach (GraphValueInfo lValue in lType.ValueInfoList)
                 {
                     lDict.Add(lValue);
@@ -337,7 +338,7 @@ namespace dorvatra.forms
             }
             set
             {
-                this.IsFeaDataVis = value;
+                OnPropertyChanged("IsFeaDataVis");
             }
         }
 
@@ -356,7 +357,7 @@ namespace dorvatra.forms
             }
             set
             {
-                this.IsPrevNextGroupVis = value;
+                OnPropertyChanged("IsPrevNextGroupVis");
             }
         }
 
