@@ -344,7 +344,10 @@ namespace dorvatra.forms
         {
             // Skips the -1 index raised while the list is cleared.
             if (cmbdistestnum.SelectedIndex >= 0)
+            {
+                TempTestNum = cmbdistestnum.SelectedIndex;
                 LoadRelaxationData(cmbdistestnum.SelectedIndex);
+            }
         }
 
         private void grid_data_SelectedCellsChanged(object sender, SelectedCellsChangedEventArgs e)
@@ -386,7 +389,7 @@ namespace dorvatra.forms
 
         private void SaveData()
         {
-            Test tst = new Test();
+            Test tst = this.tst;
             List<TempStabTest> tmpTsts = TempStabTest.getByTestPlace(TestPlaceId);
             TempStabTest testpl;
             if ((tmpTsts != null) && (tmpTsts.Count > 0))
@@ -431,16 +434,19 @@ namespace dorvatra.forms
         {
             // Tn1 = Tn + a/t. For example, Tn = -1, a = 30 and t = 60 give -0.5. A t of zero gives
             // an infinite or NaN double, not an exception.
-            txtTn1.Text = (Math.Round(tst.tempstabtests[TempTestNum].tn + Helper.getDbl(txta.Text) / tst.tempstabtests[TempTestNum].t, 2)).ToString();
-            // Tn2 = Tn·exp(b/t). For example, Tn = -1, b = 6 and t = 60 give -1·e^0.1 ≈ -1.11.
-            txtTn2.Text = (Math.Round(tst.tempstabtests[TempTestNum].tn * Math.Exp(Helper.getDbl(txtb.Text) / tst.tempstabtests[TempTestNum].t), 2)).ToString();
             txttbf.Text = (tst.c1).ToString();
-            // The unrounded values are kept on the test; only the text boxes show values rounded
-            // to two places.
-            tst.tempstabtests[TempTestNum].tn1 = tst.tempstabtests[TempTestNum].tn + Helper.getDbl(txta.Text) / tst.tempstabtests[TempTestNum].t;
-            tst.tempstabtests[TempTestNum].tn2 = tst.tempstabtests[TempTestNum].tn * Math.Exp(Helper.getDbl(txtb.Text) / tst.tempstabtests[TempTestNum].t);
-            double[] pparam = { Helper.getDbl(txta.Text), Helper.getDbl(txtb.Text) };
-            RefreshRelaxationGraph(pparam);
+            if (TempTestNum < tst.tempstabtests.Count)
+            {
+                txtTn1.Text = (Math.Round(tst.tempstabtests[TempTestNum].tn + Helper.getDbl(txta.Text) / tst.tempstabtests[TempTestNum].t, 2)).ToString();
+                // Tn2 = Tn·exp(b/t). For example, Tn = -1, b = 6 and t = 60 give -1·e^0.1 ≈ -1.11.
+                txtTn2.Text = (Math.Round(tst.tempstabtests[TempTestNum].tn * Math.Exp(Helper.getDbl(txtb.Text) / tst.tempstabtests[TempTestNum].t), 2)).ToString();
+                // The unrounded values are kept on the test; only the text boxes show values rounded
+                // to two places.
+                tst.tempstabtests[TempTestNum].tn1 = tst.tempstabtests[TempTestNum].tn + Helper.getDbl(txta.Text) / tst.tempstabtests[TempTestNum].t;
+                tst.tempstabtests[TempTestNum].tn2 = tst.tempstabtests[TempTestNum].tn * Math.Exp(Helper.getDbl(txtb.Text) / tst.tempstabtests[TempTestNum].t);
+                double[] pparam = { Helper.getDbl(txta.Text), Helper.getDbl(txtb.Text) };
+                RefreshRelaxationGraph(pparam);
+            }
 
             // Ground state rule: Tn ≥ 0 is thawed, Tbf ≤ Tn < 0 is chilled, Tn < Tbf is frozen. Tn
             // equal to Tbf counts as chilled because that test runs first. For example, with Tbf =
