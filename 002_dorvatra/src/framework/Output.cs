@@ -31,9 +31,9 @@ namespace dorvatra.framework
                         var oldValue = Value;
                         var newValue = Deduce();
 
-                        // Equals is called on the new value, so a deduction returning null here
-                        // throws.
-                        if ( !newValue.Equals( oldValue ) )
+                        // Compared through object.Equals, so a deduction returning null here is
+                        // handled.
+                        if ( !object.Equals( newValue, oldValue ) )
                         {
                             Value = newValue;
                             foreach ( var dependentNode in DependentNodes )
