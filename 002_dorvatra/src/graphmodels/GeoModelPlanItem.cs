@@ -419,7 +419,7 @@ namespace dorvatra.graphmodels
             {
                 // A double click adds a near-duplicate last point; both it and the trailing cursor
                 // point are dropped before closing.
-                if (model.Bounds.Count >= 2)
+                if (model.Bounds.Count >= 3)
                     if (GeoUtils.PointToPointDist(model.Bounds[model.Bounds.Count - 2], model.Bounds[model.Bounds.Count - 1]) < 0.01)
                     {
                         model.Bounds.RemoveAt(model.Bounds.Count - 1);
