@@ -188,7 +188,7 @@ namespace dorvatra.models
             else
             {
                 if ((y2 - y1) * (LineLen - Len) > 0) Sing = 1; else Sing = -1;
-                y2 = y2 + Sing * (LineLen - Len);
+                y2 = y2 + Sing * Math.Abs(LineLen - Len);
             }
         }
 
