@@ -78,7 +78,7 @@ namespace dorvatra.models
         public void Delete(int pid)
         {
             App.db.ExecSQLP("delete from calcchars where id = @p1",
-                new object[] { id }, true, true);
+                new object[] { pid }, true, true);
         }
     }
 }
