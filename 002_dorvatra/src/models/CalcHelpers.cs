@@ -52,12 +52,17 @@ namespace dorvatra.models
         }
 
         /// <summary>
-        /// Used for existing rows; calcsettlementid is not set here and stays 0, which Save then
-        /// writes back.
+        /// Used for existing rows; calcsettlementid is read from the stored row so Save keeps it.
         /// </summary>
         public Settlement(int pid, int pbuilding, int pn, double plong, double ptrans, double pavg, string pdsc, int pnum, int ptpcnt)
         {
             this.id = pid;
+            ResultData rd = App.db.OpenSQLP("select s.link_calcsettlements from settlements s where s.id = @p1",
+                new object[] { pid }, false, true);
+            foreach (System.Data.DataRow row in rd.Data.Rows)
+            {
+                calcsettlementid = Helper.getInt(row["link_calcsettlements"].ToString());
+            }
             this.building = pbuilding;
             this.n = pn;
             this.longitudinal = plong;
@@ -201,14 +206,14 @@ namespace dorvatra.models
         }
 
         /// <summary>
-        /// Loads only the stored fields; equation, extEquation and datatypeList are left unset by
+        /// Loads only the stored fields; extEquation and datatypeList are left unset by
         /// this constructor.
         /// </summary>
         public StatColumn(int pid)
         {
             this.id = pid;
             ResultData rd = App.db.OpenSQLP("select id, link_stat_project, col_ltr, col_dsc, col_datatype, link_chartypes,"+
-                    "link_paramtypes, ord, col_unit from stat_column where id = @p1", new object[] { id }, false, true);
+                    "link_paramtypes, ord, col_unit, equation from stat_column where id = @p1", new object[] { id }, false, true);
             foreach (System.Data.DataRow row in rd.Data.Rows)
             {
                 this.statProjectId = Helper.getInt(row["link_stat_project"].ToString());
@@ -219,6 +224,7 @@ namespace dorvatra.models
                 this.paramtypeId = Helper.getInt(row["link_paramtypes"].ToString());
                 this.ord = Helper.getInt(row["ord"].ToString());
                 this.colUnit = row["col_unit"].ToString();
+                this.equation = row["equation"].ToString();
             }
         }
 
