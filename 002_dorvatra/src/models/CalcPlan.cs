@@ -81,22 +81,21 @@ namespace dorvatra.models
                 id = layer;
             }
 
-            // The plan row is written with the given commit flag, but each calculation below
-            // always commits.
+            // The plan row and each calculation below are written with the given commit flag.
             App.db.ExecSQLP("update or insert into calcplan (id, link_layers) values(@p1, @p2)",
                 new object[] { id, layer },
                 commit, true);
 
             foreach (Calculation idr in calculations)
             {
-                idr.Save(true);
+                idr.Save(commit);
             }
         }
 
         public void Delete(int pid)
         {
             App.db.ExecSQLP("delete from calcplan where id = @p1",
-                new object[] { id }, true, true);
+                new object[] { pid }, true, true);
         }
 
         /// <summary>
