@@ -150,8 +150,8 @@ namespace dorvatra.models
             if (l1 != 0 && l2 != 0)
             {
                 // Linear interpolation, e.g. keys 50→1.0 and 60→1.2 give 1.1 at lat 55. When lat
-                // equals a key, l1 and l2 are both that key, lk is NaN, and k becomes NaN.
-                lk = (lat - l1) / (l2 - l1);
+                // equals a key, l1 and l2 are both that key and k is that key's value.
+                lk = (l2 == l1) ? 0 : (lat - l1) / (l2 - l1);
                 k = k1 + (k2 - k1) * lk;
             }
 
