@@ -390,7 +390,7 @@ namespace dorvatra.models
         }
 
         /// <summary>
-        /// Uses rows 2–7 but floors the result at row 4's rs, not at the last row used.
+        /// Uses rows 2–7, and the result is floored at row 7's rs.
         /// </summary>
         public double GetRS(double pqc)
         {
@@ -398,8 +398,8 @@ namespace dorvatra.models
             for (int i = 2; i <= 7; i++)
                 technicalList.Add(new TableXY(items[i].qc, items[i].rs));
             double rs = GeoUtils.GetLinear(technicalList, pqc);
-            if (rs < items[4].rs)
-                rs = items[4].rs;
+            if (rs < items[7].rs)
+                rs = items[7].rs;
             return rs;
         }
 
