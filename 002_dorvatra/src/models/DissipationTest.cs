@@ -75,9 +75,9 @@ namespace dorvatra.models
                 enabledVals[i] = Convert.ToDouble(td.Rows[i].ItemArray[1]);
             }
 
-            // Percent becomes a pressure amount: range 200..50 with tproc 50 gives (200-50)*50/100
-            // = 75.
-            tproc = (enabledVals.Max() - enabledVals.Min()) * tproc / 100.0;
+            // Percent becomes a pressure level: range 200..50 with tproc 50 gives
+            // 200 - (200-50)*50/100 = 125.
+            tproc = enabledVals.Max() - (enabledVals.Max() - enabledVals.Min()) * tproc / 100.0;
             // Interpolation runs between row 1 (the first measured reading after u0) and the last
             // row, so at least two rows are needed.
             double Res = HorizontalMove.GetLinearInter(Convert.ToDouble(td.Rows[1].ItemArray[1]), tproc, Convert.ToDouble(td.Rows[td.Rows.Count - 1].ItemArray[1]), Convert.ToDouble(td.Rows[1].ItemArray[0]), Convert.ToDouble(td.Rows[td.Rows.Count - 1].ItemArray[0]));
@@ -129,7 +129,7 @@ namespace dorvatra.models
         /// </summary>
         public void insertTestData(DataTable dt)
         {
-            App.db.ExecSQLP("insert into dissipationtests (id, link_tests,testnum,depth) values (@p1, @p2,@p3,@p4)", new object[] { id, link_tests, 0, depth }, true, true);
+            App.db.ExecSQLP("insert into dissipationtests (id, link_tests,testnum,depth) values (@p1, @p2,@p3,@p4)", new object[] { id, link_tests, testnum, depth }, true, true);
             foreach (DataRowView dr in dt.DefaultView)
             {
                 int idtd = App.db.GetId("dissipationtestdata", true, true);
