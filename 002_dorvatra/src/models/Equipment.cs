@@ -61,7 +61,8 @@ namespace dorvatra.models
                 ResultData res = App.db.OpenSQLP("select id, nm, link_testtypes, link_equiptypes, link_eqfilestruct, imgfn, link_eqtypes_dynamic, guid from equipment where id = @p1", new string[] { id });
                 Equipment eq = ReadResulData(res);
 
-                // ReadResulData can return null, which then makes eq.id throw here.
+                // ReadResulData can return null; null is then returned here.
+                if (eq == null) return null;
                 if (pIncludeParam)
                 {
                     ResultData eqparams = App.db.OpenSQLP("select link_equipment, nm, val, val_int, val_str, datatype from v_equipparams where link_equipment = @p1", new object[] { eq.id });
@@ -157,7 +158,7 @@ namespace dorvatra.models
             {
                 if (par.nm == ParamName)
                 {
-                    switch (par.datatype.ToString()[0])
+                    switch (("" + par.datatype).PadRight(1)[0])
                     {
                         case 'F': return par.dblval.ToString();
                         case 'I': return par.intval.ToString();
