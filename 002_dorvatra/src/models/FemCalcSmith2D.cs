@@ -46,7 +46,7 @@ namespace dorvatra.models
                             objStart = count;
                         }
                     }
-                    else if (objStart > 0 && objEnd < 0)
+                    else if (objStart >= 0 && objEnd < 0)
                     {
                         objEnd = count;
                     }
