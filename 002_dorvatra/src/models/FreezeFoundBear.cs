@@ -90,7 +90,7 @@ namespace dorvatra.models
         public FreezeFoundBear() { }
         private void dtb()
         {
-            // With zero rows the layer arrays stay null, and Calc then fails on type.Length.
+            // With zero rows the layer arrays stay null, and Calc then computes nothing.
             if (dt.Rows.Count != 0)
             {
 
@@ -184,7 +184,7 @@ namespace dorvatra.models
         public void Calc()
         {
             // At least two layers are required, matching the two-row need in dtb.
-            if (type.Length > 1)
+            if (type != null && type.Length > 1)
             {
 
                 FreezeMinFoundDepth takz = new FreezeMinFoundDepth();
@@ -600,9 +600,9 @@ namespace dorvatra.models
         {
             int kol = 0;
 
-            // z equal to exactly 2 or 6 keeps kol 0.
+            // z from 2 up to and including 6 gives kol 1.
             if (z < 2) { kol = 0; }
-            else if (z > 2 && z < 6) { kol = 1; }
+            else if (z >= 2 && z <= 6) { kol = 1; }
             else if (z > 6) { kol = 2; }
             double[,] kts = { { 0.7, 0.9, 1 }, { 0.9, 1, 1 } };
             return kts[c, kol];
@@ -1016,11 +1016,10 @@ namespace dorvatra.models
             double[] Raf6 = { -12.486 * Math.Pow(x, 2) - 258.03 * x + 360.02,-12.467 * Math.Pow(x, 2) - 263.43 * x + 411.45,
                                   -13.142 * Math.Pow(x, 2) - 275.29 * x + 462.93};
 
-            // No break, so z1 ends at the last index with z <= limit. After clamping this is
-            // always 2.
+            // z1 is the first index with z <= limit.
             for (int i = 0; i < z2.Length; i++)
             {
-                if (z <= z2[i]) { z1 = i; }
+                if (z <= z2[i]) { z1 = i; break; }
             }
 
             // Low-ice soils are chosen by marker. Everything else, including ice-rich soils, uses
@@ -1043,9 +1042,9 @@ namespace dorvatra.models
             double salt = dsal;
             double[] s1 = new double[] { -1, -2, -3, -4, -6 };
             // The temperatures are negative and descending, so these clamps limit t to the range
-            // -6..-1 only as ordered.
-            if (t < s1[0]) { t = s1[0]; }
-            if (t > s1[s1.Length - 1]) { t = s1[s1.Length - 1]; }
+            // -6..-1.
+            if (t > s1[0]) { t = s1[0]; }
+            if (t < s1[s1.Length - 1]) { t = s1[s1.Length - 1]; }
             double[] Raf = new double[] { 1, 2, 3, 4, 6 };
 
             double[] a = new double[] { 98537 * Math.Pow(salt, 2) - 23347 * salt + 1551.8, 39137 * Math.Pow(salt, 2) - 13982 * salt + 1491.9,
@@ -1056,7 +1055,7 @@ namespace dorvatra.models
                                            3324.4 * Math.Pow(salt, 2) - 5084.2 * salt + 2108.5,};
             double[] c = new double[] { 1427.1 * Math.Pow(salt, 2) - 2152.8 * salt + 626.48, 99.61 * Math.Pow(salt, 2) - 1581.7 * salt + 861.97,
                                           859.12 * Math.Pow(salt, 2) - 1879.7 * salt + 1119.8,1169.5 * Math.Pow(salt, 2) - 2503.8 * salt + 1527,
-                                           827, 56*Math.Pow(salt, 2)-2329.7*salt+1817.5 };
+                                           827.56*Math.Pow(salt, 2)-2329.7*salt+1817.5 };
             double[] d = new double[] { 1477.4 * Math.Pow(salt, 2) - 1906 * salt + 659.6, 1341.3 * Math.Pow(salt, 2) - 2185.1 * salt + 934.28,
                                           668.33 * Math.Pow(salt, 2) - 1625.1 * salt + 1058.6,645.43 * Math.Pow(salt, 2) - 1625.7 * salt + 1230.2,
                                            649.89 * Math.Pow(salt, 2) - 1809.3 * salt + 1587,};
@@ -1070,7 +1069,7 @@ namespace dorvatra.models
             {
                 if (t == s1[i]) { return Raf[i]; }
                 if (t == s1[s1.Length - 1]) { return Raf[s1.Length - 1]; }
-                if (t > s1[i] && t < s1[i + 1])
+                if (t < s1[i] && t > s1[i + 1])
                 {
                     return intrpl(s1[i], s1[i + 1], t, Raf[i], Raf[i + 1]);
 
@@ -1121,8 +1120,8 @@ namespace dorvatra.models
             int a = 0;
             double[] s1 = new double[] { -1, -2, -3, -4 };
             double[] z2 = new double[] { 5, 10, 15 };
-            if (t < s1[0]) { t = s1[0]; }
-            if (t > s1[s1.Length - 1]) { t = s1[s1.Length - 1]; }
+            if (t > s1[0]) { t = s1[0]; }
+            if (t < s1[s1.Length - 1]) { t = s1[s1.Length - 1]; }
             // z of 3 or less becomes 5, and z is capped at 15.
             if (z <= 3) { z = 5; }
             if (z >= 15) { z = 15; }
@@ -1147,6 +1146,7 @@ namespace dorvatra.models
             if (s.Contains(ss[0])) { Raf = a1; }
             if (s.Contains(ss[1])) { Raf = b; }
             if (s.Contains(ss[2])) { Raf = c; }
+            if (Raf.Length == 0) { Raf = a1; }
             for (int i = 0; i < s1.Length; i++)
             {
                 // a ends at the last index with t <= threshold, which picks the temperature row of
@@ -1160,9 +1160,8 @@ namespace dorvatra.models
                 if (z == z2[z2.Length - 1]) { return Raf[z2.Length - 1]; }
                 if (z > z2[i] && z < z2[i + 1])
                 {
-                    // Interpolation is along z but passes t as the position, and the exact-match
-                    // branches ignore a.
-                    return intrpl(z2[i], z2[i + 1], t, Raf[a * 3 + i], Raf[a * 3 + i + 1]);
+                    // Interpolation is along z, and the exact-match branches ignore a.
+                    return intrpl(z2[i], z2[i + 1], z, Raf[a * 3 + i], Raf[a * 3 + i + 1]);
 
                 }
             }
@@ -1176,27 +1175,26 @@ namespace dorvatra.models
             double salt = dsal;
             double delta = 1.21;
             double[] s1 = new double[] { -1, -2, -3, -4 };
-            if (t < s1[0]) { t = s1[0]; }
-            if (t > s1[s1.Length - 1]) { t = s1[s1.Length - 1]; }
+            if (t > s1[0]) { t = s1[0]; }
+            if (t < s1[s1.Length - 1]) { t = s1[s1.Length - 1]; }
             double[] Raf = new double[] { 1, 1, 1, 1 };
             double[] a1 = new double[] { 500 * Math.Pow(salt, 2) - 350 * salt + 100, 318.18 * Math.Pow(salt, 2) - 335.45 * salt + 138.73,
                                           659.09 * Math.Pow(salt, 2) - 567.73 * salt + 199.36, 704.55 * Math.Pow(salt, 2) - 641.36 * salt + 245.18,};
             double[] b = new double[] { -47.619 * Math.Pow(salt, 2) - 111.9 * salt + 97.857, 142.86 * Math.Pow(salt, 2) - 264.29 * salt + 156.43,
-                                         86.273 * Math.Pow(salt, 2) - 227.92 * salt + 191.72, 152, 75 * Math.Pow(salt, 2) - 328.14 * salt + 255.43 };
+                                         86.273 * Math.Pow(salt, 2) - 227.92 * salt + 191.72, 152.75 * Math.Pow(salt, 2) - 328.14 * salt + 255.43 };
             double[] c = new double[] { 80.454 * Math.Pow(salt, 2) - 144.22 * salt + 84.822,147.5 * Math.Pow(salt, 2) - 247.73 * salt + 142.17,
                                         93.863 * Math.Pow(salt, 2) - 184.92 * salt + 162.29,160.91 * Math.Pow(salt, 2) - 288.43 * salt + 229.64 };
             if (s.Contains(ss[0])) { Raf = a1; }
             if (s.Contains(ss[1])) { Raf = b; }
-            // The else belongs only to the last check, so any soil without the clay marker ends up
-            // with a1.
-            if (s.Contains(ss[2])) { Raf = c; } else { Raf = a1; }
+            // A soil without the clay or second marker ends up with a1.
+            if (s.Contains(ss[2])) { Raf = c; } else if (!s.Contains(ss[1])) { Raf = a1; }
             for (int i = 0; i < s1.Length - 1; i++)
             {
                 // No return, so later iterations can overwrite delta. If nothing matches, the
                 // default is kept.
                 if (t == s1[i]) { delta = Raf[i]; }
                 else if (t == s1[s1.Length - 1]) { delta = Raf[s1.Length - 1]; }
-                else if (t > s1[i] && t < s1[i + 1])
+                else if (t < s1[i] && t > s1[i + 1])
                 {
                     delta = intrpl(s1[i], s1[i + 1], t, Raf[i], Raf[i + 1]);
 
@@ -1211,8 +1209,8 @@ namespace dorvatra.models
             double salt = dsal;
             double delta = 1.11;
             double[] s1 = new double[] { -1, -2, -3, -4, -6 };
-            if (t < s1[0]) { t = s1[0]; }
-            if (t > s1[s1.Length - 1]) { t = s1[s1.Length - 1]; }
+            if (t > s1[0]) { t = s1[0]; }
+            if (t < s1[s1.Length - 1]) { t = s1[s1.Length - 1]; }
             double[] Raf = new double[0];
             double[] a1 = new double[] { 4410.8 * Math.Pow(salt, 2) - 1703.7 * salt + 179.64, 1450.6 * Math.Pow(salt, 2) - 1116.6 * salt + 215.97,
                                           1430 * Math.Pow(salt, 2) - 1207 * salt + 272.93, 1549.8 * Math.Pow(salt, 2) - 1350.6 * salt + 325.96,
@@ -1225,12 +1223,12 @@ namespace dorvatra.models
                                          125.05 * Math.Pow(salt, 2) - 352 * salt + 324.25 };
             if (s.Contains(ss[0])) { Raf = a1; }
             if (s.Contains(ss[1])) { Raf = b; }
-            if (s.Contains(ss[2])) { Raf = c; } else { Raf = a1; }
+            if (s.Contains(ss[2])) { Raf = c; } else if (!s.Contains(ss[1])) { Raf = a1; }
             for (int i = 0; i < s1.Length - 1; i++)
             {
                 if (t == s1[i]) { delta = Raf[i]; }
                 else if (t == s1[s1.Length - 1]) { delta = Raf[s1.Length - 1]; }
-                else if (t > s1[i] && t < s1[i + 1])
+                else if (t < s1[i] && t > s1[i + 1])
                 {
                     delta = intrpl(s1[i], s1[i + 1], t, Raf[i], Raf[i + 1]);
 
