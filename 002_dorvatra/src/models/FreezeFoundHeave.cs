@@ -146,7 +146,7 @@ namespace dorvatra.models
             double tfn = mfd.fttc0(tthm0);
             // mze scales only the resistance of the layer the foundation ends in.
             double mze = ffb.fyaf(cb8);
-            for (int i = 0; i < type.Length; i++)
+            for (int i = 0; type != null && i < type.Length; i++)
             {
                 // Each row is filled while detached and added afterwards, so the read-only columns
                 // set in OutputDt still accept these values.
@@ -400,14 +400,14 @@ namespace dorvatra.models
             int p = 0;
 
 
-            // A depth of exactly 2 or exactly 6 matches no branch and keeps column 0.
+            // A depth of exactly 2 or exactly 6 uses column 1.
             if (z < 2)
             {
                 p = 0;
             }
             else
             {
-                if (z > 2 && z < 6)
+                if (z >= 2 && z <= 6)
                 {
                     p = 1;
                 }
