@@ -109,7 +109,7 @@ namespace dorvatra.models
         {
             // With one layer or fewer nothing is computed and s0, s1, s2 and the fif strings stay
             // at their defaults.
-            if (type.Length > 1)
+            if (type != null && type.Length > 1)
             {
                 double ox, fneg, sth, sp, fsi;
                 double ss0 = 0.0;
@@ -128,7 +128,7 @@ namespace dorvatra.models
                 b = wdth;
                 yg0 = FYG0(cb2);
                 fup = FUP(wdth, lng);
-                int j = 0;
+                int j = 0, js = -1;
                 // Layers are summed until the running depth passes dth. Once the last layer is
                 // reached, j is clamped and that layer repeats until dth is covered.
                 while (khi <= dth)
@@ -141,7 +141,7 @@ namespace dorvatra.models
                         DataRow row = dv.Table.NewRow();
                         // The coefficient is scaled in place, so calling Calc2 again on the same
                         // object scales it a second time.
-                        mth[j] = mth[j] * Math.Pow(10, -5);
+                        if (j != js) { mth[j] = mth[j] * Math.Pow(10, -5); js = j; }
                         fsi = FOZGI(p[j], z, fi + hi[j], fi);
                         kh = FKUI(type[j], z, b, 0);
                         kui = FKUI(type[j], fi + hi[j], b, 1);
