@@ -98,7 +98,7 @@ namespace dorvatra.models
         public void Calc0() //подсчет ffu
         {
             FreezeFoundBear bear = new FreezeFoundBear();
-            if (hi.Length > 0)
+            if (hi != null && hi.Length > 0)
             {
                 double hh;
                 double H = 0.0;//Глубина заложения наружных и внутренних несущих стен подвалов
@@ -135,7 +135,7 @@ namespace dorvatra.models
         {
             FreezeFoundBear bear = new FreezeFoundBear();
             // Needs at least two layers. With one layer, dto keeps only the empty header table.
-            if (hi.Length > 1)
+            if (hi != null && hi.Length > 1)
             {
                 double[] aafciArr = new double[hi.Length];
                 double[] fafciArr = new double[hi.Length];
@@ -159,6 +159,7 @@ namespace dorvatra.models
                 }
 
                 //список в таблицу
+                dv.Table.Rows.Clear();
                 double H = 0.0;//навись...откуда начинается применение, просто увеличивается на глубину начала фунта
                 straf = bear.fyaf(cb1);
                 for (int i = 0; i < hi.Length; i++)
