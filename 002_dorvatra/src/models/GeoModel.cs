@@ -615,6 +615,7 @@ namespace dorvatra.models
         {
             GeoPolygon poly = GetPolygon();
             List<GeoSection> rSections = new List<GeoSection>();
+            if (poly == null) return rSections;
             Point lastp = new Point(0, 0);
             bool first = true;
             foreach (GeoSection section in App.prj.GeoSections)
@@ -655,6 +656,7 @@ namespace dorvatra.models
         {
             GeoPolygon poly = GetPolygon();
             List<Building> rList = new List<Building>();
+            if (poly == null) return rList;
             bool ptIn = false;
             foreach (Building bld in App.prj.Buildings)
             {
@@ -685,6 +687,7 @@ namespace dorvatra.models
         {
             GeoPolygon poly = GetPolygon();
             List<TestPlace> rList = new List<TestPlace>();
+            if (poly == null) return rList;
             foreach (Building bld in App.prj.Buildings)
             {
                 foreach (TestPlace tp in bld.TestPlaces)
