@@ -237,6 +237,7 @@ namespace dorvatra.models
     public void ParseFileData()
     {
       _PlanData.Clear();
+      ResetMin();
       if (FileData.Count > 0)
         foreach (string l in FileData)
         {
