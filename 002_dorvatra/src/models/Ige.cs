@@ -11,7 +11,7 @@ using System.Windows.Media.Imaging;
 
 namespace dorvatra.models
 {
-    public class Ige    //элемент геологического разреза
+    public class Ige : INotifyPropertyChanged    //элемент геологического разреза
     {
         public int Id;
         public Soiltype Soil_type { get; set; }
