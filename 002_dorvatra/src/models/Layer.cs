@@ -130,7 +130,8 @@ namespace dorvatra.models
             App.db.ExecSQLP("update or insert into layers (id, link_tests, depth, link_soiltypes, link_gensoiltypes, num, link_soiltypes2010, num2010) values(@p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8)", new object[] { this.id, this.test, this.depth, soiltype, gensoiltype, this.num, soiltype2010, this.num2010 }, commit);
             foreach (TestParam tp in TestParams)
                 tp.Save();
-            calcplan.Save();
+            if (calcplan != null)
+                calcplan.Save();
         }
         public void Delete(int pid)
         {
@@ -358,7 +359,7 @@ namespace dorvatra.models
                     }
                 }
             }
-            return Math.Round(norm / num, 2);           
+            return num > 0 ? Math.Round(norm / num, 2) : 0;
         }
 
         /// <summary>
