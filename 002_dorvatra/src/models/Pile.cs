@@ -289,8 +289,8 @@ namespace dorvatra.models
             }
             f = 0f;
            
-            // B1, n, k and isCohesive are never reset between depth steps. The base average and
-            // soil type are therefore carried over and accumulated across iterations.
+            // B1, n and isCohesive are reset at each depth step, so the base average and soil
+            // type are found anew for every computation depth.
             double B1 = 0;
             bool isCohesive = true;
 
@@ -308,7 +308,7 @@ namespace dorvatra.models
 
             for (int i = 0; i < test.layers.Count; i++)
             {
-                f = 0; R = 0;
+                f = 0; R = 0; B1 = 0; n = 0; isCohesive = true;
                 for (int j = 0; j < test.layers.Count; j++)
                 {
                     Dictionary<string, double> vals = test.layers[j].PrepareData();
@@ -473,7 +473,7 @@ namespace dorvatra.models
 
                 // Depth advances by the thickness of the i-th layer, so the computed points follow
                 // the layer boundaries after the starting depth of 6.
-                addDepth += test.layers[i].thickness;
+                addDepth = Math.Round(addDepth + test.layers[i].thickness, 2);
             }
         }
 
@@ -595,12 +595,9 @@ namespace dorvatra.models
                                 frictionAngle = test.layers[j].ProcessByMethod(tempCM);
                                 if (test.layers[j].soiltype == 3 || test.layers[j].soiltype == 4)
                                 {
-                                    if (test.groundwaters.Count == 0)
-                                        gammaC = 0.8;
+                                    gammaC = 0.8;
                                     // For cohesive soils gammaC is 1 only when the layer lies
-                                    // inside a groundwater interval. Otherwise it is 0.8, or its
-                                    // prior value if there are groundwater records but none of
-                                    // them cover the layer.
+                                    // inside a groundwater interval. Otherwise it is 0.8.
                                     for (int w = 0; w < test.groundwaters.Count; w++)
                                     {
                                         if (test.layers[j].depth > test.groundwaters[w].initdepth && test.layers[j].depth < test.groundwaters[w].finaldepth)
@@ -699,7 +696,7 @@ namespace dorvatra.models
                     {
                         capaform = capacity;
                     }
-                    addDepth += test.layers[i].thickness;
+                    addDepth = Math.Round(addDepth + test.layers[i].thickness, 2);
                 }
             }
         }
