@@ -102,7 +102,8 @@ namespace dorvatra.models
                     newImage.EndInit();
 
                     // The same stream is reused for the GDI+ bitmap after WPF has read it to the
-                    // end.
+                    // end, so it is rewound first.
+                    ms.Position = 0;
                     bmpimg = new Bitmap(ms);
                     img = new System.Windows.Controls.Image();
                     img.Source = newImage;
