@@ -208,12 +208,15 @@ namespace dorvatra.models
             // The sample row is written outside the transaction below, so it stays saved even if
             // saving the records fails.
             App.db.ExecSQLP("update or insert into samples (id, link_testplaces, link_chartypes, nm, color, inrep) values (@p1, @p2, @p3, @p4, @p5, @p6)", new object[] { id, link_testplace, link_chartype, nm, color, inreps }, true, true);
+            FirebirdSql.Data.FirebirdClient.FbCommand command = null;
+            FirebirdSql.Data.FirebirdClient.FbTransaction myTran = null;
+            bool committed = false;
             try
             {
-                var command = new FirebirdSql.Data.FirebirdClient.FbCommand("update or insert into sampledata (id, link_samples, depth, val) values(@p1, @p2, @p3, @p4)", App.db.conn.getConnection());
+                command = new FirebirdSql.Data.FirebirdClient.FbCommand("update or insert into sampledata (id, link_samples, depth, val) values(@p1, @p2, @p3, @p4)", App.db.conn.getConnection());
                 // All records are written in one transaction, so a failure partway commits none of
                 // them.
-                FirebirdSql.Data.FirebirdClient.FbTransaction myTran = App.db.conn.getConnection().BeginTransaction();
+                myTran = App.db.conn.getConnection().BeginTransaction();
                 command.Transaction = myTran;
 
                 foreach (SampleData r in recs)
@@ -226,12 +229,20 @@ namespace dorvatra.models
                     Object o = command.ExecuteNonQuery();
                 }
                 myTran.Commit();
-                command.Dispose();
-                myTran.Dispose();
+                committed = true;
             }
             catch (Exception ex)
             {
+                if (myTran != null && !committed)
+                {
+                    try { myTran.Rollback(); } catch (Exception) { }
+                }
                 SYSTEM_Logging.ErrorLog(ex.Message);
+            }
+            finally
+            {
+                if (command != null) command.Dispose();
+                if (myTran != null) myTran.Dispose();
             }
         }
     }
