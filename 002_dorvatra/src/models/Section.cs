@@ -136,8 +136,8 @@ namespace dorvatra.models
         public GeoPolygon GetRectSectionPolygon(double pXMargin, double pYMargin,List<Point> pPoints)
         {
             // Works on a copy, so the stored points are not changed. Indexing below uses
-            // _SectionPoints.Count, so pPoints must have the same count, and at least two points
-            // are needed once any are present.
+            // _SectionPoints.Count, so pPoints must have the same count; with fewer than two points
+            // the widened rectangle is returned.
             List<Point> SectionPoints=new List<Point>();
             SectionPoints.AddRange(pPoints);
             GeoPolygon res = null;
@@ -151,7 +151,7 @@ namespace dorvatra.models
             fig.Add(new Point(_VisData.Width + pXMargin, 0 - pYMargin));
 
             //проверка начала и конца разреза
-            if (SectionPoints.Count > 0)
+            if (SectionPoints.Count > 1)
             {
                 // Start and end are moved onto the edge of the widened rectangle along their first
                 // and last segments, so the polyline cuts the rectangle fully.
@@ -270,7 +270,7 @@ namespace dorvatra.models
                     AltPoints.RemoveAt(AltPoints.Count - 1);
 
                     //проверка начала и конца разреза            
-                    if (SectionPoints.Count > 0)
+                    if (SectionPoints.Count > 1)
                     {
                         SectionPoints[0] = GeoUtils.GetCrossPoint(SectionPoints[0], SectionPoints[1], 0 - pXMargin, _VisData.Width + pXMargin, 0 - pYMargin, _VisData.Length + pYMargin);
                         StartPoint = new Point(SectionPoints[0].X, SectionPoints[0].Y);
