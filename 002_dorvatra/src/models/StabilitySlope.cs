@@ -573,12 +573,12 @@ namespace dorvatra.models
             if (Method == 9)
             {
                 ObservableCollection<GeomSection> sections3 = new ObservableCollection<GeomSection>();
-                // Slot 0 of CollectGeomSett is skipped. When a run is empty, FirstOrDefault adds
-                // null, which the range filter below drops.
+                // Slot 0 of CollectGeomSett is skipped. When a run is empty, FirstOrDefault gives
+                // null and nothing is added for that run.
                 for (int i = 1; i < CollectGeomSett.Count; i++)
                 {
                     var smetod = CollectGeomSett[i].OrderBy(item => Math.Abs(item.Kf - target_X)).FirstOrDefault();
-                    sections3.Add(smetod);
+                    if (smetod != null) sections3.Add(smetod);
                 }
                 sections2 = sections3;
             }
@@ -820,10 +820,14 @@ namespace dorvatra.models
             string str;
             ObservableCollection<GeomSection> sections = new ObservableCollection<GeomSection>();
             double kf = gs.Kf;
-            // The section is resliced with _calctype 1 so the slice list is kept. The stored Kf is
-            // then restored, because reslicing picks the minimum over all methods again.
+            var method_int = gs.Method_int;
+            var method = gs.Method;
+            // The section is resliced with _calctype 1 so the slice list is kept. The stored Kf and
+            // method are then restored, because reslicing picks the minimum over all methods again.
             gs = GetSlices(gs.radius, gs.Center.SectionPoint, gs.id, out str, gs.BoolCi, gs.BoolPhi, gs.BoolYi, 1, 0);
             gs.Kf = kf;
+            gs.Method_int = method_int;
+            gs.Method = method;
 
             gs.BoolCi = _cci;
             gs.BoolPhi = _phi;
@@ -1326,9 +1330,9 @@ namespace dorvatra.models
                     gss.top = Math.Round(tmax_y, round);
                     gss.bottom = Math.Round(Y_bottom[counter], round);
                     gss.width = Math.Round(lng, round);
-                    // li is the straight distance from the previous slice's base start point; for
-                    // the first slice that is the left crossing.
-                    gss.li = Math.Round(System.Windows.Point.Subtract(PointLeft, start_point).Length, round);
+                    // li is the straight length of this slice's base, from its start point to the
+                    // next boundary point.
+                    gss.li = Math.Round(System.Windows.Point.Subtract(new System.Windows.Point(X[counter + 1], Y_bottom[counter + 1]), start_point).Length, round);
 
                     gss.hi = Math.Round(Math.Abs(gss.top - gss.bottom), round);
 
@@ -1766,7 +1770,7 @@ namespace dorvatra.models
             double zi = gA / (gi * 1);
 
             if (GeomNodesList.Count < 1)
-                GeomNodesList = SetCalcPointsRadius(SlopePoint1.SectionPoint, SlopePoint2.SectionPoint);
+                GeomNodesList = SetCalcPointsRadius(SlopePoint1.GraphPoint, SlopePoint2.GraphPoint);
 
             // The corner points A–F are placed by which end of the profile is higher. A and F
             // always sit at NullPointZ, and GetSlices appends F then A to close the ground
@@ -2345,7 +2349,7 @@ namespace dorvatra.models
 
                 for (int l = 0; l < wi.Length; l++)
                 {
-                    N0[l] = (wi[l] - ff_parts[l] - (ci[l] * wdth[l] * Math.Sin(theta[l]) + ui[l] * wdth[l] * Math.Sin(theta[l]) * Math.Tan(DegToRad((phi[l])))) / Kl) / Math.Cos(theta[l]) + Math.Sin(theta[l]) * Math.Tan(DegToRad(phi[l])) / Kl;
+                    N0[l] = (wi[l] - ff_parts[l] - (ci[l] * wdth[l] * Math.Sin(theta[l]) + ui[l] * wdth[l] * Math.Sin(theta[l]) * Math.Tan(DegToRad((phi[l])))) / Kl) / (Math.Cos(theta[l]) + Math.Sin(theta[l]) * Math.Tan(DegToRad(phi[l])) / Kl);
                 }
 
                 S1 = wi.Select((x, i) => ci[i] * wdth[i] * ri[i] + (N0[i] - ui[i] * wdth[i]) * ri[i] * Math.Tan(DegToRad(phi[i]))).Sum();
@@ -2371,7 +2375,7 @@ namespace dorvatra.models
             {
                 for (int m = 0; m < wi.Length; m++)
                 {
-                    N0[m] = (wi[m] - ff_parts[m] - (ci[m] * wdth[m] * Math.Sin(theta[m]) + ui[m] * wdth[m] * Math.Sin(theta[m]) * Math.Tan(DegToRad(phi[m]))) / b) / Math.Cos(theta[m]) + Math.Sin(theta[m]) * Math.Tan(DegToRad(phi[m])) / b;
+                    N0[m] = (wi[m] - ff_parts[m] - (ci[m] * wdth[m] * Math.Sin(theta[m]) + ui[m] * wdth[m] * Math.Sin(theta[m]) * Math.Tan(DegToRad(phi[m]))) / b) / (Math.Cos(theta[m]) + Math.Sin(theta[m]) * Math.Tan(DegToRad(phi[m])) / b);
                 }
 
                 S1 = wi.Select((x, i) => ci[i] * wdth[i] * Math.Cos(theta[i]) + (N0[i] - ui[i] * wdth[i]) * Math.Tan(DegToRad(phi[i])) * Math.Cos(theta[i])).Sum();
@@ -2462,7 +2466,7 @@ namespace dorvatra.models
             {
                 for (int i = 0; i < wi.Length; i++)
                 {
-                    N0[i] = (wi[i] - ttt_parts[i] - (ci[i] * wdth[i] * Math.Sin(theta[i]) + ui[i] * wdth[i] * Math.Sin(theta[i]) * Math.Tan(DegToRad((phi[i])))) / Kl_1) / Math.Cos(theta[i]) + Math.Sin(theta[i]) * Math.Tan(DegToRad(phi[i])) / Kl_1;
+                    N0[i] = (wi[i] - ttt_parts[i] - (ci[i] * wdth[i] * Math.Sin(theta[i]) + ui[i] * wdth[i] * Math.Sin(theta[i]) * Math.Tan(DegToRad((phi[i])))) / Kl_1) / (Math.Cos(theta[i]) + Math.Sin(theta[i]) * Math.Tan(DegToRad(phi[i])) / Kl_1);
                     ff_parts[i] = N0[i];
                 }
 
@@ -2489,7 +2493,7 @@ namespace dorvatra.models
             {
                 for (int i = 0; i < wi.Length; i++)
                 {
-                    N0[i] = (wi[i] - ttt_parts[i] - (ci[i] * wdth[i] * Math.Sin(theta[i]) + ui[i] * wdth[i] * Math.Sin(theta[i]) * Math.Tan(DegToRad((phi[i])))) / Km_1) / Math.Cos(theta[i]) + Math.Sin(theta[i]) * Math.Tan(DegToRad(phi[i])) / Km_1;
+                    N0[i] = (wi[i] - ttt_parts[i] - (ci[i] * wdth[i] * Math.Sin(theta[i]) + ui[i] * wdth[i] * Math.Sin(theta[i]) * Math.Tan(DegToRad((phi[i])))) / Km_1) / (Math.Cos(theta[i]) + Math.Sin(theta[i]) * Math.Tan(DegToRad(phi[i])) / Km_1);
                 }
                 
                 S1 = wi.Select((x, i) => ci[i] * wdth[i] * Math.Cos(theta[i]) + (N0[i] - ui[i] * wdth[i]) * Math.Tan(DegToRad(phi[i])) * Math.Cos(theta[i])).Sum();
@@ -2540,7 +2544,7 @@ namespace dorvatra.models
                 {
                     for (int i = 0; i < wi.Length; i++)
                     {
-                        N0[i] = (wi[i] - ttt_parts[i] - (ci[i] * wdth[i] * Math.Sin(theta[i]) + ui[i] * wdth[i] * Math.Sin(theta[i]) * Math.Tan(DegToRad((phi[i])))) / Kl_1) / Math.Cos(theta[i]) + Math.Sin(theta[i]) * Math.Tan(DegToRad(phi[i])) / Kl_1;
+                        N0[i] = (wi[i] - ttt_parts[i] - (ci[i] * wdth[i] * Math.Sin(theta[i]) + ui[i] * wdth[i] * Math.Sin(theta[i]) * Math.Tan(DegToRad((phi[i])))) / Kl_1) / (Math.Cos(theta[i]) + Math.Sin(theta[i]) * Math.Tan(DegToRad(phi[i])) / Kl_1);
                     }
 
 
@@ -2564,7 +2568,7 @@ namespace dorvatra.models
                 {
                     for (int i = 0; i < wi.Length; i++)
                     {
-                        N0[i] = (wi[i] - ttt_parts[i] - (ci[i] * wdth[i] * Math.Sin(theta[i]) + ui[i] * wdth[i] * Math.Sin(theta[i]) * Math.Tan(DegToRad((phi[i])))) / Km_1) / Math.Cos(theta[i]) + Math.Sin(theta[i]) * Math.Tan(DegToRad(phi[i])) / Km_1;
+                        N0[i] = (wi[i] - ttt_parts[i] - (ci[i] * wdth[i] * Math.Sin(theta[i]) + ui[i] * wdth[i] * Math.Sin(theta[i]) * Math.Tan(DegToRad((phi[i])))) / Km_1) / (Math.Cos(theta[i]) + Math.Sin(theta[i]) * Math.Tan(DegToRad(phi[i])) / Km_1);
                     }
                     S1 = wi.Select((x, i) => ci[i] * wdth[i] * Math.Cos(theta[i]) + (N0[i] - ui[i] * wdth[i]) * Math.Tan(DegToRad(phi[i])) * Math.Cos(theta[i])).Sum();
                     S2 = wi.Select((x, i) => N0[i] * Math.Sin(theta[i])).Sum();
