@@ -161,8 +161,8 @@ namespace dorvatra.models
                 maxDepth = Math.Round(Depth + DepthStep / 2, 3);
             }
 
-            // Drops the first averaged row. It throws if no band had any readings.
-            tdt.Rows.RemoveAt(0);
+            // Drops the first averaged row, if any band had readings.
+            if (tdt.Rows.Count > 0) tdt.Rows.RemoveAt(0);
 
             FinalData = tdt.Copy();
            
