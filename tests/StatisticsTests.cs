@@ -124,7 +124,7 @@ namespace dorvatra.tests
             Assert.Equal(0.67156816, m.modelMembers[1].coef, 6);
             Assert.Equal(0.8286612, m.R2, 6);
             Assert.True(m.F > m.GetFTable(0.1));
-            Assert.Equal(3.2252, m.GetFTable(0.1), 4);
+            Assert.Equal(2.8068, m.GetFTable(0.1), 4);
 
             // Durbin-Watson over the residuals in depth order, and the 5 % bounds for n 15, k 2.
             Assert.Equal(1.9307582, m.d, 6);

@@ -19,8 +19,8 @@ namespace dorvatra.models
         public int id { get; set; }
         public double a0 { get; set; }
         /// <summary>
-        /// Residual variance SS/(n−p−1). n is the total rows of all checked layers, even when
-        /// IGEids limits the sum. Example: SS 12, n 10, p 2 gives 12/7 ≈ 1.71.
+        /// Residual variance SS/(n−p−1). n is the number of rows in the layers that CheckIGE
+        /// accepts. Example: SS 12, n 10, p 2 gives 12/7 ≈ 1.71.
         /// </summary>
         public double s21
         {
@@ -29,7 +29,7 @@ namespace dorvatra.models
                 if (modelMembers.Count > 0)
                 {
                     double ss = 0;
-                    int n = varCrit.IGEs.RowCount;
+                    int n = 0;
                     int p = modelMembers.Count;
                     foreach (StatIGE ige in varCrit.IGEs.IGEs)
                     {
@@ -37,6 +37,7 @@ namespace dorvatra.models
                         {
                             foreach (int mrownum in ige.MatrixRowNums)
                             {
+                                n++;
                                 double val = varCrit.varsPredict[0].critCol[mrownum];
                                 double calcVal = CalcVal(mrownum);
                                 ss += Math.Pow(val - calcVal, 2);
@@ -207,9 +208,8 @@ namespace dorvatra.models
                 {
                     foreach (int rownum in ige.MatrixRowNums)
                     {
-                        // Each product is weighted by the layer's rowcount, then divided by the
-                        // plain row total.
-                        ss += ige.rowcount * (xicol[rownum] - xiavg) * (xjcol[rownum] - xjavg);
+                        // Each product counts once, then the sum is divided by the plain row total.
+                        ss += (xicol[rownum] - xiavg) * (xjcol[rownum] - xjavg);
                     }
                 }
             }
@@ -219,8 +219,8 @@ namespace dorvatra.models
         }
 
         /// <summary>
-        /// Adjusted R² over the layer count, capped at R². Example: R² 0.8, 10 layers, 2 members
-        /// gives 1−0.2·9/8 = 0.775.
+        /// Adjusted R² over the selected row count, capped at R². Example: R² 0.8, 10 rows,
+        /// 2 members gives 1−0.2·9/7 ≈ 0.743.
         /// </summary>
         public double R2adj
         {
@@ -231,17 +231,20 @@ namespace dorvatra.models
                 {
                     if (CheckIGE(ige) && modelMembers.Count > 0)
                     {
-                        igeCount++;
+                        foreach (int rownum in ige.MatrixRowNums)
+                        {
+                            igeCount++;
+                        }
                     }
                 }
                 double memberCount = modelMembers.Count;
 
                 double res = 0;
-                // Equal layer and member counts would divide by zero, so the result stays 0 before
-                // the cap.
-                if ((igeCount - memberCount) != 0)
+                // A row count equal to the member count plus one would divide by zero, so the
+                // result stays 0 before the cap.
+                if ((igeCount - memberCount - 1) != 0)
                 {
-                    res = 1 - ((1 - R2) * (igeCount - 1) / (igeCount - memberCount));
+                    res = 1 - ((1 - R2) * (igeCount - 1) / (igeCount - memberCount - 1));
                 }
                 if (res > R2)
                 {
@@ -417,7 +420,7 @@ namespace dorvatra.models
         }
 
         /// <summary>
-        /// Explained sum of squares divided by s21; infinite or NaN when s21 is 0.
+        /// Explained sum of squares per member divided by s21; infinite or NaN when s21 is 0.
         /// </summary>
         public double F
         {
@@ -436,7 +439,7 @@ namespace dorvatra.models
                         }
                     }
                 }
-                res = Q / s21;
+                res = Q / modelMembers.Count / s21;
                 return res;
             }
         }
@@ -485,9 +488,8 @@ namespace dorvatra.models
         {
             int n = varCrit.IGEs.RowCount;
             int p = modelMembers.Count;
-            // Always looks up alpha 0.1 with 1 and n−p−2 degrees of freedom; the alpha argument is
-            // not passed on.
-            double f0 = App.fTable.GetF0(0.1, 1, n - p - 2);
+            // Looks up the given alpha with p and n−p−1 degrees of freedom.
+            double f0 = App.fTable.GetF0(alpha, p, n - p - 1);
             return f0;
         }
 

@@ -2242,7 +2242,7 @@ namespace dorvatra.models
         }
 
         /// <summary>
-        /// Critical F (level 0.1, as StatModel.GetFTable) for adding or keeping one predictor with
+        /// Critical F at level 0.1 with 1 degree of freedom for adding or keeping one predictor with
         /// pdf residual degrees of freedom; 4, the usual F-to-enter, when the table gives no
         /// positive value.
         /// </summary>
