@@ -112,7 +112,7 @@ namespace dorvatra.models
 
                         XRight = Convert.ToDouble(testData.Data.Rows[i - 2].ItemArray[0]);
                         XRes = Convert.ToDouble(testData.Data.Rows[i].ItemArray[0]);
-                        if (XRes - XRight <= 0.03)
+                        if (Math.Abs(XRes - XRight) <= 0.03)
                             break;
                     }
                 }
@@ -171,6 +171,9 @@ namespace dorvatra.models
             double tua = 0;
             double tub = 0;
 
+            maxR2a = 0;
+            maxR2b = 0;
+
             for (int i = 0; i < testData.Data.Rows.Count; i++)
             {
                 t[i] = Convert.ToDouble(testData.Data.Rows[i].ItemArray[1]);
@@ -188,8 +191,8 @@ namespace dorvatra.models
                 }
 
                 u2 = Helper.R2(u, u, ut);
-                // maxR2a and maxR2b are not reset here, so a fit from an earlier call can block
-                // updates and leave a or b at 0.
+                // maxR2a and maxR2b are reset at the start of each call, so each search starts
+                // fresh.
                 if (u2 > maxR2a)
                 {
                     maxR2a = u2;
@@ -307,7 +310,7 @@ namespace dorvatra.models
         public void insertTestData(DataTable dt)
         {
             App.db.ExecSQLP("insert into temptests (id, link_tests,testnum,depth,qcv,qcs,tn,t,a,b) values (@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8,@p9,@p10)", 
-                new object[] { id, link_tests, 0, depth, qcv, qcs, tn, t, a, b }, true, true);
+                new object[] { id, link_tests, testnum, depth, qcv, qcs, tn, t, a, b }, true, true);
 
             foreach (DataRowView row in dt.DefaultView)
             {
