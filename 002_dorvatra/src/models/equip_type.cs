@@ -33,7 +33,7 @@ namespace dorvatra.models
             this.items.Clear();
             // Rows with an empty mnemo are skipped, so every item has a key for its localized
             // name. Items are listed in the table's ord order.
-            DBUtil.ResultData rd = App.db.OpenSQLP("select * from equiptypes where mnemo <> '''' order by ord", null, false, true);
+            DBUtil.ResultData rd = App.db.OpenSQLP("select * from equiptypes where mnemo <> '' order by ord", null, false, true);
             foreach (DataRow dr in rd.Data.Rows)
             {
                 // The row's nm column becomes the item's code, not its display name.
