@@ -262,12 +262,13 @@ namespace dorvatra.models
             // The column order here differs from Save (dt comes sixth). The values follow the same
             // order, so each column still gets its own value.
             App.db.ExecSQLP("update or insert into tests (id, link_testplaces, link_testtypes, link_equipment, gamma, dt, c1, c2, c3, c4, c5, c6, k2st) values (@p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12, @p13)", new object[] { id, link_testplaces, link_testtypes, link_equipment, gamma, dt, c1, c2, c3, c4, c5, c6, k2st });
+            FbTransaction fbt = null;
             try
             {
                 FbCommand fbs = new FbCommand(
                     @"update or insert into layers (id, link_tests, depth, link_soiltypes, link_gensoiltypes, num, link_soiltypes2010, num2010) values(@p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8)",
                     App.db.conn.getConnection());
-                FbTransaction fbt = App.db.conn.getConnection().BeginTransaction();
+                fbt = App.db.conn.getConnection().BeginTransaction();
                 fbs.Transaction = fbt;
                 foreach (Layer l in layers)
                 {
@@ -325,18 +326,22 @@ namespace dorvatra.models
             catch (Exception ex)
             {
                 SYSTEM_Logging.ErrorLog(ex.Message);
+                if (fbt != null)
+                    fbt.Rollback();
+                throw;
             }
 
         }
         public void SaveLayers()
         {
             App.db.ExecSQLP("update or insert into tests (id, link_testplaces, link_testtypes, link_equipment, gamma, dt, c1, c2, c3, c4, c5, c6, k2st) values (@p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12, @p13)", new object[] { id, link_testplaces, link_testtypes, link_equipment, gamma, dt, c1, c2, c3, c4, c5, c6, k2st });
+            FbTransaction fbt = null;
             try
             {
                 FbCommand fbs = new FbCommand(
                     @"update or insert into layers (id, link_tests, depth, link_soiltypes, link_gensoiltypes, num) values(@p1, @p2, @p3, @p4, @p5, @p6)",
                     App.db.conn.getConnection());
-                FbTransaction fbt = App.db.conn.getConnection().BeginTransaction();
+                fbt = App.db.conn.getConnection().BeginTransaction();
                 fbs.Transaction = fbt;
                 foreach (Layer l in layers)
                 {
@@ -366,6 +371,9 @@ namespace dorvatra.models
             catch (Exception ex)
             {
                 SYSTEM_Logging.ErrorLog(ex.Message);
+                if (fbt != null)
+                    fbt.Rollback();
+                throw;
             }
         }
 
@@ -376,12 +384,13 @@ namespace dorvatra.models
         /// </summary>
         public void SaveChars(int[] pcharIds = null)
         {
+            FbTransaction fbt = null;
             try
             {
                 FbCommand fbs = new FbCommand(
                     @"update or insert into calcplan (id, link_layers) values (@p1, @p2)",
                     App.db.conn.getConnection());
-                FbTransaction fbt = App.db.conn.getConnection().BeginTransaction();
+                fbt = App.db.conn.getConnection().BeginTransaction();
                 fbs.Transaction = fbt;
                 foreach (Layer l in layers)
                 {
@@ -433,6 +442,9 @@ namespace dorvatra.models
             catch (Exception ex)
             {
                 SYSTEM_Logging.ErrorLog("Saving chars error " + ex.Message);
+                if (fbt != null)
+                    fbt.Rollback();
+                throw;
             }
         }
 
@@ -526,9 +538,9 @@ namespace dorvatra.models
             int newcalccount = 0;
             if (layercount > 0)
             {
-                // The parameter block is sized from the first layer only. For example, 50 layers
-                // with 6 parameters each reserve 300 ids.
-                parcount = layercount * layers[0].TestParams.Count();
+                // The parameter block is sized from the parameters of all layers. For example, 50
+                // layers with 6 parameters each reserve 300 ids.
+                parcount = layers.Sum(x => x.TestParams.Count());
                 if (layers[0].calcplan != null && layers[0].calcplan.calculations != null)
                     calccount = layercount * layers[0].calcplan.calculations.Count();
             }
@@ -766,7 +778,7 @@ namespace dorvatra.models
                         {
                             foreach (TestParam tp in layers[k].TestParams)
                             {
-                                pvals[tp.paramtype] = pvals[tp.paramtype] + tp.val;
+                                pvals[tp.paramtype] = (pvals.ContainsKey(tp.paramtype) ? pvals[tp.paramtype] : 0) + tp.val;
                             }
                         }
                     }
@@ -1156,13 +1168,13 @@ namespace dorvatra.models
                 if (pstn > 0)
                     l.soiltype = pstn;
 
-                // The layer takes the current group number before the counter moves, so a changed
-                // type is numbered from the next layer on. The first layer always raises cg,
-                // because stcur starts at 0.
-                l.num = cg;
-                if (l.soiltype != stcur)
+                // The counter moves before the layer takes its group number, so a changed type
+                // starts a new group at that layer. The first layer does not raise cg, because
+                // stcur starts at 0.
+                if (stcur != 0 && l.soiltype != stcur)
                     cg++;
                 stcur = l.soiltype;
+                l.num = cg;
 
                 k1 = GetK1(l.depth, pi);
                 l.AddParam(0, "K1", k1);
