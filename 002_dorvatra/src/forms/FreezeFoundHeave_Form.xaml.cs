@@ -116,8 +116,8 @@ namespace dorvatra.forms
             // Rows are ordered by building id, so each building's rows arrive together. A new
             // building node is opened only when the id changes. The left joins keep buildings
             // without test places; such rows have an empty idTp.
-            ResultData rdTest = App.db.OpenSQLP("select b.id as idBld, tp.id as idTp, b.nm as nmBld, tp.nm || ' - ' || et.nm as nmTp from testplaces tp " +
-                     " join buildings b on b.id = tp.link_buildings left join tests t2 on t2.link_testplaces = tp.id left join equipment eq on t2.link_equipment = eq.id" +
+            ResultData rdTest = App.db.OpenSQLP("select b.id as idBld, tp.id as idTp, b.nm as nmBld, tp.nm || ' - ' || et.nm as nmTp from buildings b " +
+                     " left join testplaces tp on tp.link_buildings = b.id left join tests t2 on t2.link_testplaces = tp.id left join equipment eq on t2.link_equipment = eq.id" +
                      " left join equiptypes et on eq.link_equiptypes = et.id" +
                      " where b.link_projects =  @p1 order by b.id",
                    new Object[] { App.prj.id },

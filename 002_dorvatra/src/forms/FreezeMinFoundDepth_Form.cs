@@ -81,7 +81,7 @@ namespace dorvatra.forms
             // loop relies on that to start a new building node only when the id changes. The left
             // joins give a building with no test places one row with an empty idTp. A test place
             // with several tests gives one row per test, so it can appear several times.
-            DBUtil.ResultData rd = App.db.OpenSQLP("select b.id as idBld, tp.id as idTp, b.nm as nmBld, tp.nm || ' - ' || et.nm as nmTp from testplaces tp join buildings b on b.id = tp.link_buildings left join tests t2 on t2.link_testplaces = tp.id left join equipment eq on t2.link_equipment = eq.id left join equiptypes et on eq.link_equiptypes = et.id where b.link_projects =  @p1 order by b.id", new object[] { App.prj.id }, false, true);
+            DBUtil.ResultData rd = App.db.OpenSQLP("select b.id as idBld, tp.id as idTp, b.nm as nmBld, tp.nm || ' - ' || et.nm as nmTp from buildings b left join testplaces tp on tp.link_buildings = b.id left join tests t2 on t2.link_testplaces = tp.id left join equipment eq on t2.link_equipment = eq.id left join equiptypes et on eq.link_equiptypes = et.id where b.link_projects =  @p1 order by b.id", new object[] { App.prj.id }, false, true);
 
             int prevBldId = -1;
             foreach (DataRow row in rd.Data.Rows)
