@@ -53,7 +53,7 @@ namespace dorvatra.forms
                     // Value columns are keyed by code so node values can be matched by mnemonic.
                     // For example, name Stress and unit kPa give the caption "Stress, kPa". An
                     // empty unit leaves the name alone.
-                    foreach (GraphValueInfo gv in _VM.FeaTypes.FirstOrDefault(x => x.FType == _VM._Visualization.FeaType).ValueInfoList)
+                    foreach (GraphValueInfo gv in _VM.FeaTypes.FirstOrDefault(x => x.FType == _VM._Visualization.FeaType)?.ValueInfoList ?? new List<GraphValueInfo>())
                     {
                         DataColumn col = new DataColumn(gv.Code);
                         string headr = gv.Name;
