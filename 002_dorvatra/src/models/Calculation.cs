@@ -68,7 +68,7 @@ namespace dorvatra.models
         }
         public void Delete(int pid)
         {
-            App.db.ExecSQLP("delete from calculations where id = @p1", new Object[] { id }, true, true);
+            App.db.ExecSQLP("delete from calculations where id = @p1", new Object[] { pid }, true, true);
         }
         /// <summary>
         /// There are two paths. When cm.method is set, a C# method of that name is called through

@@ -88,7 +88,7 @@ namespace dorvatra.models
         /// </summary>
         public void Delete(int pid)
         {
-            App.db.ExecSQLP("delete from eqfilestruct where id = @p1", new Object[] { id });
+            App.db.ExecSQLP("delete from eqfilestruct where id = @p1", new Object[] { pid });
         }
 
         /// <summary>

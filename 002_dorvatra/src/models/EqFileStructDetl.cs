@@ -64,7 +64,7 @@ namespace dorvatra.models
         /// </summary>
         public void Delete(int pid)
         {
-            App.db.ExecSQLP("delete from eqfilestructdetl where id = @p1", new Object[] { id });
+            App.db.ExecSQLP("delete from eqfilestructdetl where id = @p1", new Object[] { pid });
         }
 
         public void CalcK()

@@ -135,7 +135,7 @@ namespace dorvatra.models
         }
         public void Delete(int pid)
         {
-            App.db.ExecSQLP("delete from layers where id = @p1", new object[] {this.id}
+            App.db.ExecSQLP("delete from layers where id = @p1", new object[] {pid}
             );
         }
         public void AddParam(int plink_paramtypes, double pval)

@@ -53,9 +53,8 @@ namespace dorvatra.models
 
         public void Delete(int pid)
         {
-            // Removes the row matching this instance's id field; the pid argument is not used in
-            // the statement.
-            App.db.ExecSQLP("delete from testparams where id = @p1", new object[] { id }, true, true);
+            // Removes the row whose id is pid.
+            App.db.ExecSQLP("delete from testparams where id = @p1", new object[] { pid }, true, true);
         }
     }
 }
