@@ -62,9 +62,8 @@ namespace dorvatra.models
             // Copies the id into the result here because it may have changed from 0 during this
             // call. Without this the result would keep the stale id it got in the constructor.
             calcchar.calculation = id;
-            // The commit flag is passed only to the parent statement. This call uses
-            // CalcChar.Save's own default.
-            calcchar.Save();
+            // The result is written with the same commit flag.
+            calcchar.Save(commit);
         }
         public void Delete(int pid)
         {

@@ -129,9 +129,9 @@ namespace dorvatra.models
             if (this.gensoiltype != 0) gensoiltype = this.gensoiltype;
             App.db.ExecSQLP("update or insert into layers (id, link_tests, depth, link_soiltypes, link_gensoiltypes, num, link_soiltypes2010, num2010) values(@p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8)", new object[] { this.id, this.test, this.depth, soiltype, gensoiltype, this.num, soiltype2010, this.num2010 }, commit);
             foreach (TestParam tp in TestParams)
-                tp.Save();
+                tp.Save(commit);
             if (calcplan != null)
-                calcplan.Save();
+                calcplan.Save(commit);
         }
         public void Delete(int pid)
         {
