@@ -392,6 +392,7 @@ namespace dorvatra.models
                 Directory.Delete(tmpPath, true);
                 Directory.CreateDirectory(tmpPath);
             }
+            FbTransaction tran = null;
             try
             {
 
@@ -617,7 +618,7 @@ namespace dorvatra.models
                 // Everything after projects and equipment is inserted in this one transaction, so
                 // a failure before commit leaves none of those child rows.
                 FbCommand cmd = new FbCommand("", App.db.conn.getConnection());
-                FbTransaction tran = App.db.conn.getConnection().BeginTransaction();
+                tran = App.db.conn.getConnection().BeginTransaction();
                 cmd.Transaction = tran;
                 string last_insert = "";
 
@@ -940,6 +941,9 @@ namespace dorvatra.models
             }
             catch (Exception ex)
             {
+                // A failed insert leaves the transaction open; it is rolled back so that later
+                // transactions on the shared connection can start.
+                try { if (tran != null) tran.Rollback(); } catch { }
                 MessageBox.Show(ex.Message);
                 return (0);
             }
