@@ -309,7 +309,22 @@ namespace dorvatra.tests
                 Assert.Equal(pile.depths.Count, pile.Flist.Count);
                 double capacity = Pile.InterpolateUltimateStrength(pile.lengthpile, pile.depths, pile.capacitys);
                 Assert.True(capacity > 100 && capacity < 100000, name + " " + capacity);
+                // SP 24: every step from 6 m to the bottom at 20 m averages qc 10 MPa under the tip,
+                // so R = 0.45 (table 7.16) * 10 000 kPa * pi 0.3^2 / 4 = 318 kN at each.
+                if (name == "SP24Method")
+                    Assert.All(pile.Rlist.GetRange(1, 15), r => Assert.Equal(318, r));
+                // EN 1997-2, tip at 10 m: qc,I and qc,II are means over tip..11 m (first reading past
+                // tip + 0.7 D), 10 000 kPa each; qc,III = 10 000 * 2 m (8..10 m) / 8 D; beta 0.9.
+                if (name == "ENMethod")
+                    Assert.Equal(0.5 * (0.5 * (10000 + 10000) + 10000 * 2 / 2.4) * Math.PI * 0.3 * 0.3 / 4 * 0.9, pile.Rlist[10], 6);
             }
+            // De Ruiter and Beringen: a square pile takes its side where a round one takes its
+            // diameter, so the same tip value (10 000 + 10 000 * 1 m / 8 D = 14 167 kPa at 1 m) acts
+            // on 0.09 m2 instead of pi 0.3^2 / 4.
+            Pile round = FormPile(0, 2, 1), square = FormPile(0, 2, 0);
+            round.EuropeanMethod(tpId);
+            square.EuropeanMethod(tpId);
+            Assert.Equal(round.Rlist[1] / (Math.PI * 0.3 * 0.3 / 4) * 0.09, square.Rlist[1], 6);
         }
 
         [Fact]

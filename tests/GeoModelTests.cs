@@ -158,6 +158,10 @@ namespace dorvatra.tests
             Approxy triangle = new Approxy(data, new GeomApproxyType(2, ""), null);
             // Plane through (0,0) 4, (10,0) 6, (0,10) 10 at plan (3, 2): 4 + 0.2·3 + 0.6·2.
             Assert.Equal(4 + 0.6 + 1.2, triangle.GetVal(3 + 1, 2 + 1, z), 9);
+            // A (0,0) 0, B (20,0) 0, C (10,20) 0 and P (10,5) 100 inside ABC below C: only ABP
+            // holds no other point, and its plane gives 100·2/5 = 40 at (10,2).
+            List<ApproxyEntry> abcp = new List<ApproxyEntry> { new ApproxyEntry(0, 0, z, 0), new ApproxyEntry(20, 0, z, 0), new ApproxyEntry(10, 20, z, 0), new ApproxyEntry(10, 5, z, 100) };
+            Assert.Equal(40, new Approxy(abcp, new GeomApproxyType(2, ""), null).GetVal(10, 2, z), 9);
             Approxy nearest = new Approxy(data, new GeomApproxyType(4, ""), null);
             Assert.Equal(6, nearest.GetVal(10.5, 1.5, z), 9);
 
@@ -220,6 +224,14 @@ namespace dorvatra.tests
             Assert.Equal(2 * 3, new Approxy(data, new GeomApproxyType(1, "") { ShepardNum = 4 }, null).GetVal(0, 5, 100 - 2.5, 4), 9);
             Assert.Equal(2 * 3, new Approxy(data, new GeomApproxyType(0, "") { ShepardNum = 1 }, null).GetVal(9, 1, 100 - 2.5, 1), 9);
             Assert.Equal(0, new Approxy(data, new GeomApproxyType(2, ""), null).GetVal(5, 2, 100 - 2.5), 9);
+
+            // A boundary of only two points encloses no area: no test place or section lies in
+            // the model (GetObjects reads the WPF plan lines and can't run here).
+            GeoModel line = new GeoModel();
+            line.AddBoundsPoint(new Point(0, 0));
+            line.AddBoundsPoint(p1);
+            Assert.Empty(line.GetTestPlaces());
+            Assert.Empty(line.GetSections());
         }
 
         // ---------------------------------------------------------------- J27 Gaussian field

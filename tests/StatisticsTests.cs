@@ -123,6 +123,10 @@ namespace dorvatra.tests
             Assert.Equal(2.72116839, m.modelMembers[0].coef, 6);
             Assert.Equal(0.67156816, m.modelMembers[1].coef, 6);
             Assert.Equal(0.8286612, m.R2, 6);
+            // n 15 rows, p 2: F = (SSR/p)/(SSE/(n-p-1)) = (R2/2)/((1-R2)/12) = 29.0183;
+            // R2adj = 1 - (1-R2)·14/12 = 0.800105.
+            Assert.Equal(29.0183, m.F, 4);
+            Assert.Equal(0.800105, m.R2adj, 6);
             Assert.True(m.F > m.GetFTable(0.1));
             Assert.Equal(2.8068, m.GetFTable(0.1), 4);
 

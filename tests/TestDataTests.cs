@@ -237,6 +237,17 @@ namespace dorvatra.tests
             Assert.Equal(0.52, read.GetParamVal("K1"), 9);
             Assert.Equal(0.835, read.GetParamVal("K2"), 9);
             Assert.Equal(1.945216, read.GetParamVal("Pd"), 9);
+
+            // Two clay layers below the two of sand: one layer number per run of a soil type, as
+            // CalcIcs gives them.
+            foreach (double depth in new[] { 4.625, 4.875 })
+            {
+                Layer l = t.AddLayer(0, depth);
+                l.AddParam(0, App.ParamTypes["N"], 12.0);
+                l.soiltype = 3;
+            }
+            t.CalcPds();
+            Assert.Equal(new[] { 1, 1, 2, 2 }, t.layers.Select(l => l.num));
         }
 
         [Fact]
@@ -285,6 +296,10 @@ namespace dorvatra.tests
             Assert.Equal(20, read.testData.Data.Rows.Count);
             // Time of half the pressure drop from u0 = 0.
             Assert.Equal(15, read.GetT(50, 0), 9);
+            // From u0 = 100 the range is 300..100: 50 % is reached at u = 300 - 200·0.5 = 200
+            // (t 10), 90 % at u = 300 - 200·0.9 = 120 (t 18).
+            Assert.Equal(10, read.GetT(50, 100), 9);
+            Assert.Equal(18, read.GetT(90, 100), 9);
 
             // The ch correlation of the layer at that depth reads it as tproc.
             CalcMethods cm = new CalcMethods("CalcChTehAndHoulsby1991", 1);
