@@ -19,7 +19,7 @@ using Xunit;
 namespace dorvatra.tests
 {
     /// <summary>
-    /// Projects and the site plan's windows (issue 4). Buildings, rasters, surfaces and map
+    /// Projects and the site plan's windows. Buildings, rasters, surfaces and map
     /// layers hold WPF objects and don't load under Mono: a Building is made here without its
     /// constructor (which makes its WPF contour lists), and the raster and tile tests go through
     /// the statements and helpers those classes use.
