@@ -36,10 +36,7 @@ namespace dorvatra.common
             {
                 if (r["val_blob"] != DBNull.Value)
                 {
-                    // The empty array is replaced on the next line; only the cast from the
-                    // database value matters.
-                    var tmpImg = new byte[0];
-                    tmpImg = (byte[])r["val_blob"];
+                    var tmpImg = (byte[])r["val_blob"];
                     // The stream is not disposed because a Bitmap built from a stream needs that
                     // stream to stay open for the bitmap's lifetime.
                     var tmpMemStream = new MemoryStream(tmpImg);
