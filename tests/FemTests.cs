@@ -10,7 +10,7 @@ using Xunit;
 namespace dorvatra.tests
 {
     /// <summary>
-    /// Finite-element analysis of a geo model (J23, Fea_Form): the elastic task
+    /// Finite-element analysis of a geo model (Fea_Form): the elastic task
     /// (FemCalcClFeaElastic), the Smith P63 task on the 2-D mesh of FemCalcSmith2D, FEM.P63 and
     /// the upload for the report (TableReportFEM), on a layer 20 m long and 10 m deep that the
     /// tests build: a geo model without test places (flat ground), a section along it, soil

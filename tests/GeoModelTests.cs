@@ -13,7 +13,7 @@ using Xunit;
 namespace dorvatra.tests
 {
     /// <summary>
-    /// Geo models (J23) and random Gaussian fields (J27) on CPT test places that the tests write.
+    /// Geo models and random Gaussian fields on CPT test places that the tests write.
     /// Under Mono only the parts without WPF run: GeoModel (boundary, its test places), Approxy
     /// with the Shepard, triangle and nearest-point methods, the variogram models, and the whole
     /// GaussianField. Kriging (Point3D), GeoModelSettings' constructor (it makes a
@@ -128,7 +128,7 @@ namespace dorvatra.tests
             return Enumerable.Range(1, n).Select(i => (double)i);
         }
 
-        // ---------------------------------------------------------------- J23 geo models
+        // ---------------------------------------------------------------- geo models
 
         /// <summary>
         /// qc between three test places of a model (the fourth lies outside the boundary): each
@@ -234,7 +234,7 @@ namespace dorvatra.tests
             Assert.Empty(line.GetSections());
         }
 
-        // ---------------------------------------------------------------- J27 Gaussian field
+        // ---------------------------------------------------------------- Gaussian field
 
         /// <summary>
         /// A CPT profile of qc = 2 + 0.5 z plus residuals +a, −a, −a, +a repeated every 2 m (a

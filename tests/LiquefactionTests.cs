@@ -11,7 +11,7 @@ using Xunit;
 namespace dorvatra.tests
 {
     /// <summary>
-    /// Liquefaction and lateral spreading (J16) on a CPT and an SPT test place that the test
+    /// Liquefaction and lateral spreading on a CPT and an SPT test place that the test
     /// writes: Liquifaction as Liquifaction_Form creates, calculates and saves it, then the
     /// lateral displacement (HorizontalMove) and the settlement (LiqufactionSettlement) as
     /// HorizontalMove_Form calls them (both classes are internal: called by reflection). Both

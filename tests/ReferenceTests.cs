@@ -13,7 +13,7 @@ using Xunit;
 namespace dorvatra.tests
 {
     /// <summary>
-    /// Reference data, settings, language and registration (J30-J38), through the models their
+    /// Reference data, settings, language and registration, through the models their
     /// windows call.
     /// </summary>
     public class ReferenceTests

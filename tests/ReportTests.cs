@@ -13,7 +13,7 @@ using Xunit;
 namespace dorvatra.tests
 {
     /// <summary>
-    /// The project report (J29): the report groups that ReportSettings_Form shows and MainWindow
+    /// The project report: the report groups that ReportSettings_Form shows and MainWindow
     /// saves, the data the report pages read, and the embedded report template. ReportBuilder
     /// itself holds a WPF DataGrid and cannot be loaded under Mono, so its queries are run here as
     /// it runs them.

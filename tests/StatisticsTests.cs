@@ -8,8 +8,8 @@ using Xunit;
 namespace dorvatra.tests
 {
     /// <summary>
-    /// J28 regression statistics through StatProject as Statistics_Form and its dialogs call it,
-    /// and J26 the IGE table as far as it runs without WPF.
+    /// Regression statistics through StatProject as Statistics_Form and its dialogs call it,
+    /// and the IGE table as far as it runs without WPF.
     /// </summary>
     public class StatisticsTests
     {

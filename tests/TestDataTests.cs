@@ -15,7 +15,7 @@ using Xunit;
 namespace dorvatra.tests
 {
     /// <summary>
-    /// Test places and their data (J5-J7) through the models the windows call: the import of
+    /// Test places and their data through the models the windows call: the import of
     /// probing files by a format, the processing into soil characteristics, the soil column and
     /// the tests of a place (dissipation, Vs, plate load, temperature).
     /// </summary>

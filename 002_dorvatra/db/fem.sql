@@ -1,4 +1,4 @@
-/* Finite-element analysis of geo models (job J23, Fea_Form). Runs after dorvatra.sql, which
+/* Finite-element analysis of geo models (Fea_Form). Runs after dorvatra.sql, which
    creates REPORT_FEM and FEM_TASK_INFO (TableReportFEM, ReportBuilder). */
 
 /* The FEA tasks read Poisson's ratio (characteristic 'v') under the mnemonic CHR_P

@@ -1,4 +1,4 @@
-/* Foundation calculations (jobs J13-J15): settlements and bed coefficients, pile bearing
+/* Foundation calculations: settlements and bed coefficients, pile bearing
    capacity, shallow foundations. Reference rows the code looks up, and the normative tables
    with the values of their standards. Tables of a standard whose values are not given here
    stay empty (see the notes at each table). */

@@ -1,4 +1,4 @@
-/* Frozen and seasonally freezing ground (jobs J18-J22: FreezeMinFoundDepth_Form,
+/* Frozen and seasonally freezing ground (FreezeMinFoundDepth_Form,
    FreezeFoundBear/Settl/Heave/Stat_Form, Samples_Form). Runs after dorvatra.sql, which
    creates SAMPLES, SAMPLEDATA, TEMPTESTS, TEMPTESTSDATA, MIN_DEPTH_DEFAULT and the
    TABLEFDH_* tables. */

@@ -1,4 +1,4 @@
-/* Geo models, geometrization, slope stability and random Gaussian fields (J17, J23, J27).
+/* Geo models, geometrization, slope stability and random Gaussian fields.
    Their tables (geomodels, geosection, geosection_tp_info, rmm_geosection_*, geometrization,
    geometrizationcolor) are in dorvatra.sql. Here: the Russian texts of these windows that the
    code reads from DICTIONARY without a default (an absent key shows as an empty text). */

@@ -1,4 +1,4 @@
-/* Liquefaction and lateral spreading (job J16): Liquifaction_Form, LiquefactionDiagram_Form,
+/* Liquefaction and lateral spreading: Liquifaction_Form, LiquefactionDiagram_Form,
    HorizontalMove_Form. The tables LIQUIFACTION (M and a/g of a test place) and TABLETOKIMATSU
    are in dorvatra.sql. Rows go in only where they are missing. */
 

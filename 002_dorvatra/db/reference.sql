@@ -1,4 +1,4 @@
-/* Reference data, settings, language, about and registration (jobs J30-J39: Equipment_FormList,
+/* Reference data, settings, language, about and registration (Equipment_FormList,
    Dictionary_FormList over SoilTypes, GenSoilTypes, TestTypes and SP4713330, Chartype_Form,
    SBTColors_Form, RegOptions_Form, CorrelationToUse_Form, Preferences_Form, Language_Form).
    Runs after dorvatra.sql, which creates the tables, V_EQUIPTYPES, V_EQUIPTYPESDYNAMIC,

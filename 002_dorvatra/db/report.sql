@@ -1,4 +1,4 @@
-/* The project report (J29): what ReportBuilder and Reports_Form read beyond dorvatra.sql.
+/* The project report: what ReportBuilder and Reports_Form read beyond dorvatra.sql.
    report_groups, report_pages, rmm_rpg_rp, rmm_rpg_testtypes, the v_report* views, v_reportpages,
    v_rpgtesttypes, v_basechars*, v_baseparams(_dt), lithologic_column and the report settings are in
    dorvatra.sql. */

@@ -1,4 +1,4 @@
-/* Statistics (J28) and the IGE table (J26): reference rows. Runs after dorvatra.sql. */
+/* Statistics and the IGE table: reference rows. Runs after dorvatra.sql. */
 
 /* GOST_SOILTYPES: the soil kinds of GOST 25100 that the IGE table names (Ige.GetSoilType sets
    LitologyFrm to these ids: 1 boulders for a new IGE, 3 pebbles, 5 gravel, 7-11 the sands, 12

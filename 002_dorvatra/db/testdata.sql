@@ -1,4 +1,4 @@
-/* Test places and their field and laboratory data (J5-J7): reference rows of the import, the
+/* Test places and their field and laboratory data: reference rows of the import, the
    processing into soil characteristics (correlations) and the normative tables they read.
    Rows go in only where they are missing, so a file that ran before with the same row keeps
    its own. */

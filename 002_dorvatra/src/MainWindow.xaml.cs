@@ -24,7 +24,7 @@ namespace dorvatra
     public partial class MainWindow : Window
     {
         /// <summary>
-        /// File filter of project archives (J3).
+        /// File filter of project archives.
         /// </summary>
         private const string ProjectFileFilter = "JalrovanField files (*.gfd)|*.gfd|All files (*.*)|*.*";
 
@@ -467,7 +467,7 @@ namespace dorvatra
         }
 
         /// <summary>
-        /// J3: the open project as a zip archive of XML tables.
+        /// The open project as a zip archive of XML tables.
         /// </summary>
         private void ExportProjectBtn_Click(object sender, RoutedEventArgs e)
         {
@@ -499,7 +499,7 @@ namespace dorvatra
         }
 
         /// <summary>
-        /// J3: a project archive is read into the database as a new project, which is opened.
+        /// A project archive is read into the database as a new project, which is opened.
         /// </summary>
         private void ImportProjectBtn_Click(object sender, RoutedEventArgs e)
         {
@@ -573,7 +573,7 @@ namespace dorvatra
 
         #region Plan tab
         /// <summary>
-        /// J8 (a): an image file becomes a raster underlay of the project, then it is placed in
+        /// An image file becomes a raster underlay of the project, then it is placed in
         /// the calibration window (whose OK reopens the project).
         /// </summary>
         private void RasterBtn_Click(object sender, RoutedEventArgs e)
@@ -597,7 +597,7 @@ namespace dorvatra
         }
 
         /// <summary>
-        /// J8 (b): web-map tiles of the given area (metres) replace the project's rasters.
+        /// Web-map tiles of the given area (metres) replace the project's rasters.
         /// </summary>
         private void MapBtn_Click(object sender, RoutedEventArgs e)
         {
@@ -629,7 +629,7 @@ namespace dorvatra
         }
 
         /// <summary>
-        /// J9: terrain surfaces (CredoXML or DXF) chosen in SelectSurf_Form become the project's
+        /// Terrain surfaces (CredoXML or DXF) chosen in SelectSurf_Form become the project's
         /// TIN surface.
         /// </summary>
         private void SurfaceBtn_Click(object sender, RoutedEventArgs e)
@@ -669,7 +669,7 @@ namespace dorvatra
         }
 
         /// <summary>
-        /// J11: the object chosen in the list is put in the middle of the view.
+        /// The object chosen in the list is put in the middle of the view.
         /// </summary>
         private void FindOnPlanBtn_Click(object sender, RoutedEventArgs e)
         {
@@ -682,7 +682,7 @@ namespace dorvatra
         }
 
         /// <summary>
-        /// J12: a new test place at Distance from TestPlace1, in the direction of TestPlace2
+        /// A new test place at Distance from TestPlace1, in the direction of TestPlace2
         /// turned by Angle (radians, counterclockwise positive).
         /// </summary>
         private void OptimalDistanceBtn_Click(object sender, RoutedEventArgs e)
@@ -857,7 +857,7 @@ namespace dorvatra
         }
 
         /// <summary>
-        /// J29: report settings of the selected building (0 = first); the report is started from
+        /// Report settings of the selected building (0 = first); the report is started from
         /// the settings window. The report groups are saved when the settings are confirmed.
         /// </summary>
         private void ReportBtn_Click(object sender, RoutedEventArgs e)
