@@ -77,7 +77,7 @@ namespace dorvatra.models
         public void CorrelationMethod(int TPId)
         {
             Test test = App.prj.GetTestByTestplace(TPId);
-            TestPlace AddEKKSDA = App.prj.GetTestPlace(TPId);
+            TestPlace tp = App.prj.GetTestPlace(TPId);
 
             double kf = 0.0;
             double V = 0.0;
@@ -105,7 +105,7 @@ namespace dorvatra.models
                         // base resistance. The layers are assumed to be ordered by depth.
                         if (test.layers[j].soiltype == 3)   //Для глин
                         {
-                            tempCM = AddEKKSDA.GetTPCM(test.layers[j].soiltypeclass, 30);
+                            tempCM = tp.GetTPCM(test.layers[j].soiltypeclass, 30);
                             // Clay shaft friction is half of the parameter value from calculation
                             // method 30. The base uses six times that value.
                             f += test.layers[j].thickness * (test.layers[j].ProcessByMethod(tempCM) * 0.5);
