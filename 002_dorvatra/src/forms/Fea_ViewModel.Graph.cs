@@ -276,18 +276,18 @@ namespace dorvatra.forms
 
                 Line linex = new Line();
                 double w = _Visualization.VisData.GetSectionLength(_Visualization.ModelSection);
-                Point pdxummy = GetCanvPoint(w, 0);
+                Point pxend = GetCanvPoint(w, 0);
                 Point pxorigin = GetCanvPoint(0, 0);
                 linex.Y1 = pxorigin.Y + dxy;
                 linex.X1 = pxorigin.X;
                 linex.Y2 = linex.Y1;
-                linex.X2 = pdxummy.X;
+                linex.X2 = pxend.X;
                 linex.Stroke = System.Windows.Media.Brushes.Black;
                 linex.StrokeThickness = 1;
                 linex.SetValue(Panel.ZIndexProperty, 11);
                 _VPCanvas.Children.Add(linex);
 
-                Point pdx = pdxummy;
+                Point pdx = pxend;
                 // A tick is drawn for each whole metre along the section, and every fifth one is
                 // labelled. After the loop, pdx holds the last tick, which places the axis
                 // caption.

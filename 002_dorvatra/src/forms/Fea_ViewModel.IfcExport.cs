@@ -5,7 +5,7 @@ using System.Text;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using dorvatra.models;
-using _Pipe = dorvatra.FEA.Visualization;
+using FeaVisualization = dorvatra.FEA.Visualization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
@@ -400,20 +400,20 @@ namespace dorvatra.forms
                         // the order the triangle loops below expect.
                         writer.WriteLine("#" + edge_i + "= IFCCARTESIANPOINT((" + item.CylinderSet[j].EndPoint.X + "," + item.CylinderSet[j].EndPoint.Y + "," + item.CylinderSet[j].EndPoint.Z + "));");
                         edge_i++;
-                        writer.WriteLine("#" + edge_i + "= IFCCARTESIANPOINT((" + item.CylinderSet[j].EndPoint.X + "," + (item.CylinderSet[j].EndPoint.Y + _Pipe.StepY) + "," + item.CylinderSet[j].EndPoint.Z + "));");
+                        writer.WriteLine("#" + edge_i + "= IFCCARTESIANPOINT((" + item.CylinderSet[j].EndPoint.X + "," + (item.CylinderSet[j].EndPoint.Y + FeaVisualization.StepY) + "," + item.CylinderSet[j].EndPoint.Z + "));");
                         edge_i++;
-                        writer.WriteLine("#" + edge_i + "= IFCCARTESIANPOINT((" + (item.CylinderSet[j].EndPoint.X + _Pipe.StepX) + "," + (item.CylinderSet[j].EndPoint.Y + _Pipe.StepY) + "," + item.CylinderSet[j].EndPoint.Z + "));");
+                        writer.WriteLine("#" + edge_i + "= IFCCARTESIANPOINT((" + (item.CylinderSet[j].EndPoint.X + FeaVisualization.StepX) + "," + (item.CylinderSet[j].EndPoint.Y + FeaVisualization.StepY) + "," + item.CylinderSet[j].EndPoint.Z + "));");
                         edge_i++;
-                        writer.WriteLine("#" + edge_i + "= IFCCARTESIANPOINT((" + (item.CylinderSet[j].EndPoint.X + _Pipe.StepX) + "," + (item.CylinderSet[j].EndPoint.Y) + "," + item.CylinderSet[j].EndPoint.Z + "));");
+                        writer.WriteLine("#" + edge_i + "= IFCCARTESIANPOINT((" + (item.CylinderSet[j].EndPoint.X + FeaVisualization.StepX) + "," + (item.CylinderSet[j].EndPoint.Y) + "," + item.CylinderSet[j].EndPoint.Z + "));");
                         edge_i++;
 
                         writer.WriteLine("#" + edge_i + "= IFCCARTESIANPOINT((" + item.CylinderSet[j].EndPoint.X + "," + item.CylinderSet[j].EndPoint.Y + "," + (item.CylinderSet[j].EndPoint.Z - item.CylinderSet[j].Axis.Length) + "));");
                         edge_i++;
-                        writer.WriteLine("#" + edge_i + "= IFCCARTESIANPOINT((" + item.CylinderSet[j].EndPoint.X + "," + (item.CylinderSet[j].EndPoint.Y + _Pipe.StepY) + "," + (item.CylinderSet[j].EndPoint.Z - item.CylinderSet[j].Axis.Length) + "));");
+                        writer.WriteLine("#" + edge_i + "= IFCCARTESIANPOINT((" + item.CylinderSet[j].EndPoint.X + "," + (item.CylinderSet[j].EndPoint.Y + FeaVisualization.StepY) + "," + (item.CylinderSet[j].EndPoint.Z - item.CylinderSet[j].Axis.Length) + "));");
                         edge_i++;
-                        writer.WriteLine("#" + edge_i + "= IFCCARTESIANPOINT((" + (item.CylinderSet[j].EndPoint.X + _Pipe.StepX) + "," + (item.CylinderSet[j].EndPoint.Y + _Pipe.StepY) + "," + (item.CylinderSet[j].EndPoint.Z - item.CylinderSet[j].Axis.Length) + "));");
+                        writer.WriteLine("#" + edge_i + "= IFCCARTESIANPOINT((" + (item.CylinderSet[j].EndPoint.X + FeaVisualization.StepX) + "," + (item.CylinderSet[j].EndPoint.Y + FeaVisualization.StepY) + "," + (item.CylinderSet[j].EndPoint.Z - item.CylinderSet[j].Axis.Length) + "));");
                         edge_i++;
-                        writer.WriteLine("#" + edge_i + "= IFCCARTESIANPOINT((" + (item.CylinderSet[j].EndPoint.X + _Pipe.StepX) + "," + (item.CylinderSet[j].EndPoint.Y) + "," + (item.CylinderSet[j].EndPoint.Z - item.CylinderSet[j].Axis.Length) + "));");
+                        writer.WriteLine("#" + edge_i + "= IFCCARTESIANPOINT((" + (item.CylinderSet[j].EndPoint.X + FeaVisualization.StepX) + "," + (item.CylinderSet[j].EndPoint.Y) + "," + (item.CylinderSet[j].EndPoint.Z - item.CylinderSet[j].Axis.Length) + "));");
                         edge_i++;
 
                         // The bound and loop sequence matches the element branch, so the same
