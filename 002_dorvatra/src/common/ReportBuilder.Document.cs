@@ -888,8 +888,7 @@ namespace dorvatra.common
                         ii = Convert.ToInt32(r1["id"]);
                         if (r1["img"] != DBNull.Value)
                         {
-                            var tmpImg = new byte[0];
-                            tmpImg = (byte[])r1["img"];
+                            var tmpImg = (byte[])r1["img"];
                             var tmpMemStream = new MemoryStream(tmpImg);
                             eqImage = new Bitmap(tmpMemStream);
                         }
@@ -1581,10 +1580,9 @@ namespace dorvatra.common
                 p_1.Bands.Add(db1);
 
                 Bitmap section = null;
-                byte[] tmpSectionImg = new byte[0];
                 // tsk.section and tsk.cut must hold image bytes. new Bitmap throws on bad data
                 // instead of returning null, so the null checks below never fail.
-                tmpSectionImg = (byte[])tsk.section;
+                byte[] tmpSectionImg = (byte[])tsk.section;
                 MemoryStream tmpSectionMemStream = new MemoryStream(tmpSectionImg);
                 section = new Bitmap(tmpSectionMemStream);
                 if (section != null)
@@ -1613,8 +1611,7 @@ namespace dorvatra.common
 
 
                 Bitmap cut = null;
-                byte[] tmpSectionImg1 = new byte[0];
-                tmpSectionImg1 = (byte[])tsk.cut;
+                byte[] tmpSectionImg1 = (byte[])tsk.cut;
                 MemoryStream tmpSectionMemStream1 = new MemoryStream(tmpSectionImg1);
                 cut = new Bitmap(tmpSectionMemStream1);
                 if (cut != null)

@@ -624,8 +624,7 @@ namespace dorvatra.forms
             {
                 if (row["img"] != DBNull.Value)
                 {
-                    byte[] imgs = new byte[0];
-                    imgs = (byte[])row["img"];
+                    byte[] imgs = (byte[])row["img"];
                     // The stream is not closed; BitmapImage reads it lazily unless told to cache
                     // on load.
                     MemoryStream ms = new MemoryStream(imgs);

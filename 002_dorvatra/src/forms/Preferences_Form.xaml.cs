@@ -109,8 +109,7 @@ namespace dorvatra.forms
             foreach (System.Data.DataRow draw in rdRes.Data.Rows)
             {
                 haveClickMap = true;
-                var array = new byte[0];
-                array = (byte[])draw["img"];
+                var array = (byte[])draw["img"];
                 var memstr = new MemoryStream(array);
                 var BI = new BitmapImage();
                 BI.BeginInit();

@@ -147,8 +147,7 @@ namespace dorvatra.forms
                 var eqnm = row["nm"].ToString();
                 if (row["img"] != DBNull.Value)
                 {
-                    Byte[] byteImage = new Byte[0];
-                    byteImage = (byte[])row["img"];
+                    Byte[] byteImage = (byte[])row["img"];
                     var ims = new MemoryStream(byteImage);
                     var bmp = new Bitmap(ims);
                     eqImg.Image = bmp;

@@ -85,8 +85,7 @@ namespace dorvatra.models
                     this.angle = DBUtil.Helper.getDbl(row["angle"].ToString());
                     this.scale = DBUtil.Helper.getDbl(row["scale"].ToString());
 
-                    byte[] fileContent = new byte[0];
-                    fileContent = (byte[])row["filedata"];
+                    byte[] fileContent = (byte[])row["filedata"];
                     MemoryStream ms = new MemoryStream(fileContent);
                     ms.Position = 0;
 
