@@ -92,8 +92,7 @@ namespace dorvatra.models
         {
 
             List<DissipationTest> res = new List<DissipationTest>();
-            ResultData rd = new ResultData();
-            rd = App.db.OpenSQLP("select * from DISSIPATIONTESTS where LINK_TESTS in (select id from tests where link_testplaces = @p1)", new string[] { pidTestPlace.ToString() });
+            ResultData rd = App.db.OpenSQLP("select * from DISSIPATIONTESTS where LINK_TESTS in (select id from tests where link_testplaces = @p1)", new string[] { pidTestPlace.ToString() });
             if (rd.Data.Rows.Count == 0)
             {
                 DissipationTest dst = new DissipationTest(pidTestPlace);
@@ -160,8 +159,7 @@ namespace dorvatra.models
                 if (Convert.ToDouble(dr[1]) > maxTestDepth)
                     maxTestDepth = Convert.ToDouble(dr[1]);
             }
-            DataTable newdt = new DataTable();
-            newdt = dt.Clone();
+            DataTable newdt = dt.Clone();
             while (Depth <= maxTestDepth)
             {
                 DataRow r;

@@ -1571,8 +1571,7 @@ namespace dorvatra.models
             {
                 if(cub.values.Count>0)
                 {
-                    List<System.Windows.Point> cs = new List<System.Windows.Point>();
-                    cs = cub.points.Select(x => new System.Windows.Point(x.X, x.Y + vis.VisData.NullPointZ)).ToList();
+                    List<System.Windows.Point> cs = cub.points.Select(x => new System.Windows.Point(x.X, x.Y + vis.VisData.NullPointZ)).ToList();
                     if (cs.Count > 2)
                     {
 
@@ -2898,8 +2897,7 @@ namespace dorvatra.models
         }
         public List<System.Windows.Point> OrderGraham(List<System.Windows.Point> points)
         {
-            List<System.Windows.Point> sorted = new List<System.Windows.Point>();
-            sorted = points.ToList();
+            List<System.Windows.Point> sorted = points.ToList();
             if (points.Count > 0)
             {
                 System.Windows.Point p0 = new System.Windows.Point();

@@ -65,9 +65,7 @@ namespace dorvatra.models
         {
             List<StampTest> stList = new List<StampTest>();
 
-            ResultData tbl = new ResultData();
-
-            tbl = App.db.OpenSQLP("select * from STAMPTESTS where LINK_TESTS =  @p1", new string[1] { pidTest.ToString() }, false, true);
+            ResultData tbl = App.db.OpenSQLP("select * from STAMPTESTS where LINK_TESTS =  @p1", new string[1] { pidTest.ToString() }, false, true);
 
             // With no stored tests, one new test with a freshly allocated id is returned, so
             // callers always get at least one item.
@@ -143,9 +141,7 @@ namespace dorvatra.models
                 if (Convert.ToDouble(r[1]) > MaxDepth) MaxDepth = Convert.ToDouble(r[1]);
             }
 
-            DataTable tdt = new DataTable();
-
-            tdt = dt.Clone();
+            DataTable tdt = dt.Clone();
             DataRow newr;
 
             while (Depth <= MaxDepth)

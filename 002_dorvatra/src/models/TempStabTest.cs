@@ -269,8 +269,7 @@ namespace dorvatra.models
         {
             List<TempStabTest> res = new List<TempStabTest>();
 
-            ResultData tsData = new ResultData();
-            tsData = App.db.OpenSQLP("select * from TEMPTESTS where LINK_TESTS =  @p1", new string[] { pidTestPlace.ToString() }, false, true);
+            ResultData tsData = App.db.OpenSQLP("select * from TEMPTESTS where LINK_TESTS =  @p1", new string[] { pidTestPlace.ToString() }, false, true);
 
             // With no stored tests the list holds one new, unsaved test so the caller always gets
             // an item.

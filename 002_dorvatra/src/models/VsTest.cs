@@ -51,8 +51,7 @@ namespace dorvatra.models
         public static List<VsTest> getByTestPlace(int pidTestPlace)
         {
             List<VsTest> lti = new List<VsTest>(); // создаем лист типа VsTest
-            ResultData dsr = new ResultData();
-            dsr = App.db.OpenSQLP("select * from VSTESTS where LINK_TESTS in (select id from tests where link_testplaces = @p1)", new string[] { pidTestPlace.ToString() }, false, true);
+            ResultData dsr = App.db.OpenSQLP("select * from VSTESTS where LINK_TESTS in (select id from tests where link_testplaces = @p1)", new string[] { pidTestPlace.ToString() }, false, true);
             // An empty test place always yields a list of one new, unsaved test, so callers never
             // get an empty list.
             if (dsr.Data.Rows.Count == 0) // если в результирующей таблице нет записей, то ...
@@ -128,9 +127,7 @@ namespace dorvatra.models
 
             }
          
-            DataTable finaldt = new DataTable();
-
-            finaldt = dt.Clone();
+            DataTable finaldt = dt.Clone();
             DataRow finalRow;
 
             // Column 1 is taken as depth; averaging stops once the window centre passes the
