@@ -901,8 +901,8 @@ namespace DBUtil
                     String directory = string.Empty;
                     String fileName = string.Empty;
 
-                    directory = Path.GetDirectoryName((string)s_File);
-                    fileName = Path.GetFileName((string)s_File);
+                    directory = Path.GetDirectoryName(s_File);
+                    fileName = Path.GetFileName(s_File);
                     tableName = "SELECT * FROM [" + fileName + "]";
 
                     firstRowHasHeader = "Yes";

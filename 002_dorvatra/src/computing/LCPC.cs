@@ -196,7 +196,7 @@ namespace dorvatra.computing
             // Per-sample friction is the lower of the table limit and avgQc / alpha, then
             // averaged.
             var sum = samples.Sum(x => Math.Min(FetchMaxF(pileTypeIndex, x.SoilTypeIndex), avgQc / FetchAlpha(pileTypeIndex, x.SoilTypeIndex)));
-            return (double)sum / samples.Count;
+            return sum / samples.Count;
         }
 
         /// <summary>
@@ -207,7 +207,7 @@ namespace dorvatra.computing
             var alpha = FetchAlpha(pileTypeIndex, soilTypeIndex);
             var maxF = FetchMaxF(pileTypeIndex, soilTypeIndex);
 
-            return Math.Min(maxF, (double)qc / alpha);
+            return Math.Min(maxF, qc / alpha);
         }
 
         /// <summary>

@@ -23,9 +23,9 @@ namespace dorvatra.forms
             // Spherical placement around the centre of the Width × Length × Depth box. _CamXAngle
             // turns in the XY plane, _CamYAngle lifts toward Z, and both are in radians. With
             // distance 10 and both angles 0, the camera sits at centre + (10, 0, 0).
-            Point3D pos = new Point3D(((double)_Visualization.Width) / 2 + _CamDistance * Math.Cos(_CamYAngle) * Math.Cos(_CamXAngle),
-                ((double)_Visualization.Length) / 2 + _CamDistance * Math.Cos(_CamYAngle) * Math.Sin(_CamXAngle),
-                ((double)_Visualization.Depth) / 2 + _CamDistance * Math.Sin(_CamYAngle));
+            Point3D pos = new Point3D(_Visualization.Width / 2 + _CamDistance * Math.Cos(_CamYAngle) * Math.Cos(_CamXAngle),
+                _Visualization.Length / 2 + _CamDistance * Math.Cos(_CamYAngle) * Math.Sin(_CamXAngle),
+                _Visualization.Depth / 2 + _CamDistance * Math.Sin(_CamYAngle));
             return pos;
         }
 
@@ -33,9 +33,9 @@ namespace dorvatra.forms
         {
             // Points from the camera to the box centre. A zero _CamDistance makes this a zero
             // vector, and Normalize then gives NaN components.
-            Vector3D dir = new Vector3D(((double)_Visualization.Width) / 2 - camPos.X,
-                ((double)_Visualization.Length) / 2 - camPos.Y,
-                ((double)_Visualization.Depth) / 2 - camPos.Z);
+            Vector3D dir = new Vector3D(_Visualization.Width / 2 - camPos.X,
+                _Visualization.Length / 2 - camPos.Y,
+                _Visualization.Depth / 2 - camPos.Z);
             dir.Normalize();
             return dir;
         }

@@ -2443,8 +2443,8 @@ namespace dorvatra.forms
             colorize_img = new System.Windows.Controls.Image();
             colorize_img.Source = bitmapImage;
 
-            colorize_img.SetValue(Canvas.TopProperty, (double)MinY);
-            colorize_img.SetValue(Canvas.LeftProperty, (double)MinX);
+            colorize_img.SetValue(Canvas.TopProperty, MinY);
+            colorize_img.SetValue(Canvas.LeftProperty, MinX);
             colorize_img.SetValue(Panel.ZIndexProperty, 14);
             colorize_img.Width = MaxX - MinX;
             colorize_img.Height = MaxY - MinY;
@@ -2462,8 +2462,8 @@ namespace dorvatra.forms
           colorize_tb.HorizontalAlignment = HorizontalAlignment.Stretch;
           colorize_tb.VerticalAlignment = VerticalAlignment.Center;
           colorize_tb.Text = "Ошибка" + Environment.NewLine + "построения";
-          colorize_tb.SetValue(Canvas.TopProperty, (double)MinY + vis.TopMargin * vis._sc2);
-          colorize_tb.SetValue(Canvas.LeftProperty, (double)MinX);
+          colorize_tb.SetValue(Canvas.TopProperty, MinY + vis.TopMargin * vis._sc2);
+          colorize_tb.SetValue(Canvas.LeftProperty, MinX);
           colorize_tb.SetValue(Panel.ZIndexProperty, 14);
           colorize_tb.FontSize = 14;
         }

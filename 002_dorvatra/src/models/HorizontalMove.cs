@@ -225,7 +225,7 @@ namespace dorvatra.models
                         {
                             if (tp.Tests[0].layers[i].soiltype == 6 || tp.Tests[0].layers[i].soiltype == 7 || tp.Tests[0].layers[i].soiltype == 8 || tp.Tests[0].layers[i].soiltype == 9)
                             {
-                                q1clist.Add(Convert.ToDouble(Convert.ToDouble(tp.LF.outDataDT.Rows[i][4].ToString())));
+                                q1clist.Add(Convert.ToDouble(tp.LF.outDataDT.Rows[i][4].ToString()));
                                 // For testtype 2 each qualifying row adds a fixed 0.05 to td
                                 // rather than the layer thickness.
                                 td += 0.05;

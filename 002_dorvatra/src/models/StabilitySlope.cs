@@ -3259,7 +3259,7 @@ namespace dorvatra.models
                     p =>
                     {
                         double angleRadians = Math.Atan2(p.Y - pivot.Y, p.X - pivot.X);
-                        return (angleRadians * (180 / Math.PI));
+                        return (angleRadians * Rad2Deg);
                     })
                     .ThenBy(p =>
                         Math.Sqrt(Math.Pow(p.X - pivot.X, 2) + Math.Pow(p.Y - pivot.Y, 2))
