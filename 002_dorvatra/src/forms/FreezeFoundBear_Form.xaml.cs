@@ -118,6 +118,7 @@ namespace dorvatra.forms
                     tst = App.prj.GetTestByTestplace(TPId);
                     tp = App.prj.GetTestPlace(TPId);
 
+                    err = "";
                     Preparegrd(TPId);
                     AveTables(dt);
                     listflag();
@@ -128,7 +129,7 @@ namespace dorvatra.forms
                     ObjectId = int.Parse(tag[1]);
                     TPId = 0;
                     List<DataTable> listdt = new List<DataTable>();
-                    string errAll = "";
+                    err = "";
                     DBUtil.ResultData dtPlaces = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1", new object[] { ObjectId.ToString() });
                     foreach (DataRow testplace in dtPlaces.Data.Rows)
                     {
@@ -137,11 +138,9 @@ namespace dorvatra.forms
                             "DRILL")
                         {
                             Preparegrd(Convert.ToInt32(testplace["id"]));
-                            errAll += (errAll != "" && err != "" ? "; " : "") + err;
                             listdt.Add(dt);
                         }
                     }
-                    err = errAll;
                     dt = SumTables(listdt);
                     AveTables(dt);
                     listflag();
@@ -151,7 +150,7 @@ namespace dorvatra.forms
                 {
                     TPId = 0;
                     List<DataTable> listdt = new List<DataTable>();
-                    string errAll = "";
+                    err = "";
                     DBUtil.ResultData dtBld = App.db.OpenSQLP("select id from buildings where LINK_PROJECTS = @p1", new object[] { prj.id.ToString() });
                     foreach (DataRow rowBuilding in dtBld.Data.Rows)
                     {
@@ -163,12 +162,10 @@ namespace dorvatra.forms
                             "DRILL")
                             {
                                 Preparegrd(Convert.ToInt32(testplace["id"]));
-                                errAll += (errAll != "" && err != "" ? "; " : "") + err;
                                 listdt.Add(dt);
                             }
                         }
                     }
-                    err = errAll;
                     dt = SumTables(listdt);
                     AveTables(dt);
                     listflag();
@@ -421,7 +418,7 @@ namespace dorvatra.forms
         // считываем столбцы и ошибки
         private void Preparegrd(int tpId)
         {
-            err = "";
+            // err is cleared by the callers, so the missing names of several test places add up.
             string[] colcod = { "", "", "labP", "labItot", "labWtot", "labWp", "labWm", "labIp", "labDsal" };
             string[] colName = { App.Dict.GetValue("LBL_DEPTH").ToString(), App.Dict.GetValue("LBL_SOILTYPE").ToString(), "Pdth", "Itot", "Wtot", "Wp", "Wm", "Ip", "Dsal" };
             Test tst = App.prj.GetTestByTestplace(tpId);
@@ -481,6 +478,7 @@ namespace dorvatra.forms
             FreezeFoundBear_Form ssd = new FreezeFoundBear_Form(this.prj, this.ObjectId);
             if ((this.TPId != 0) && (this.ObjectId != 0))
             {
+                err = "";
                 Preparegrd(this.TPId);
                 AveTables(this.dt);
                 listflag();
@@ -489,7 +487,7 @@ namespace dorvatra.forms
             else if ((this.TPId == 0) && (this.ObjectId != 0))
             {
                 List<DataTable> listdt = new List<DataTable>();
-                string errAll = "";
+                err = "";
                 DBUtil.ResultData dtPlaces = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1", new object[] { this.ObjectId.ToString() });
                 foreach (DataRow testplace in dtPlaces.Data.Rows)
                 {
@@ -497,11 +495,9 @@ namespace dorvatra.forms
                     if (testplace["eqtypecode"].ToString() == "DRILL")
                     {
                         Preparegrd(Convert.ToInt32(testplace["id"]));
-                        errAll += (errAll != "" && err != "" ? "; " : "") + err;
                         listdt.Add(dt);
                     }
                 }
-                err = errAll;
                 this.dt = ssd.SumTables(listdt);
                 this.AveTables(this.dt);
                 listflag();
@@ -510,7 +506,7 @@ namespace dorvatra.forms
             else
             {
                 List<DataTable> listdt = new List<DataTable>();
-                string errAll = "";
+                err = "";
                 DBUtil.ResultData dtBld =
                 App.db.OpenSQLP("select id from buildings where LINK_PROJECTS = @p1",
                 new object[] { prj.id.ToString() });
@@ -523,13 +519,11 @@ namespace dorvatra.forms
                         if (testplace["eqtypecode"].ToString() == "DRILL")
                         {
                             Preparegrd(Convert.ToInt32(testplace["id"]));
-                            errAll += (errAll != "" && err != "" ? "; " : "") + err;
                             listdt.Add(this.dt);
                         }
 
                     }
                 }
-                err = errAll;
                 this.dt = ssd.SumTables(listdt);
                 this.AveTables(this.dt);
                 listflag();

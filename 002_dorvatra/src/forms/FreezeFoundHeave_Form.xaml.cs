@@ -191,6 +191,7 @@ namespace dorvatra.forms
                 {
                     ObjectId = int.Parse(parent.Split(':')[1]);
                     TPId = int.Parse(item.Split(':')[1]);
+                    err = "";
                     Preparegrd(TPId);
                     AveTables(dt);
                     listflag();
@@ -202,7 +203,7 @@ namespace dorvatra.forms
                     ObjectId = int.Parse(item.Split(':')[1]);
                     TPId = 0;
                     List<DataTable> tlist = new List<DataTable>();
-                    string errAll = "";
+                    err = "";
 
                     ResultData drn = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1",
                         new string[] { ObjectId.ToString() },
@@ -215,11 +216,9 @@ namespace dorvatra.forms
                         if (r["eqtypecode"].ToString() == "DRILL")
                         {
                             Preparegrd((int)r["id"]);
-                            errAll += (errAll != "" && err != "" ? "; " : "") + err;
                             tlist.Add(dt);
                         }
                     }
-                    err = errAll;
                     dt = FFB_vm.SumTables(tlist);
                     AveTables(dt);
                     listflag();
@@ -230,7 +229,7 @@ namespace dorvatra.forms
                 {
                     TPId = 0;
                     List<DataTable> tlist = new List<DataTable>();
-                    string errAll = "";
+                    err = "";
 
                     ResultData drnprj = App.db.OpenSQLP("select id from buildings where LINK_PROJECTS = @p1",
                    new string[] { prj.id.ToString() },
@@ -247,12 +246,10 @@ namespace dorvatra.forms
                             if (r["eqtypecode"].ToString() == "DRILL")
                             {
                                 Preparegrd((int)r["id"]);
-                                errAll += (errAll != "" && err != "" ? "; " : "") + err;
                                 tlist.Add(dt);                                 
                             }
                         }
                     }
-                    err = errAll;
                     dt = FFB_vm.SumTables(tlist);
                     AveTables(dt);
                     listflag();
@@ -328,7 +325,7 @@ namespace dorvatra.forms
         /// </summary>
         private void Preparegrd(int tpId) //Подготовка таблицы (входные данные, столбики)
         {
-            err = "";
+            // err is cleared by the callers, so the missing names of several test places add up.
             // Parallel to rusField. Empty entries mark the depth and soil columns, which are
             // filled directly rather than from the layer data.
             string[] dbField = { "", "", "labP", "labIL", "labItot", "labWtot", "labWp", "labWm", "labIp", "labSr", "labDsal" };
@@ -414,6 +411,7 @@ namespace dorvatra.forms
             FreezeFoundBear_Form FFB_vm = new FreezeFoundBear_Form(prj, ObjectId);
             if (TPId != 0 && ObjectId != 0)
             {
+                err = "";
                 Preparegrd(TPId);
                 AveTables(dt);
                 listflag();
@@ -422,7 +420,7 @@ namespace dorvatra.forms
             else if (TPId == 0 && ObjectId != 0)
             {
                 List<DataTable> tlist = new List<DataTable>();
-                string errAll = "";
+                err = "";
 
                 ResultData drn = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1",
                     new string[] { ObjectId.ToString() },
@@ -433,12 +431,10 @@ namespace dorvatra.forms
                     if (r["eqtypecode"].ToString() == "DRILL")
                     {
                         Preparegrd((int)r["id"]);
-                        errAll += (errAll != "" && err != "" ? "; " : "") + err;
                         tlist.Add(dt);
                     }
                 }
 
-                err = errAll;
                 dt = FFB_vm.SumTables(tlist);
                 AveTables(dt);
                 listflag();
@@ -447,7 +443,7 @@ namespace dorvatra.forms
             else
             {
                 List<DataTable> tlist = new List<DataTable>();
-                string errAll = "";
+                err = "";
 
                 ResultData drnprj = App.db.OpenSQLP("select id from buildings where LINK_PROJECTS = @p1",
                new string[] { prj.id.ToString() },
@@ -464,13 +460,11 @@ namespace dorvatra.forms
                         if (r["eqtypecode"].ToString() == "DRILL")
                         {
                             Preparegrd((int)r["id"]);
-                            errAll += (errAll != "" && err != "" ? "; " : "") + err;
                             tlist.Add(dt);
                         }
                     }
                 }
 
-                err = errAll;
                 dt = FFB_vm.SumTables(tlist);
                 AveTables(dt);
                 listflag();

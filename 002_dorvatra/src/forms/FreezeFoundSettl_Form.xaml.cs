@@ -157,6 +157,7 @@ namespace dorvatra.forms
                     tst = App.prj.GetTestByTestplace(TPId);
                     tp = App.prj.GetTestPlace(TPId);
 
+                    err = "";
                     Preparegrd(TPId);
                     AveTables(dt);
                     listflag();
@@ -175,17 +176,15 @@ namespace dorvatra.forms
                     // Each Preparegrd call replaces dt, so the table is added to dt1 before the
                     // next iteration overwrites it.
                     ResultData rs1 = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1", new string[] { ObjectId.ToString() });
-                    string errAll = "";
+                    err = "";
                     foreach (DataRow row1 in rs1.Data.Rows)
                     {
                         if (row1["eqtypecode"].ToString() == "DRILL")
                         {
                             Preparegrd((int)row1["id"]);
-                            errAll += (errAll != "" && err != "" ? "; " : "") + err;
                             dt1.Add(dt);
                         }
                     }
-                    err = errAll;
                     #endregion
 
                     // With no DRILL test places, dt1 is empty and the result depends entirely on
@@ -204,7 +203,7 @@ namespace dorvatra.forms
 
                     #region sql с выборкой всех площадок для все зданий
                     ResultData rs = App.db.OpenSQLP("select id from buildings where LINK_PROJECTS = @p1", new string[] { prj.id.ToString() });
-                    string errAll = "";
+                    err = "";
                     foreach (DataRow row in rs.Data.Rows)
                     {
                         ResultData rs1 = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1", new string[] { row["id"].ToString() });
@@ -213,12 +212,10 @@ namespace dorvatra.forms
                             if (row1["eqtypecode"].ToString() == "DRILL")
                             {
                                 Preparegrd((int)row1["id"]);
-                                errAll += (errAll != "" && err != "" ? "; " : "") + err;
                                 dt1.Add(dt);
                             }
                         }
                     }
-                    err = errAll;
                     #endregion
 
                     dt = rndFdsettl.SumTables(dt1);
@@ -272,7 +269,7 @@ namespace dorvatra.forms
         //заполнение таблицы з.д. лабораторными данными из бд
         private void Preparegrd(int tpId)
         {
-            err = "";
+            // err is cleared by the callers, so the missing names of several test places add up.
             // cllab and colname are parallel arrays. Index i of one names the same column as index
             // i of the other. Indices 0 and 1, depth and soil type, are filled directly from the
             // layer, so their lab keys are empty.
@@ -335,6 +332,7 @@ namespace dorvatra.forms
             // zero.
             if (TPId != 0 && ObjectId != 0)
             {
+                err = "";
                 Preparegrd(TPId);
                 AveTables(dt);
                 listflag();
@@ -346,17 +344,15 @@ namespace dorvatra.forms
 
                 #region sql с выборкой всех площадок для выбранного здания
                 ResultData rs1 = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1", new string[] { ObjectId.ToString() });
-                string errAll = "";
+                err = "";
                 foreach (DataRow row1 in rs1.Data.Rows)
                 {
                     if (row1["eqtypecode"].ToString() == "DRILL")
                     {
                         Preparegrd((int)row1["id"]);
-                        errAll += (errAll != "" && err != "" ? "; " : "") + err;
                         dt1.Add(dt);
                     }
                 }
-                err = errAll;
                 #endregion
 
                 dt = rndFdsettl.SumTables(dt1);
@@ -369,7 +365,7 @@ namespace dorvatra.forms
                 List<DataTable> dt1 = new List<DataTable>();
                 #region sql с выборкой всех площадок для все зданий
                 ResultData rs = App.db.OpenSQLP("select id from buildings where LINK_PROJECTS = @p1", new string[] { prj.id.ToString() });
-                string errAll = "";
+                err = "";
                 foreach (DataRow row in rs.Data.Rows)
                 {
                     ResultData rs1 = App.db.OpenSQLP("select eqtypecode, id from v_testplaces where link_buildings = @p1", new string[] { row["id"].ToString() });
@@ -378,12 +374,10 @@ namespace dorvatra.forms
                         if (row1["eqtypecode"].ToString() == "DRILL")
                         {
                             Preparegrd((int)row1["id"]);
-                            errAll += (errAll != "" && err != "" ? "; " : "") + err;
                             dt1.Add(dt);
                         }
                     }
                 }
-                err = errAll;
                 #endregion
 
                 dt = rndFdsettl.SumTables(dt1);
