@@ -109,17 +109,17 @@ namespace dorvatra.tests
         }
 
         /// <summary>
-        /// A CPT test place at (x, y) with 1 m layers down to depth: clay (zone 3, qc 1.5 MPa,
+        /// A CPT test place at (x, y) with layers step m thick down to depth: clay (zone 3, qc 1.5 MPa,
         /// fs 40 kPa) down to clayTo, sand (zone 6, qc 10 MPa, fs 80 kPa) below; the test's
         /// methods are chosen for it as TPCalcMethods_Form chooses them.
         /// </summary>
-        private static int NewTestPlace(int bld, string nm, double x, double y, double clayTo, double depth)
+        private static int NewTestPlace(int bld, string nm, double x, double y, double clayTo, double depth, int step = 1)
         {
             TestPlace tp = new TestPlace { nm = nm, x = x, y = y, z = 100, link_buildings = bld, infinalrep = "1" };
             tp.Create();
             int test = App.db.GetId("tests");
             TestDb.Exec("insert into tests (id, link_testplaces, link_testtypes, link_equipment) values (@p1, @p2, 1, @p3)", new object[] { test, tp.id, equipment });
-            for (int d = 1; d <= depth; d++)
+            for (int d = step; d <= depth; d += step)
             {
                 bool clay = d <= clayTo;
                 int layer = App.db.GetId("layers");
@@ -332,6 +332,7 @@ namespace dorvatra.tests
         {
             int bld = NewBuilding();
             int tpId = NewTestPlace(bld, "Т-1", 6, 3, 3, 20);
+            int thick = NewTestPlace(bld, "Т-2", 0, 0, 0, 20, 5);
             ReadBuilding(bld);
             // API is for sands: clay makes it inapplicable, and Pile_Form shows the reason.
             Pile api = FormPile(0, 18, 1);
@@ -348,6 +349,11 @@ namespace dorvatra.tests
             Assert.Equal(20, pipe.depths.Last());
             Assert.True(Pile.InterpolateUltimateStrength(19.5, pipe.depths, pipe.capacitys) > 0);
             Assert.True(double.IsNaN(Pile.InterpolateUltimateStrength(25, pipe.depths, pipe.capacitys)));
+            // SP 24 over 5 m layers: no layer bottom lies in the window at 6 m (5.7 to 7.2 m), so
+            // the base takes the qc of the layer down to 10 m.
+            Pile sp = FormPile(1, 2, 1);
+            sp.SP24Method(thick);
+            Assert.Equal(318, sp.Rlist[1]);
         }
 
         [Fact]
@@ -490,6 +496,37 @@ namespace dorvatra.tests
             Assert.Equal(2 * 3 * resistance, Dbl(rep["nu"]));
             Assert.Equal(tpId, Convert.ToInt32(rep["link_testplace"]));
             Assert.Equal(bld, Convert.ToInt32(rep["link_building"]));
+        }
+
+        [Fact]
+        public void ShallowCapacityWithCohesionAndInclinedLoad()
+        {
+            int bld = NewBuilding();
+            int clay = NewTestPlace(bld, "Т-1", 6, 3, 10, 10);
+            int sand = NewTestPlace(bld, "Т-2", 0, 0, 0, 10);
+            ReadBuilding(bld);
+            Func<double, double> rad = a => a * Math.PI / 180;
+            // Terzaghi, round footing on clay (phi 18, c 25): 1.3 c Nc + q Nq + 0.3 gamma B N_gamma.
+            ShallowWindow t = new ShallowWindow(MethodType.Terzaghi);
+            t.Set("SelectedSectionFrm", ((ShallowType)t.Get("SelectedTypeFrm")).sectionList.Single(s => s.Type == dorvatra.forms.SectionType.Round));
+            Assert.Equal("", t.Calc(clay));
+            Assert.Equal(Math.Round(1.3 * 25 * App.TableShallowTerzaghi.GetNc(18) + 19 * 2 * App.TableShallowTerzaghi.GetNq(18) + 0.3 * 19 * 2 * App.TableShallowTerzaghi.GetNy(18)), Dbl(t.Get("CalcResist")));
+            // Eurocode 7, drained, on clay: the cohesion term has s_c = (s_q Nq - 1) / (Nq - 1).
+            ShallowWindow e = new ShallowWindow(MethodType.Eurocode);
+            double phi = rad(18), nq = Math.Exp(Math.PI * Math.Tan(phi)) * Math.Pow(Math.Tan(rad(45 + 9)), 2);
+            double sq = 1 + 2 / 3.0 * Math.Sin(phi);
+            Assert.Equal("", e.Calc(clay));
+            Assert.Equal(Math.Round(25 * (nq - 1) / Math.Tan(phi) * (sq * nq - 1) / (nq - 1) + 38 * nq * sq + 19 * 2 * (nq - 1) * Math.Tan(phi) * 2 * (1 - 0.2 * Math.Sin(phi)) / 2),
+                Dbl(e.Get("CalcResist")));
+            // Eurocode 7 on sand with 1000 kN inclined at 10 degrees: i_q = (1 - H/V)^m and
+            // i_gamma = (1 - H/V)^(m + 1), m = (2 + B/L) / (1 + B/L).
+            e.Set("VerticalAngle", "10");
+            e.Set("Load", "1000");
+            double m = (2 + 2 / 3.0) / (1 + 2 / 3.0), hv = 1 - Math.Tan(rad(10));
+            nq = Math.Exp(Math.PI * Math.Tan(rad(30))) * 3;
+            Assert.Equal("", e.Calc(sand));
+            Assert.Equal(Math.Round(38 * nq * (1 + 2 / 3.0 * 0.5) * Math.Pow(hv, m) + 0.5 * 19 * 2 * 2 * (nq - 1) * Math.Tan(rad(30)) * 0.9 * Math.Pow(hv, m + 1)),
+                Dbl(e.Get("CalcResist")));
         }
 
         [Fact]

@@ -174,7 +174,7 @@ namespace dorvatra.tests
         }
 
         [Fact]
-        public void LateralDisplacementByZhang()
+        public void LateralDisplacementByZhangAndYoud()
         {
             TestPlace tp = CptPlace();
             Calculate(tp);
@@ -190,6 +190,15 @@ namespace dorvatra.tests
             // Gently sloping ground, S = 1 %: LD = (S + 0.2) LDI.
             hm = Activator.CreateInstance(t, tp.id);
             Assert.Equal(1.2 * ldi, (double)Call("HorizontalMove", "CalcHorizontalMove", hm, 1.0, 0, 0.2, 7.5, 5.0, 0.0, 100.0), 6);
+
+            // Youd et al. (2002), sands down to 5 m: log10 DH falls by 1.406 log10(R + R0) +
+            // 0.012 R with R0 = 10^(0.89 M - 5.64), so from R = 5 to 20 km it changes by this
+            // much, with a free face and on a slope alike.
+            double r0 = Math.Pow(10, 0.89 * 7.5 - 5.64);
+            double change = 1.406 * Math.Log10((20 + r0) / (5 + r0)) + 0.012 * 15;
+            Func<object[], double> logDh = a => Math.Log10((double)Call("HorizontalMove", "CalcHorizontalMove", Activator.CreateInstance(t, tp.id), a));
+            Assert.Equal(change, logDh(new object[] { 100.0, 10.0, 2, 0.2, 7.5, 5.0, 5.0, 100.0 }) - logDh(new object[] { 100.0, 10.0, 2, 0.2, 7.5, 20.0, 5.0, 100.0 }), 6);
+            Assert.Equal(change, logDh(new object[] { 1.0, 2, 0.2, 7.5, 5.0, 5.0, 100.0 }) - logDh(new object[] { 1.0, 2, 0.2, 7.5, 20.0, 5.0, 100.0 }), 6);
         }
 
         [Fact]

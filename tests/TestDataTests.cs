@@ -400,6 +400,9 @@ namespace dorvatra.tests
             // Without a method the equation is evaluated with the space-padded names.
             c.Calculate(data, new CalcMethods { method = "", equation = " qc * 2 + 1 " });
             Assert.Equal(4, c.calcchar.val, 9);
+            // E = 2 G (1 + v).
+            c.Calculate(new Dictionary<string, double> { { "G", 10 }, { "v", 0.3 } }, new CalcMethods { method = "CalcEy", equation = "" });
+            Assert.Equal(26, c.calcchar.val, 9);
 
             // Each public method of Calculation has its row, named as the method is.
             List<string> methods = typeof(Calculation).GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)

@@ -4,6 +4,6 @@ namespace dorvatra
 
   public partial class FormUserControl : UserControl
   {
-    public FormUserControl() : base() { }
+    public FormUserControl() : base() { InitializeComponent(); }
   }
 }

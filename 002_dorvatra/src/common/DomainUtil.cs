@@ -1,3 +1,4 @@
+using System.Globalization;
 using dorvatra.models;
 
 namespace dorvatra.common {
@@ -49,21 +50,21 @@ namespace dorvatra.common {
         }
 
         public static double IgeCharToDouble_One(OneChar c) {
-            string strval = c.X.Replace(".", ",");
-            if (double.TryParse(strval, out double val)) {
+            string strval = c.X.Replace(",", ".");
+            if (double.TryParse(strval, NumberStyles.Float, CultureInfo.InvariantCulture, out double val)) {
                 return val;
             }
             return double.NaN;
         }
 
         public static double IgeCharToDouble_Three(ThreeChar c) {
-            string sVal1 = c.XI.Replace(".", ",");
-            string sVal2 = c.XH.Replace(".", ",");
+            string sVal1 = c.XI.Replace(",", ".");
+            string sVal2 = c.XH.Replace(",", ".");
 
-            if (double.TryParse(sVal1, out double val1)) {
+            if (double.TryParse(sVal1, NumberStyles.Float, CultureInfo.InvariantCulture, out double val1)) {
                 return val1; 
             }
-            if (double.TryParse(sVal2, out double val2)) {
+            if (double.TryParse(sVal2, NumberStyles.Float, CultureInfo.InvariantCulture, out double val2)) {
                 return val2; 
             }
             return double.NaN;

@@ -380,8 +380,8 @@ namespace dorvatra.common
                 foreach (KrigingSettings s in Settings.Where(x => pcurrvst == null || x.inpvt == pcurrvst.variogramType))
                 {
                     // Labels are matched within 1e-4 because they were rounded when stored.
-                    int ord = s.xrealCol.IndexOf(s.xrealCol.FirstOrDefault(x => Math.Abs(currX - x) < 0.0001));
-                    if (ord > 0)
+                    int ord = s.xrealCol.FindIndex(x => Math.Abs(currX - x) < 0.0001);
+                    if (ord >= 0)
                     {
                         if (yrealCol2.Count < (curr + 1))
                         {

@@ -1202,13 +1202,13 @@ namespace dorvatra.common
 
             if(App.RepSet.IsPageChecked("RPF_SHALLOWCAPACITY", out testTypes))
             {
-                // Only the newest SHALLOWFOUNDATION_REP row is used. If the table is empty,
-                // Rows[0] throws.
+                // Only the newest SHALLOWFOUNDATION_REP row is used; with none, the page is left
+                // out.
                 DBUtil.ResultData shallowRes = App.db.OpenSQLP("select first 1 * from SHALLOWFOUNDATION_REP ORDER BY ID DESC");
                 // Column 16 (index 15) holds the test place id; the other fields are read by
                 // position, so the column order of the table must not change.
-                TestPlace ShallowTestPlace = App.prj.GetTestPlace(Convert.ToInt32(shallowRes.Data.Rows[0].ItemArray[15].ToString()));
-                if (ShallowTestPlace.infinalrep == "1")
+                TestPlace ShallowTestPlace = shallowRes.Data.Rows.Count == 0 ? null : App.prj.GetTestPlace(Convert.ToInt32(shallowRes.Data.Rows[0].ItemArray[15].ToString()));
+                if (ShallowTestPlace?.infinalrep == "1")
                 {
                     ReportPage p_1 = new ReportPage();
                     GetBorder(p_1);
@@ -1574,10 +1574,6 @@ namespace dorvatra.common
                 db1.AddChild(GetText(130, 170, tsk.marginz.ToString(), RepFonts[3], 180, 20));
 
                 db1.AddChild(GetText(150, 300, "Разрез", RepFonts[0], 350, 20));
-
-                // db1 was already added above, so this adds the same band to the page a second
-                // time.
-                p_1.Bands.Add(db1);
 
                 Bitmap section = null;
                 // tsk.section and tsk.cut must hold image bytes. new Bitmap throws on bad data

@@ -77,15 +77,11 @@ namespace dorvatra.common
 			if (tp != null)
 			{
 				// Reads only the first pile row for this test place under the static probing
-				// method. The section and pile type queries below take that row's id, so a test
-				// place with no such row has no Rows[0].
+				// method. The section and pile type queries below take that row's id; a test
+				// place with no such row gets no pile lines.
 				DBUtil.ResultData sinp = App.db.OpenSQLP("select id, length, width, height, link_section, link_piletype " +
 													" from PILEINFO " +
 													" where testplace = @p1 and link_method = @p2", new object[] { tp.id, (int)testplace_methods.meth_static_probbing }, false, true);
-				DBUtil.ResultData mst = App.db.OpenSQLP("select mnemo from sectiontype where id in(select link_section from pileinfo where id = @p1)",
-														new object[] { sinp.Data.Rows[0].ItemArray[0].ToString() }, false, true);
-				DBUtil.ResultData mpt = App.db.OpenSQLP("select mnemo from piletypes where id in(select link_piletype from pileinfo where id = @p1)",
-														new object[] { sinp.Data.Rows[0].ItemArray[0].ToString() }, false, true);
 
 				rtb.AddChild(GetText(106.0F, default_width, App.Dict.GetValue("RH_TPNUM", "") + " " + tp.nm, RepFonts[1], textwidth));
 				rtb.AddChild(GetText(30.0F, row2, App.Dict.GetValue("RH_TPREL", "") + " " + tp.z + " " + App.Dict.GetValue("UNT_M", ""), RepFonts[1], textwidth));
@@ -93,12 +89,19 @@ namespace dorvatra.common
 				rtb.AddChild(GetText(68.0F, row2, App.Dict.GetValue("RH_TPLONG", "") + " " + tp.longitude + " " + App.Dict.GetValue("UNT_GRAD", ""), RepFonts[1], textwidth));
 				rtb.AddChild(GetText(87.0F, row2, App.Dict.GetValue("RH_TPGW", "") + " " + App.prj.GetTestByTestplace(tp.id).GetGwLevel() + " " + App.Dict.GetValue("UNT_M", ""), RepFonts[1], textwidth));
 				rtb.AddChild(GetText(106.0F, row2, App.Dict.GetValue("RH_TPDEPTH", "") + " " + tp.testdepth.ToString() + " " + App.Dict.GetValue("UNT_M", ""), RepFonts[1], textwidth));
-				rtb.AddChild(GetText(30.0F, row3, App.Dict.GetValue("RH_PILETYPE", "") + " " + App.Dict.GetValue(mpt.Data.Rows[0].ItemArray[0].ToString(), ""), RepFonts[1], textwidth));
-				rtb.AddChild(GetText(49.0F, row3, App.Dict.GetValue("RH_PILESECT", "") + " " + App.Dict.GetValue(mst.Data.Rows[0].ItemArray[0].ToString(), ""), RepFonts[1], textwidth));
-				// Column positions follow the query: 1 is length, 2 is width and 3 is height.
-				rtb.AddChild(GetText(68.0F, row3, App.Dict.GetValue("RH_PILELENG", "") + " " + sinp.Data.Rows[0].ItemArray[1].ToString() + " м", RepFonts[1], textwidth));
-				rtb.AddChild(GetText(87.0F, row3, App.Dict.GetValue("RH_PILEHEIG", "") + " " + sinp.Data.Rows[0].ItemArray[3].ToString() + " м", RepFonts[1], textwidth));
-				rtb.AddChild(GetText(106.0F, row3, App.Dict.GetValue("RH_PILEWID", "") + " " + sinp.Data.Rows[0].ItemArray[2].ToString() + " м", RepFonts[1], textwidth));
+				if (sinp.Data.Rows.Count > 0)
+				{
+					DBUtil.ResultData mst = App.db.OpenSQLP("select mnemo from sectiontype where id in(select link_section from pileinfo where id = @p1)",
+															new object[] { sinp.Data.Rows[0].ItemArray[0].ToString() }, false, true);
+					DBUtil.ResultData mpt = App.db.OpenSQLP("select mnemo from piletypes where id in(select link_piletype from pileinfo where id = @p1)",
+															new object[] { sinp.Data.Rows[0].ItemArray[0].ToString() }, false, true);
+					rtb.AddChild(GetText(30.0F, row3, App.Dict.GetValue("RH_PILETYPE", "") + " " + App.Dict.GetValue(mpt.Data.Rows[0].ItemArray[0].ToString(), ""), RepFonts[1], textwidth));
+					rtb.AddChild(GetText(49.0F, row3, App.Dict.GetValue("RH_PILESECT", "") + " " + App.Dict.GetValue(mst.Data.Rows[0].ItemArray[0].ToString(), ""), RepFonts[1], textwidth));
+					// Column positions follow the query: 1 is length, 2 is width and 3 is height.
+					rtb.AddChild(GetText(68.0F, row3, App.Dict.GetValue("RH_PILELENG", "") + " " + sinp.Data.Rows[0].ItemArray[1].ToString() + " м", RepFonts[1], textwidth));
+					rtb.AddChild(GetText(87.0F, row3, App.Dict.GetValue("RH_PILEHEIG", "") + " " + sinp.Data.Rows[0].ItemArray[3].ToString() + " м", RepFonts[1], textwidth));
+					rtb.AddChild(GetText(106.0F, row3, App.Dict.GetValue("RH_PILEWID", "") + " " + sinp.Data.Rows[0].ItemArray[2].ToString() + " м", RepFonts[1], textwidth));
+				}
 				// Only appended when a standard is found. It is placed at the same top and column
 				// as the pile height text above.
 				string stand = GetStandard(GetEquipTypeId(tp.id));

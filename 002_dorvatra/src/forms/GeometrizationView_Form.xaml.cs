@@ -387,9 +387,9 @@ namespace dorvatra.forms
       var TopMargin = vis.TopMargin;
 
       bool needcalc = false;
-      var MinVal = GeomCalc.MinVal;
-      var MaxVal = GeomCalc.MaxVal;
-      var MinEveryPoint = GeomCalc.filterMethod;
+      var MinVal = GeomCalc?.MinVal;
+      var MaxVal = GeomCalc?.MaxVal;
+      var MinEveryPoint = GeomCalc?.filterMethod;
       MouseDrag();
 
       if (GeomCalc != null)
@@ -410,8 +410,7 @@ namespace dorvatra.forms
       }
       else
       {
-        // GeomCalc is null in this branch, so reading SelectedMethods here throws.
-        GeomCalc = new StabilitySlope(vis, ModelSettings, GeomObj, GeomCalc.SelectedMethods, GeomCalc.CalcType);
+        GeomCalc = new StabilitySlope(vis, ModelSettings, GeomObj, new List<CheckList>());
 
         var win = new GeometrizationSettings_Form(GeomCalc, vis, GeomObj, gr);
         win.ShowDialog();

@@ -626,8 +626,8 @@ namespace dorvatra.forms
 					}
 
 					inputData.ДанныеЗондирования = data;
-					inputData.ПараметрыСваи.ГлубинаПогружения__м = BoxToDouble(LengthTB);
-					inputData.ПараметрыСваи.Диаметр__м = BoxToDouble(DiametrTB);
+					inputData.ПараметрыСваи.ГлубинаПогружения__м = L = BoxToDouble(LengthTB);
+					inputData.ПараметрыСваи.Диаметр__м = D = BoxToDouble(DiametrTB);
 					inputData.ПараметрыСваи.ТипУстановки = рustType;
 					inputData.ПараметрыСваи.Бетонирование = concreteType;
 					// The screw-blade diameter is read from HeightTB, whose label becomes "Диаметр

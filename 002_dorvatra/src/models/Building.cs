@@ -1843,6 +1843,8 @@ namespace dorvatra.models
                         y = this.Lines[0].y2;
                     }
                     //замкнут
+                    // A pass that numbers no line ends the loop, as the chain is broken there.
+                    int numbered = tempnum;
                     for (int i = 1; i < this.Lines.Count; i++)
                     {
                         // Each line whose start lies within 0.1 of the current end gets the next
@@ -1855,6 +1857,8 @@ namespace dorvatra.models
                             y = this.Lines[i].y2;
                         }
                     }
+                    if (tempnum == numbered)
+                        break;
                 }
             }
         }
@@ -2300,11 +2304,13 @@ namespace dorvatra.models
                 double summfi = 0;
                 double fi;
                 double hmax=0;
+                double prevdepth = 0;
                 foreach (Layer l in t.Tests[0].layers)
                 {
                     Dictionary<string, double> droWZ = l.PrepareData("",0);
                     fi = droWZ["fs"];
-                    hmax = l.depth - hmax;
+                    hmax = l.depth - prevdepth;
+                    prevdepth = l.depth;
                     summfi = summfi+fi * hmax / 1000;
                     if (l.depth >= Convert.ToDouble(Length))
                     {

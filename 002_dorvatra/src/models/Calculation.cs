@@ -757,7 +757,7 @@ namespace dorvatra.models
         { // расходится полностью с данными из ЭкСПТ которые получены по gamma без учета kappa-гр, требуется обсуждение!
             if (SrcData.ContainsKey("G") && SrcData.ContainsKey("v"))
             {
-                calcchar.val = 2 * (1 + SrcData["v"]) + SrcData["G"];
+                calcchar.val = 2 * (1 + SrcData["v"]) * SrcData["G"];
             }
             else
             {

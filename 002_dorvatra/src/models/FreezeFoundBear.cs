@@ -115,9 +115,9 @@ namespace dorvatra.models
                         if (i == 0)
                         {
                             // The first layer takes its thickness from the gap to the second row's
-                            // depth, so a table with a single row throws here. Example: depths 0.5
+                            // depth; a single row is as thick as its depth. Example: depths 0.5
                             // and 1.2 give hi[0] = 0.7.
-                            hi[i] = hi[i] = Convert.ToDouble(dt.Rows[i + 1][0]) - Convert.ToDouble(dt.Rows[i][0]);
+                            hi[i] = dt.Rows.Count > 1 ? Convert.ToDouble(dt.Rows[i + 1][0]) - Convert.ToDouble(dt.Rows[i][0]) : Convert.ToDouble(dt.Rows[i][0]);
                         }
                         else
                         {

@@ -86,9 +86,9 @@ namespace dorvatra.models
                     if (i == 0)
                     {
                         // The first layer has no row above it, so its thickness is taken as the
-                        // gap to the second row, and a table with rows needs at least two of them.
+                        // gap to the second row; a single row is as thick as its depth.
                         // Depths 0, 1.5 and 3 give hi = 1.5, 1.5, 1.5.
-                        hi[i] = hi[i] = Convert.ToDouble(dt.Rows[i + 1][0]) - Convert.ToDouble(dt.Rows[i][0]);
+                        hi[i] = len > 1 ? Convert.ToDouble(dt.Rows[i + 1][0]) - Convert.ToDouble(dt.Rows[i][0]) : Convert.ToDouble(dt.Rows[i][0]);
                     }
                     else
                     {

@@ -63,7 +63,7 @@ namespace dorvatra.models
         /// <summary>
         /// Reads column 0 as each layer's depth, so layer thickness is the difference between
         /// neighbouring depths. Row 0 takes the gap to row 1, so depths 0, 1.5 and 4 give 1.5, 1.5
-        /// and 2.5. A single row throws, because row 1 is read. An empty table leaves the arrays
+        /// and 2.5. A single row is as thick as its depth. An empty table leaves the arrays
         /// null.
         /// </summary>
         private void dtb()
@@ -80,7 +80,7 @@ namespace dorvatra.models
                 for (int i = 0; i < dt.Rows.Count; i++) {
 
                     type[i] = dt.Rows[i][1].ToString();
-                    if (i == 0) { hi[i] = hi[i] = Convert.ToDouble(dt.Rows[i+1][0])-Convert.ToDouble(dt.Rows[i][0]); }
+                    if (i == 0) { hi[i] = dt.Rows.Count > 1 ? Convert.ToDouble(dt.Rows[i+1][0])-Convert.ToDouble(dt.Rows[i][0]) : Convert.ToDouble(dt.Rows[i][0]); }
                     else { hi[i] = Convert.ToDouble(dt.Rows[i][0]) - Convert.ToDouble(dt.Rows[i - 1][0]); }
                     p[i] = Convert.ToDouble(dt.Rows[i][2]);
                     ath[i] = Convert.ToDouble(dt.Rows[i][3]);

@@ -44,8 +44,7 @@ namespace dorvatra.models
 
         /// <summary>
         /// Reads column 0 as depth, column 1 as qc and column 2 as fsi from each row. An empty
-        /// table leaves the arrays null, and a table with one row throws, because the first layer
-        /// reads row 1.
+        /// table leaves the arrays null, and a single row is as thick as its depth.
         /// </summary>
         public void dtb(System.Data.DataTable pdtt)
         {
@@ -62,8 +61,9 @@ namespace dorvatra.models
                     if (i == 0)
                     {
                         // The first row has no row above it, so its thickness is taken from the
-                        // gap to the next row. Depths 0.2, 0.4, 0.7 give hi = 0.2, 0.2, 0.3.
-                        hi[i] = hi[i] = Convert.ToDouble(pdtt.Rows[i + 1][0]) - Convert.ToDouble(pdtt.Rows[i][0]);
+                        // gap to the next row; a single row is as thick as its depth. Depths 0.2,
+                        // 0.4, 0.7 give hi = 0.2, 0.2, 0.3.
+                        hi[i] = pdtt.Rows.Count > 1 ? Convert.ToDouble(pdtt.Rows[i + 1][0]) - Convert.ToDouble(pdtt.Rows[i][0]) : Convert.ToDouble(pdtt.Rows[i][0]);
                     }
                     else
                     {

@@ -193,8 +193,8 @@ namespace dorvatra.models
             if (R == 0)
                 R = CalcR(M, g);
             R = Math.Abs(R);
-            // The term 10^(-0.89M - 5.64) is added to R so that log10(a) stays finite when R = 0.
-            a = R + (Math.Pow(10, (-0.89 * M - 5.64)));
+            // R* = R + R0, with R0 = 10^(0.89M - 5.64) as in Youd et al. (2002).
+            a = R + (Math.Pow(10, (0.89 * M - 5.64)));
             //Вычисляем толщину неразжижаемого грунта и средний q1c и d50, берем только пески
             for (int i = 0; i < tp.Tests[0].layers.Count; i++)
             {
@@ -264,7 +264,7 @@ namespace dorvatra.models
             if (R == 0)
                 R = CalcR(M, g);
             R = Math.Abs(R);
-            a = R + (Math.Pow(10, (-0.89 * M - 5.64)));
+            a = R + (Math.Pow(10, (0.89 * M - 5.64)));
             //Вычисляем среднее q1c и d50, предполагаем, что это пограничный слой SPL, глубина которого не была определена ранее
             // outDataDT has one row per layer, in layer order.
             int i = -1;

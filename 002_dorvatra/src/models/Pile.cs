@@ -387,8 +387,14 @@ namespace dorvatra.models
                     }
                 }
 
-                // If no layer fell inside the window, n is zero and B1 becomes NaN, so R and the
-                // capacity become NaN.
+                // If no layer bottom fell inside the window, the window lies within one layer, and
+                // that layer's qc is taken; past the sounding B1 stays NaN, and so do R and the
+                // capacity.
+                if (n == 0)
+                {
+                    Layer below = test.layers.FirstOrDefault(l => l.depth > addDepth);
+                    if (below != null) { B1 = below.PrepareData()["qc"]; n = 1; }
+                }
                 if (piletype == 1)
                 {
                     B1 = B1 / n;

@@ -398,12 +398,11 @@ namespace dorvatra.models
                         section++;
                     }
                     // AcDbFace starts the corner coordinates and AcDbEntity starts the layer part;
-                    // each moves section to 2.
-                    if (currline == "AcDbFace" && section == 1)
+                    // AcDbEntity moves section to 2, and AcDbFace follows it.
+                    if (currline == "AcDbFace" && section > 0)
                     {
                         faceReading = true;
                         j = 0;
-                        section++;
                     }
 
                     if (currline == "AcDbEntity" && section == 1)

@@ -922,8 +922,7 @@ namespace dorvatra.models
                     // inserts do not reuse the keys handed out above.
                     id = App.db.GetIdT(tbl, tran, ids);
                 }
-                // A failed commit is only logged; the method still records the file and returns
-                // the project id.
+                // A failed commit is logged and handled as a failed insert below.
                 try
                 {
                     tran.Commit();
@@ -931,6 +930,7 @@ namespace dorvatra.models
                 catch (Exception ex1)
                 {
                     SYSTEM_Logging.ErrorLog(ex1.Message);
+                    throw;
                 }
                 cmd.Dispose();
                 tran.Dispose();

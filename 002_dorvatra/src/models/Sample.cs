@@ -206,7 +206,7 @@ namespace dorvatra.models
         public void Save()
         {
             // The sample row is written outside the transaction below, so it stays saved even if
-            // saving the records fails.
+            // saving the records fails; that failure is rolled back and passed to the caller.
             App.db.ExecSQLP("update or insert into samples (id, link_testplaces, link_chartypes, nm, color, inrep) values (@p1, @p2, @p3, @p4, @p5, @p6)", new object[] { id, link_testplace, link_chartype, nm, color, inreps }, true, true);
             FirebirdSql.Data.FirebirdClient.FbCommand command = null;
             FirebirdSql.Data.FirebirdClient.FbTransaction myTran = null;
@@ -238,6 +238,7 @@ namespace dorvatra.models
                     try { myTran.Rollback(); } catch (Exception) { }
                 }
                 SYSTEM_Logging.ErrorLog(ex.Message);
+                throw;
             }
             finally
             {

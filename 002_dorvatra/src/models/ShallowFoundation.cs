@@ -156,7 +156,7 @@ namespace dorvatra.models
                     limitresist = Math.Round(B * calcresist);
                     break;
                 case dorvatra.forms.SectionType.Round:
-                    calcresist = Math.Round(cn * Nc + gi * depth * Nq + 0.3 * gn2 * B * Ny);
+                    calcresist = Math.Round(1.3 * cn * Nc + gi * depth * Nq + 0.3 * gn2 * B * Ny);
                     limitresist = Math.Round(Math.PI*(B/2)*(B / 2) * calcresist);
                     break;
                 // Other shapes leave calcresist and limitresist as they were from any earlier
@@ -289,8 +289,9 @@ namespace dorvatra.models
             cu = cu / n2;
             double Eh = Math.Sin(verticalangle * (Math.PI / 180)) * load;
             double Ev = Math.Cos(verticalangle * (Math.PI / 180)) * load;
-            Eh = 0;
-            Ev = 1;
+            // Without a horizontal component the inclination factors are 1; Ev = 1 then keeps
+            // 0/0 out of them when there is no load and no cohesion.
+            if (Eh == 0) Ev = 1;
             double phirad = phi * (Math.PI / 180);
             
             if (SelectedDrain.Type == DrainType.Nondrain)
@@ -368,7 +369,7 @@ namespace dorvatra.models
                 double ic = iq-(1-iq)/(Nc*Math.Tan(phirad));
                 double s = 0;
                 double s1 = 0;
-                double iqc = (s * Nq - 1) / (Nq - 1);
+                double iqc;
                 // Exponent runs from 1.5 for B = L toward 2 as B/L approaches 0.
                 double m = (2 + B / L) / (1 + B / L);
                 double tg=Math.Pow(1-(Eh/(Ev+B*L*delta*(1/Math.Tan(phirad)))),m);
@@ -380,6 +381,7 @@ namespace dorvatra.models
                 {
                     s = 1+(B/L)*Math.Sin(phirad);
                     s1 =  1 - 0.3* (B / L) * Math.Sin(phirad);
+                    iqc = (s * Nq - 1) / (Nq - 1);
                     calcresist = Math.Round( delta * Nc * ic * iqc * tgc+ sigmaq * Nq * iq * s * tg+ 0.5 * gn2 * B * Ny * iy * s1 * tg1 );
                     limitresist = Math.Round(B * L * calcresist);
                 }
@@ -387,6 +389,7 @@ namespace dorvatra.models
                 {
                     s = 1 + Math.Sin(phirad);
                     s1 = 0.7;
+                    iqc = (s * Nq - 1) / (Nq - 1);
                     calcresist = Math.Round(delta * Nc * ic * iqc * tgc + sigmaq * Nq * iq * s * tg + 0.5 * gn2 * B * Ny * iy * s1 * tg1);
                     limitresist = Math.Round(B * B * calcresist);
                 }
@@ -394,6 +397,7 @@ namespace dorvatra.models
                 {
                     s = 1 + Math.Sin(phirad);
                     s1 = 0.7;
+                    iqc = (s * Nq - 1) / (Nq - 1);
                     calcresist = Math.Round(delta * Nc * ic * iqc * tgc + sigmaq * Nq * iq * s * tg + 0.5 * gn2 * B * Ny * iy * s1 * tg1);
                     limitresist = Math.Round(Math.PI * (B / 2) * (B / 2) * calcresist);
                 }
