@@ -514,9 +514,10 @@ namespace dorvatra.tests
             // Eurocode 7, drained, on clay: the cohesion term has s_c = (s_q Nq - 1) / (Nq - 1).
             ShallowWindow e = new ShallowWindow(MethodType.Eurocode);
             double phi = rad(18), nq = Math.Exp(Math.PI * Math.Tan(phi)) * Math.Pow(Math.Tan(rad(45 + 9)), 2);
+            double nc = (nq - 1) / Math.Tan(phi), ny = 2 * (nq - 1) * Math.Tan(phi);
             double sq = 1 + 2 / 3.0 * Math.Sin(phi);
             Assert.Equal("", e.Calc(clay));
-            Assert.Equal(Math.Round(25 * (nq - 1) / Math.Tan(phi) * (sq * nq - 1) / (nq - 1) + 38 * nq * sq + 19 * 2 * (nq - 1) * Math.Tan(phi) * 2 * (1 - 0.2 * Math.Sin(phi)) / 2),
+            Assert.Equal(Math.Round(25 * nc * (sq * nq - 1) / (nq - 1) + 38 * nq * sq + 0.5 * 19 * 2 * ny * (1 - 0.2 * Math.Sin(phi))),
                 Dbl(e.Get("CalcResist")));
             // Eurocode 7 on sand with 1000 kN inclined at 10 degrees: i_q = (1 - H/V)^m and
             // i_gamma = (1 - H/V)^(m + 1), m = (2 + B/L) / (1 + B/L).
@@ -524,8 +525,9 @@ namespace dorvatra.tests
             e.Set("Load", "1000");
             double m = (2 + 2 / 3.0) / (1 + 2 / 3.0), hv = 1 - Math.Tan(rad(10));
             nq = Math.Exp(Math.PI * Math.Tan(rad(30))) * 3;
+            ny = 2 * (nq - 1) * Math.Tan(rad(30));
             Assert.Equal("", e.Calc(sand));
-            Assert.Equal(Math.Round(38 * nq * (1 + 2 / 3.0 * 0.5) * Math.Pow(hv, m) + 0.5 * 19 * 2 * 2 * (nq - 1) * Math.Tan(rad(30)) * 0.9 * Math.Pow(hv, m + 1)),
+            Assert.Equal(Math.Round(38 * nq * (1 + 2 / 3.0 * 0.5) * Math.Pow(hv, m) + 0.5 * 19 * 2 * ny * 0.9 * Math.Pow(hv, m + 1)),
                 Dbl(e.Get("CalcResist")));
         }
 
