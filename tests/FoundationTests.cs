@@ -252,6 +252,15 @@ namespace dorvatra.tests
             Assert.Equal(0, b.TestPlaces[0].K);
             Assert.Equal("0", App.db.GetOneIdP("select count(*) from settlements where link_buildings = @p1", new object[] { bld }).ToString());
 
+            // Soil resistance (about 400 kPa here) below a load of 1 MPa at Т-1 is still reported
+            // when a test place outside the final report comes after it.
+            int heavy = NewBuilding();
+            TestDb.Exec("update buildings set avgload = 1 where id = @p1", new object[] { heavy });
+            NewTestPlace(heavy, "Т-1", 6, 3, 3, 20);
+            int excluded = NewTestPlace(heavy, "Т-2", 1, 3, 3, 20);
+            TestDb.Exec("update testplaces set infinalrep = '0' where id = @p1", new object[] { excluded });
+            Assert.Equal(2, ReadBuilding(heavy).CalcSoilResist());
+
             // A method name that Building lacks is refused.
             App.CSSettings.CalcSettlements.Add(new CalcSettlement(99, "CS_NONE", "NoSuchMethod"));
             App.CSSettings.selid = 99;
@@ -475,11 +484,11 @@ namespace dorvatra.tests
         // Terzaghi (N_q 22.46, N_gamma 19.13): 19 * 2 * 22.46 + 0.5 * 19 * 2 * 19.13 * (1 - 0.2 * 2/3) = 1168
         // Meyerhof (N_q 18.40, N_gamma 15.67, K_p 3, sigma_q 57): 57 * 18.40 * 1.2 * (1 + 0.1 sqrt3)
         //   + 0.5 * 19 * 2 * 15.67 * 1.2 * (1 + 0.1 sqrt3) = 1896
-        // Eurocode 7 (N_q 18.40, N_gamma 20.09, sigma_q 38): 38 * 18.40 * (1 + 2/3 * 0.5) + 0.5 * 19 * 2 * 20.09 * 0.9 = 1276
+        // Eurocode 7 (N_q 18.40, N_gamma 20.09, sigma_q 38, s_gamma 1 - 0.3 B/L): 38 * 18.40 * (1 + 2/3 * 0.5) + 0.5 * 19 * 2 * 20.09 * 0.8 = 1238
         [InlineData(MethodType.SP22, "СП 22.13330", 1791)]
         [InlineData(MethodType.Terzaghi, "Терцаги", 1168)]
         [InlineData(MethodType.Meyerhof, "Мейерхоф", 1896)]
-        [InlineData(MethodType.Eurocode, "Еврокод 7", 1276)]
+        [InlineData(MethodType.Eurocode, "Еврокод 7", 1238)]
         public void ShallowCapacityByEachMethod(MethodType method, string name, double resistance)
         {
             int bld = NewBuilding();
@@ -517,7 +526,7 @@ namespace dorvatra.tests
             double nc = (nq - 1) / Math.Tan(phi), ny = 2 * (nq - 1) * Math.Tan(phi);
             double sq = 1 + 2 / 3.0 * Math.Sin(phi);
             Assert.Equal("", e.Calc(clay));
-            Assert.Equal(Math.Round(25 * nc * (sq * nq - 1) / (nq - 1) + 38 * nq * sq + 0.5 * 19 * 2 * ny * (1 - 0.2 * Math.Sin(phi))),
+            Assert.Equal(Math.Round(25 * nc * (sq * nq - 1) / (nq - 1) + 38 * nq * sq + 0.5 * 19 * 2 * ny * 0.8),
                 Dbl(e.Get("CalcResist")));
             // Eurocode 7 on sand with 1000 kN inclined at 10 degrees: i_q = (1 - H/V)^m and
             // i_gamma = (1 - H/V)^(m + 1), m = (2 + B/L) / (1 + B/L).
@@ -527,7 +536,7 @@ namespace dorvatra.tests
             nq = Math.Exp(Math.PI * Math.Tan(rad(30))) * 3;
             ny = 2 * (nq - 1) * Math.Tan(rad(30));
             Assert.Equal("", e.Calc(sand));
-            Assert.Equal(Math.Round(38 * nq * (1 + 2 / 3.0 * 0.5) * Math.Pow(hv, m) + 0.5 * 19 * 2 * ny * 0.9 * Math.Pow(hv, m + 1)),
+            Assert.Equal(Math.Round(38 * nq * (1 + 2 / 3.0 * 0.5) * Math.Pow(hv, m) + 0.5 * 19 * 2 * ny * 0.8 * Math.Pow(hv, m + 1)),
                 Dbl(e.Get("CalcResist")));
         }
 

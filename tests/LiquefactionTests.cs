@@ -199,6 +199,32 @@ namespace dorvatra.tests
             Func<object[], double> logDh = a => Math.Log10((double)Call("HorizontalMove", "CalcHorizontalMove", Activator.CreateInstance(t, tp.id), a));
             Assert.Equal(change, logDh(new object[] { 100.0, 10.0, 2, 0.2, 7.5, 5.0, 5.0, 100.0 }) - logDh(new object[] { 100.0, 10.0, 2, 0.2, 7.5, 20.0, 5.0, 100.0 }), 6);
             Assert.Equal(change, logDh(new object[] { 1.0, 2, 0.2, 7.5, 5.0, 5.0, 100.0 }) - logDh(new object[] { 1.0, 2, 0.2, 7.5, 20.0, 5.0, 100.0 }), 6);
+            // With a free face only the sands whose FS is at most maxfs count: at maxfs 1 the 3 m
+            // that liquefy, not the 2 m above the groundwater table (same fines, so only the
+            // 0.54 log10 T15 term changes).
+            Assert.Equal(0.54 * Math.Log10(3 / 5.0), logDh(new object[] { 100.0, 10.0, 2, 0.2, 7.5, 5.0, 5.0, 1.0 }) - logDh(new object[] { 100.0, 10.0, 2, 0.2, 7.5, 5.0, 5.0, 100.0 }), 6);
+        }
+
+        [Fact]
+        public void SptFinesAndOverburdenCorrections()
+        {
+            Reference();
+            Calculation c = new Calculation(0, 0, 0, 0, 0, 0);
+            // Idriss-Seed (Youd et al. 2001): (N1)60cs = alpha + beta (N1)60, alpha = exp(1.76 -
+            // 190/FC^2) and beta = 0.99 + FC^1.5/1000 between 5 and 35 % fines, 5 and 1.2 above.
+            c.Calculate(new Dictionary<string, double> { { "FC", 20 }, { "N60", 10 } }, new CalcMethods { method = "CalcN60csSPT", equation = "" });
+            Assert.Equal(Math.Exp(1.76 - 190 / 400.0) + (0.99 + Math.Pow(20, 1.5) / 1000) * 10, c.calcchar.val, 9);
+            c.Calculate(new Dictionary<string, double> { { "FC", 40 }, { "N60", 10 } }, new CalcMethods { method = "CalcN60csSPT", equation = "" });
+            Assert.Equal(17, c.calcchar.val, 9);
+            // Idriss-Boulanger (2004): CRR = CRR(M 7.5, 1 atm) MSF K_sigma, K_sigma = 1 -
+            // C_sigma ln(sigma'v / Pa) at most 1, C_sigma = 1 / (18.9 - 2.55 sqrt((N1)60cs)).
+            var data = new Dictionary<string, double> { { "N160cs", 15 }, { "SigmaV2", 200 }, { "MSF", 1 }, { "Kalpha", 1 }, { "soiltypeclass", 2 } };
+            double crr = Math.Exp(15 / 14.1 + Math.Pow(15 / 126.0, 2) - Math.Pow(15 / 23.56, 3) + Math.Pow(15 / 25.4, 4) - 2.8);
+            c.Calculate(data, new CalcMethods { method = "CalcCRRIdriss2004SPT", equation = "" });
+            Assert.Equal(crr * (1 - Math.Log(2) / (18.9 - 2.55 * Math.Sqrt(15))), c.calcchar.val, 9);
+            data["SigmaV2"] = 50;
+            c.Calculate(data, new CalcMethods { method = "CalcCRRIdriss2004SPT", equation = "" });
+            Assert.Equal(crr, c.calcchar.val, 9);
         }
 
         [Fact]

@@ -412,6 +412,28 @@ namespace dorvatra.tests
         }
 
         [Fact]
+        public void SptAndVsCorrelationsFollowTheirAuthors()
+        {
+            Reference();
+            Calculation c = new Calculation(0, 0, 0, 0, 0, 0);
+            Func<string, Dictionary<string, double>, double> calc = (m, d) =>
+            {
+                c.Calculate(d, new CalcMethods { method = m, equation = "" });
+                return c.calcchar.val;
+            };
+            // Hatanaka-Uchida (1996): phi = sqrt(20 (N1)60) + 20.
+            Assert.Equal(Math.Sqrt(200) + 20, calc("CalcPhiHatanakaUchida1996", new Dictionary<string, double> { { "N60", 10 }, { "SigmaV2", 95.76 } }), 9);
+            // Ohsaki et al. (1959): phi = sqrt(20 N) + 15.
+            Assert.Equal(Math.Sqrt(200) + 15, calc("CalcPhiOhsaki1959", new Dictionary<string, double> { { "N", 10 } }), 9);
+            // Kulhawy-Mayne (1990): phi = atan((N60 / (12.2 + 20.3 sigma'v / Pa))^0.34), degrees.
+            Assert.Equal(Math.Atan(Math.Pow(20 / 32.5, 0.34)) * 180 / Math.PI, calc("CalcPhiKulhawy1990", new Dictionary<string, double> { { "N60", 20 }, { "SigmaV2", 100 } }), 9);
+            // Hara (1974): Cu = 29 N^0.72 grows with N.
+            Assert.Equal(29 * Math.Pow(10, 0.72), calc("CalcCuHara1974", new Dictionary<string, double> { { "N", 10 } }), 9);
+            // Schnaid et al. (2004): G = rho Vs^2.
+            Assert.Equal(2 * 100 * 100 * 98.0665, calc("CalcGSchnaidetal2004", new Dictionary<string, double> { { "Gamma", 19.62 }, { "Vs", 100 } }), 6);
+        }
+
+        [Fact]
         public void AnImportLineThatDoesNotMatchTheFormatStopsTheImport()
         {
             Reference();

@@ -494,10 +494,11 @@ namespace DBUtil
                 }
                 catch (System.Exception e)
                 {
-                    // On failure this rolls back the caller's own transaction, so everything the
-                    // caller did in it is lost. The method then returns 0.
+                    // On failure this rolls back the caller's own transaction and passes the
+                    // error on, so the caller stops instead of going on with id 0.
                     fbt.Rollback();
                     SYSTEM_Logging.ErrorLog("Ошибка выполнения запроса:" + System.Environment.NewLine + s_Query + System.Environment.NewLine + e.Message);
+                    throw;
                 }
                 finally
                 {
@@ -507,6 +508,7 @@ namespace DBUtil
             catch (System.Exception e)
             {
                 SYSTEM_Logging.ErrorLog(e.Message);
+                throw;
             }
             return i;
         }

@@ -507,7 +507,7 @@ namespace dorvatra.forms
         }
         /// <summary>
         /// SelectedIndex 0 is "Заданный". Indices above 1 are filtered from CollectGeomSett.
-        /// Indices 0 and 1 keep whatever GeomSett already holds. The Kred column is shown only for
+        /// Indices 0 and 1 show their variant unfiltered. The Kred column is shown only for
         /// the filtered variants.
         /// </summary>
         private void listCalc_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -523,6 +523,7 @@ namespace dorvatra.forms
                     }
                     else
                     {
+                        GeomCalc.GeomSett = GeomCalc.CollectGeomSett[listIdx[listCalc.SelectedIndex]];
                         SlopesDG.ItemsSource = GeomCalc.GeomSett;
                     }
                     this.Dispatcher.BeginInvoke(DispatcherPriority.ContextIdle, new Action(() =>

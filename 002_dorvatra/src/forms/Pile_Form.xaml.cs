@@ -717,6 +717,8 @@ namespace dorvatra.forms
 					D = BoxToDouble(DiametrTB);
 					W = BoxToDouble(WidthTB);
 					H = BoxToDouble(HeightTB);
+					DLS = LopDiametrTB.Text;
+					IDS = InnerDiametrTB.Text;
 
 					Pile pile;
 					// Section 0 is rectangular and built from width and height; every other
@@ -1230,9 +1232,9 @@ namespace dorvatra.forms
 
 		private double BoxToDouble(TextBox box)
 		{
-			string str = box.Text.Replace('.', ',');
+			string str = box.Text.Replace(',', '.');
 
-			double hash = Convert.ToDouble(str);
+			double hash = Convert.ToDouble(str, System.Globalization.CultureInfo.InvariantCulture);
 			return hash;
 		}
 		private static void PaintGroundwaterLevelLine(GraphPane pane, double gw)

@@ -907,7 +907,6 @@ namespace dorvatra.models
                 gammasum = 0;
                 gamma_sum = 0;
                 R = 0;
-                result = 0;
                 IL = 0;
                 countabove = 0;
                 countbelow = 0;
@@ -1217,6 +1216,7 @@ namespace dorvatra.models
                         {
                             GammasumH = GammasumH + droWZ["Gamma"] * 1000;
                             GammasumCount++;
+                            iS++;
                             l.ProcessByMethod(CM_GZ, myplan, true, 0);
                             l.ProcessByMethod(CM_PZ, myplan, true, 0);
                         }

@@ -556,7 +556,7 @@ namespace dorvatra.models
         }
         public void CalcGSchnaidetal2004()
         {
-            calcchar.val = (SrcData["Gamma"] / 9.81) * SrcData["Vs"] * 98.0665;
+            calcchar.val = (SrcData["Gamma"] / 9.81) * Math.Pow(SrcData["Vs"], 2) * 98.0665;
         }
         public void CalcGRixStokoe1991()
         {
@@ -1053,11 +1053,11 @@ namespace dorvatra.models
         public void CalcPhiHatanakaUchida1996()
         {
             double s = Math.Pow(95.76 / SrcData["SigmaV2"], 0.5);
-            calcchar.val = Math.Sqrt(20 * s * SrcData["N60"] + 20);
+            calcchar.val = Math.Sqrt(20 * s * SrcData["N60"]) + 20;
         }
         public void CalcPhiKulhawy1990()
         {
-            calcchar.val = 1 / Math.Tan(Math.Pow(SrcData["N60"] / (12.2 + 20.3 * (SrcData["SigmaV2"] / Pa)), 0.34) * Math.PI / 180);
+            calcchar.val = Math.Atan(Math.Pow(SrcData["N60"] / (12.2 + 20.3 * (SrcData["SigmaV2"] / Pa)), 0.34)) * 180 / Math.PI;
         }
         public void CalcPhiPeck1974a()
         {
@@ -1085,7 +1085,7 @@ namespace dorvatra.models
         }
         public void CalcPhiOhsaki1959()//корреляция Phi - N60
         {
-            calcchar.val = 20 * Math.Pow(SrcData["N"], 0.5) + 25;
+            calcchar.val = Math.Pow(20 * SrcData["N"], 0.5) + 15;
         }
         public void CalcPhiWolf1989()//корреляция Phi - N60
         {
@@ -1239,7 +1239,7 @@ namespace dorvatra.models
         }
         public void CalcCuHara1974() // корреляция между Cu и N 
         {
-            calcchar.val = 29 * Math.Pow(SrcData["N"], -0.72);
+            calcchar.val = 29 * Math.Pow(SrcData["N"], 0.72);
         }
         public void CalcCuStroud1975() // корреляция между Cu и N 
         {
@@ -1902,14 +1902,14 @@ namespace dorvatra.models
                     + Math.Pow((N160cs / 25.4), 4))
                     - 2.8);
             double g = 1 /  (18.9 - 2.55 * Math.Sqrt(N160cs));
-            double g1 = 1 - g * (SrcData["SigmaV2"] / z);
+            double g1 = 1 - g * Math.Log(SrcData["SigmaV2"] / z);
             if (1.0 < g1) {
                 g1 = 1.0;
             }
             double js = SrcData["MSF"];
             if (SrcData["soiltypeclass"] == 2)
             {   // работает только для достаточно плотных грунтов
-                calcchar.val = t * js * SrcData["Kalpha"];
+                calcchar.val = t * g1 * js * SrcData["Kalpha"];
             }
             else
             {
@@ -2153,7 +2153,7 @@ namespace dorvatra.models
             double a, b;
             double FC = SrcData["FC"];
             // FC is fines content in percent. The three bands meet at 5 and 35. Example: FC = 20
-            // gives a = exp(1.76 − 0.475) ≈ 3.62 and b = 0.99 − 0.0894 ≈ 0.90.
+            // gives a = exp(1.76 − 0.475) ≈ 3.62 and b = 0.99 + 0.0894 ≈ 1.08.
             if (FC <= 5.0)
             {
                 a = 0.0;
@@ -2164,11 +2164,11 @@ namespace dorvatra.models
                 if (FC < 35.0)
                 {
                     a = Math.Exp(1.76 - (190 / Math.Pow(FC, 2)));
-                    b = 0.99 - Math.Pow(FC, 1.5) / 1000;
+                    b = 0.99 + Math.Pow(FC, 1.5) / 1000;
                 }
                 else
                 {
-                    a = 1.0;
+                    a = 5.0;
                     b = 1.2;
                 }
             }

@@ -247,7 +247,7 @@ namespace dorvatra.models
                             f = fz(dth, bb, bl);
                             i = fti0(tbf, t0, z, b, cb0);
                             v = tab73(f, cb);
-                            q = tab74(z, l, b, cb, cb4 + 1, cb5);
+                            q = tab74(z, l, b, cb + 1, cb4 + 1, cb5);
                             s = ftmze(tbf, t0, i, v, h, q, kx);
                             j = fcfc(type[il], cb);
                             k = fdme(f, cb0);

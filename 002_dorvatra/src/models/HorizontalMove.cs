@@ -212,7 +212,7 @@ namespace dorvatra.models
                         // A row qualifies when its factor of safety in column 9 is at most maxfs;
                         // the F0 and soil-type conditions only matter together with that same
                         // test.
-                        if ((F0 < 15 && ((tp.Tests[0].layers[i].soiltype == 6 || tp.Tests[0].layers[i].soiltype == 7) && Convert.ToDouble(tp.LF.outDataDT.Rows[i][4].ToString()) != 0) || Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) <= maxfs) || Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) <= maxfs)
+                        if ((F0 < 15 && ((tp.Tests[0].layers[i].soiltype == 6 || tp.Tests[0].layers[i].soiltype == 7) && Convert.ToDouble(tp.LF.outDataDT.Rows[i][4].ToString()) != 0) && Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) <= maxfs) || Convert.ToDouble(tp.LF.outDataDT.Rows[i][9].ToString()) <= maxfs)
                         {
                             q1clist.Add(Convert.ToDouble(tp.LF.outDataDT.Rows[i][4].ToString()));
                             td += tp.Tests[0].layers[i].thickness;

@@ -106,7 +106,7 @@ namespace dorvatra.models
         }
         /// <summary>
         /// Inserts or updates the layer, then saves each parameter and the plan. A zero id gets a
-        /// new one first, and the parameters are repointed to it before they are saved.
+        /// new one first, and the parameters and the plan are repointed to it before they are saved.
         /// </summary>
         public void Save(bool commit = true)
         {
@@ -115,6 +115,8 @@ namespace dorvatra.models
                 this.id = App.db.GetId("layers");
                 foreach (TestParam tp in TestParams)
                     tp.layer = this.id;
+                if (calcplan != null)
+                    calcplan.layer = this.id;
             }
             // Zero soil-type links are written as NULL rather than 0, so a row never points at a
             // missing soil type.

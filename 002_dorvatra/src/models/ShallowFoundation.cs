@@ -380,7 +380,7 @@ namespace dorvatra.models
                 if (SelectedSection.Type == dorvatra.forms.SectionType.Plate)
                 {
                     s = 1+(B/L)*Math.Sin(phirad);
-                    s1 =  1 - 0.3* (B / L) * Math.Sin(phirad);
+                    s1 =  1 - 0.3* (B / L);
                     iqc = (s * Nq - 1) / (Nq - 1);
                     calcresist = Math.Round( delta * Nc * ic * iqc * tgc+ sigmaq * Nq * iq * s * tg+ 0.5 * gn2 * B * Ny * iy * s1 * tg1 );
                     limitresist = Math.Round(B * L * calcresist);
